@@ -1,0 +1,9 @@
+using UnityEngine;
+
+public class Bat : MelleWeapon, IMeleeAttackListener
+{
+    void IMeleeAttackListener.Attack(string attackName)
+    {
+        Attack(attackName);
+    }
+}

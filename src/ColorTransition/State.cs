@@ -1,0 +1,11 @@
+using UnityEngine;
+
+namespace ColorTransition{
+	public enum State
+	{
+		None,
+		Green,
+		Yellow,
+		Red
+	};
+}

@@ -1,0 +1,11 @@
+public enum DirectionEnter
+{
+	Left,
+	Right,
+	Forward,
+	Back,
+	LeftSmall,
+	RightSmall,
+	ForwardSmall,
+	BackSmall
+}

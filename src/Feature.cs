@@ -1,0 +1,6 @@
+public abstract class Feature
+{
+    protected Feature() { }
+
+    public int Power { get; set; }
+}

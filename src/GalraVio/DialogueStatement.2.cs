@@ -1,0 +1,9 @@
+using GalteVel;
+
+namespace GalraVio
+{
+    public abstract class DialogueStatement : Variable
+    {
+        public abstract void EqualizeLocalizationsWithParentGroup();
+    }
+}

@@ -1,0 +1,8 @@
+using GalteVel;
+
+namespace GalraVio
+{
+    public abstract class DialogueStatementAction : Action
+    {
+    }
+}

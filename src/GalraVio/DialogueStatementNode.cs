@@ -1,0 +1,7 @@
+namespace GalraVio
+{
+    public class DialogueStatementNode : GalteVel.ActionNode
+    {
+
+    }
+}

@@ -1,0 +1,7 @@
+namespace GalraVio
+{
+    public interface IOnFinishDialogueHandler
+    {
+        void OnDialogueFinish();
+    }
+}

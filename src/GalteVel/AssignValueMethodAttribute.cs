@@ -1,0 +1,8 @@
+using System;
+namespace GalteVel
+{
+	[AttributeUsage(AttributeTargets.Method)]
+	public class AssignValueMethodAttribute : Attribute
+	{
+	}
+}

@@ -1,0 +1,9 @@
+using System;
+
+namespace GalteVel
+{
+    public interface IActionHolder
+    {
+        bool CanBeAdded(Type type);
+    }
+}

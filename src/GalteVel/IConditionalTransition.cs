@@ -1,0 +1,7 @@
+namespace GalteVel
+{
+    public interface IConditionalTransition
+    {
+        bool IsSatisfied { get; }
+    }
+}

@@ -1,0 +1,7 @@
+namespace GalteVel
+{
+    public interface IContinuousAction
+    {
+        bool IsReady { get; }
+    }
+}

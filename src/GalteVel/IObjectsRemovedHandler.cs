@@ -1,0 +1,7 @@
+namespace GalteVel
+{
+    public interface IObjectsRemovedHandler
+    {
+        void OnObjectsCollected();
+    }
+}

@@ -1,0 +1,7 @@
+namespace GalteVel
+{
+    public interface IOnEnterHandler : IAction
+    {
+		void OnEnter(Transition transition);
+	}
+}

@@ -1,0 +1,7 @@
+namespace GalteVel
+{
+    public interface IOnExitHandler : IAction
+    {
+        void OnExit(Transition transition);
+    }
+}

@@ -1,0 +1,7 @@
+namespace GalteVel
+{
+    public interface IOnUpdateHandler : IAction 
+    {
+        void Update();
+    }
+}

@@ -1,0 +1,12 @@
+namespace GalteVel
+{
+    public interface ISingleActionHolder : IActionHolder
+    {
+        bool HasAction { get;}
+        IAction Action { get; }
+
+        IAction ReplaceAction(System.Type type);
+
+        void Clear();
+    }
+}

@@ -1,0 +1,8 @@
+namespace GalteVel
+{
+    public interface IStateMachineOwner
+    {
+        StateMachine StateMachine { get; }
+        StateMachine RuntimeStateMachine { get; }
+    }
+}

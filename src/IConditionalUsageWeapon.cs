@@ -1,0 +1,4 @@
+public interface IConditionalUsageWeapon
+{
+	bool CanBeUsed();
+}

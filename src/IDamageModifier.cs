@@ -1,0 +1,6 @@
+public interface IDamageModifier
+{
+	WeaponType Type{get;}
+
+	float ModifyDamage(float initialDamage);
+}

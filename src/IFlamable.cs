@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public interface IFlamable
+{
+	void OnFlameHit (Flame flame, Sensors.DamageSensorDataProvider dataProvider);
+}

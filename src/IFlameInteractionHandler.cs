@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public interface IFlameInteractionHandler
+{
+	void Interact(Flame flame, Sensors.DamageSensorDataProvider dataProvider);
+}

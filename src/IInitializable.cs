@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public interface IInitializable
+{
+	void Init(GameObject original);
+}

@@ -1,0 +1,4 @@
+public interface IInitializableSpecialItem
+{
+    void Init(SpecialItemHolder holder);
+}

@@ -1,0 +1,4 @@
+public interface IInteractionFinishListener
+{
+	void OnInteractionFinish();
+}

@@ -1,0 +1,6 @@
+using UnityEngine.Events;
+
+public interface IInteractionStartInfoProvider : IInteractionInfoProvider
+{
+	UnityEvent OnStartInteraction { get; }
+}

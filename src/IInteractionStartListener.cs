@@ -1,0 +1,4 @@
+public interface IInteractionStartListener
+{
+	void OnInteractionStart();
+}

@@ -1,0 +1,6 @@
+using UnityEngine.Events;
+
+public interface IInteractionStopInfoProvider : IInteractionInfoProvider
+{
+	UnityEvent OnStopInteraction {get;}
+}

@@ -1,0 +1,4 @@
+public interface IMeleeAttackListener
+{
+	void Attack (string attackName);
+}

@@ -1,0 +1,6 @@
+using UnityEngine;
+
+internal interface IOnActivateBulletHandler
+{
+	void Activate(int index, float delay);
+}

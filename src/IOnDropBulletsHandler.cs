@@ -1,0 +1,6 @@
+using UnityEngine;
+
+internal interface IOnDropBulletsHandler
+{
+	void DropBullets (float delay); 
+}

@@ -1,0 +1,4 @@
+public interface IOnSpecialItemCreateHandler
+{
+    void OnItemCreated(SpecialItemHolder holder);
+}

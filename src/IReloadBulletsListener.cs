@@ -1,0 +1,4 @@
+public interface IReloadBulletsListener
+{
+	void OnReload(int count);
+}

@@ -1,0 +1,6 @@
+public interface IReloadableWeapon
+{
+	void Reload();
+
+	bool CanReload();
+}

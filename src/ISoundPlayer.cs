@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public interface ISoundPlayer
+{
+	void PlaySound(AudioClip clip, float delay, float volume);
+}

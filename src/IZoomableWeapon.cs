@@ -1,0 +1,6 @@
+public interface IZoomableWeapon
+{
+	void Zoom (bool state);
+
+	bool IsZoomed{get;}
+}

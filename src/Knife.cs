@@ -1,0 +1,10 @@
+#pragma warning disable
+using UnityEngine;
+
+public class Knife : MelleWeapon, IMeleeAttackListener
+{
+    void IMeleeAttackListener.Attack(string attackName)
+    {
+        Attack(attackName);
+    }
+}

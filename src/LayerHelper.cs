@@ -1,0 +1,5 @@
+public static class LayerHelper
+{
+    public const int IGNORERAYCAST = 2;
+    public const int PLAYERLAYER = 30;
+}

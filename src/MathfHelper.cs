@@ -1,0 +1,11 @@
+using UnityEngine;
+
+
+public static class MathfHelper {
+	public static void Round(ref float f, int digit) {
+		var pow = Mathf.Pow(10f, (float)digit);
+		f = f * pow;
+		f = (int)f;
+		f = f / pow;
+	}
+}

@@ -1,0 +1,9 @@
+using UnityEngine.Events;
+
+namespace MiniGames
+{
+    public interface ICancelableMiniGame
+    {
+        UnityEvent OnCancel { get; }
+    }
+}

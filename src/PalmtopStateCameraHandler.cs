@@ -1,0 +1,24 @@
+using UnityEngine;
+
+public class PalmtopStateCameraHandler : MonoBehaviour
+{
+    [SerializeField] private LayerMask onPalmtopLayers;
+
+    private LayerMask normalLayerMask;
+
+    void OnEnable()
+    {
+        normalLayerMask = (LayerMask)GetComponent<Camera>().cullingMask;
+        EventManager.Instance.OnPalmtopStateChanged += ChangeLayers;
+    }
+
+    void OnDisable()
+    {
+        EventManager.Instance.OnPalmtopStateChanged -= ChangeLayers;
+    }
+
+    private void ChangeLayers(bool toPalmtop)
+    {
+        GetComponent<Camera>().cullingMask = (int)(toPalmtop ? onPalmtopLayers : normalLayerMask);
+    }
+}

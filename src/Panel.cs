@@ -1,0 +1,67 @@
+/*
+ * Shows or hides a panel through its CanvasGroup and freezes game time while the panel is visible.
+ * Showing saves the current Time.timeScale and sets it to zero. Hiding restores the saved value.
+ * Each change then fires the matching event.
+ */
+using UnityEngine;
+using UnityEngine.Events;
+
+public class Panel : MonoBehaviour
+{
+    [SerializeField] private UnityEvent onShow;
+    [SerializeField] private UnityEvent onHide;
+
+    /// <summary>
+    /// Time scale that Hide restores; seeded in Start and overwritten on every Show.
+    /// </summary>
+    float openTimescale;
+
+    private CanvasGroup group;
+
+    public CanvasGroup Group
+    {
+        get
+        {
+            // Looks up the CanvasGroup on this object once and caches it.
+            if (group == null)
+                group = GetComponent<CanvasGroup>();
+
+            return group;
+        }
+    }
+
+    private void Start()
+    {
+        openTimescale = Time.timeScale;
+    }
+
+    public void Show()
+    {
+        ChangeVisibilityState(true);
+    }
+
+    public void Hide()
+    {
+        ChangeVisibilityState(false);
+    }
+
+    public void ChangeVisibilityState(bool state)
+    {
+        Group.alpha = state ? 1 : 0;
+        Group.interactable = state;
+        Group.blocksRaycasts = state;
+
+        if(state == false)
+        {
+            Time.timeScale = openTimescale;
+            onHide.Invoke();
+        }
+        else
+        {
+            // If the panel is already shown, this saves 0, and the next Hide restores 0.
+            openTimescale = Time.timeScale;
+            Time.timeScale = 0;
+            onShow.Invoke();
+        }
+    }
+}

@@ -1,0 +1,6 @@
+public enum Position
+{
+	Middle,
+	Bottom,
+	Bottom02
+}

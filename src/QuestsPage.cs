@@ -1,0 +1,8 @@
+using UnityEngine;
+using UnityEngine.Events;
+using UnityEngine.SceneManagement;
+
+public class QuestsPage : MonoBehaviour
+{
+    
+}

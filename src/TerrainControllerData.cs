@@ -1,0 +1,11 @@
+using UnityEngine;
+
+public class TerrainControllerData : MonoBehaviour
+{
+    [SerializeField] int index;
+
+    public int GetIndex()
+    {
+        return index;
+    }
+}

@@ -1,0 +1,11 @@
+public enum WearState
+{
+    None,
+    Player,
+    Inventory,
+    Bag,
+    AllBuyItems,
+    ItemsForBuy,
+    AllSaleItems,
+    ItemsForSale
+}
