@@ -214,7 +214,7 @@ public class NPC : ItemHolder, IStateMachineOwner, InteractionObject
 
 	void Window_OnShopAction (object sender, ShopArgs shopAction)
 	{
-		if (shopAction.type == Window.ActionType.MoneyManipulation)
+		if (shopAction.type == Window.Type.Sell)
 		{
 			if (money >= shopAction.price)
 			{

@@ -108,7 +108,8 @@ public class Recipe : ScriptableObject
     public enum RecipeType
     {
         Assembly,
-        Disassembly
+        Disassembly,
+        ONE_FROM_RANDOM
     }
     #endregion
     [SerializeField]

@@ -3,7 +3,7 @@ using UnityEngine;
 using System;
 
 [MenuLocation("Quest system/NPC/Set markup")]
-public class SetMarkup : Action
+public class SetMarkup : GalteVel.Action
 {
     [SerializeField]
     private StringVariable charactedId;

@@ -79,7 +79,7 @@ public class SleepPanel : MonoBehaviour
 
     private void SleepTimeChanged(float time)
     {
-        timeToSleep = time / 24.0f * TimeCounter.SecondsInDay;
+        timeToSleep = (float)(time / 24.0f * TimeCounter.SecondsInDay);
 
         if (timeText)
         {

@@ -7,15 +7,6 @@ using UnityEngine;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 
-public enum WearTypes
-{
-    None = 0x00,
-    Head = 0x01,
-    Eyes = 0x02,
-    Body = 0x04,
-    QuickSelect = 0x08
-}
-
 public class UIManager : Singleton<UIManager>
 {
     [SerializeField] ActionPopUp popUp;

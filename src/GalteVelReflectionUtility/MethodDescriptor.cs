@@ -23,7 +23,7 @@ namespace GalteVelReflectionUtility
         private ParameterInfo[] parameterInfos;
         public int ParametersCount { get { return parameterInfos.Length; } }
         
-        public bool IsCompatibleMethod(Type[] parameterTypes, Type[] requiredAttributes, Type[] notAllowedAttributes)
+        public bool IsCompatibleMethod(Type[] parameterTypes, Type[] requiredAttributes, Type[] notAllowedAttributes = null)
         {
             if (parameterInfos.Length != parameterTypes.Length)
             {

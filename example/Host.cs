@@ -1,0 +1,44 @@
+// The host's part shared by the start and the tests: prepares the app's folders and bundled
+// database, hands the scene builder to the engine stand-in, loads the first scene and clicks buttons.
+using System.IO;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using UnityEngine.UI;
+
+namespace Example
+{
+	public static class Host
+	{
+		public static string AssetsPath {
+			get {
+				var dir = new DirectoryInfo( System.AppContext.BaseDirectory );
+				while ( dir != null && !Directory.Exists( Path.Combine( dir.FullName, "Assets", "StreamingAssets" ) ) )
+					dir = dir.Parent;
+				return Path.Combine( dir.FullName, "Assets" );
+			}
+		}
+
+		// Fresh engine state over the app folders under root; the bundled Data.db is built into
+		// root/app/assets as Unity's build would pack StreamingAssets. Loads the main menu.
+		public static void Start( string root, string firstScene = Scenes.MainMenu )
+		{
+			var dataPath = Path.Combine( root, "app" );
+			Directory.CreateDirectory( Path.Combine( dataPath, "assets" ) );
+			Directory.CreateDirectory( Path.Combine( root, "persistent" ) );
+			DatabaseBundle.Build( Path.Combine( AssetsPath, "StreamingAssets", "Data.sql" ), Path.Combine( dataPath, "assets", "Data.db" ) );
+
+			EngineHost.AssetsPath = AssetsPath;
+			EngineHost.Reset( Path.Combine( root, "persistent" ), dataPath );
+			EngineHost.SceneBuilder = Scenes.Build;
+			SceneManager.LoadScene( firstScene );
+			EngineHost.Frame();
+		}
+
+		// A click on the named button, as the UI's event system would deliver it.
+		public static void Click( string buttonName )
+		{
+			var go = GameObject.Find( buttonName );
+			go.GetComponent<Button>().onClick.Invoke();
+		}
+	}
+}

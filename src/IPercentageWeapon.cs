@@ -1,0 +1,4 @@
+// Marks a weapon whose ammo is shown as a percentage.
+public interface IPercentageWeapon
+{
+}

@@ -1,0 +1,42 @@
+// An object the player can look at and use; using it raises OnInteraction.
+using Localization;
+using UnityEngine;
+using UnityEngine.Events;
+
+namespace Interactables
+{
+    public class InteractableObject : MonoBehaviour, InteractionObject
+    {
+        [SerializeField]
+        private LocalizedStringBundle m_name;
+        [SerializeField]
+        private Sprite m_icon;
+        [SerializeField]
+        private UnityEvent onInteraction;
+
+        public UnityEvent OnInteraction
+        {
+            get { return onInteraction; }
+        }
+
+        public Sprite GetSprite
+        {
+            get { return m_icon; }
+        }
+
+        public string GetName
+        {
+            get { return m_name; }
+        }
+
+        public void OnUse(Player player)
+        {
+            onInteraction.Invoke();
+        }
+
+        public bool CanInteract(Player player)
+        {
+            return true;
+        }
+    }
+}

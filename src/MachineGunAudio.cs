@@ -1,0 +1,7 @@
+// The sounds of a machine gun.
+using System;
+
+[Serializable]
+public class MachineGunAudio : WeaponAudio
+{
+}

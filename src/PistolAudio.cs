@@ -1,0 +1,7 @@
+// The sounds of a pistol.
+using System;
+
+[Serializable]
+public class PistolAudio : WeaponAudio
+{
+}

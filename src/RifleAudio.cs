@@ -1,0 +1,7 @@
+// The sounds of an assault rifle.
+using System;
+
+[Serializable]
+public class RifleAudio : WeaponAudio
+{
+}

@@ -1,0 +1,9 @@
+// Marks an object that VisualSensors can see.
+using UnityEngine;
+
+namespace Sensors
+{
+    public class VisualSensorDataProvider : MonoBehaviour
+    {
+    }
+}

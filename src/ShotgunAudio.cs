@@ -1,0 +1,7 @@
+// The sounds of a shotgun.
+using System;
+
+[Serializable]
+public class ShotgunAudio : WeaponAudio
+{
+}
