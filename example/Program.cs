@@ -27,6 +27,8 @@ namespace Example
 			var player = Player.Instance;
 			Console.WriteLine( "scene: " + SceneManager.GetActiveScene().name );
 			Console.WriteLine( "player: " + ( player != null ? player.transform.position.ToString() : "none" ) );
+			Console.WriteLine( "item database ready: " + ( ItemDatabase.Instance != null && ItemDatabase.Instance.Ready ) );
+			Console.WriteLine( "level loading: " + SceneLoadManager.Instance.LevelLoading + ", loaded scene: " + SceneLoadManager.Instance.LoadedSceneName );
 			return 0;
 		}
 	}

@@ -27,6 +27,7 @@ namespace Example
 			var controller = menu.GetComponent<MainMenuController>();
 			MenuButton( menu, NewGameButton, controller.OnNewGameClick );
 			MenuButton( menu, ResumeButton, controller.OnResumeGameClick );
+			Wiring.WireScene();
 		}
 
 		static void MenuButton( GameObject menu, string name, UnityEngine.Events.UnityAction onClick )
@@ -50,12 +51,12 @@ namespace Example
 			entry.tag = "EntryPoint";
 			Player( new Vector3( 0f, 1f, 0f ) );
 			Wiring.Create( "UI Manager", hud.transform, typeof( RectTransform ), typeof( UIManager ) );
+			Wiring.WireScene();
 		}
 
 		static GameObject Player( Vector3 position )
 		{
 			var player = new GameObject( "Player" );
-			player.SetActive( false );
 			player.tag = "Player";
 			player.transform.position = position;
 			player.AddComponent<CharacterController>();
@@ -74,8 +75,6 @@ namespace Example
 				child.AddComponent( handler );
 			}
 			player.AddComponent<Player>();
-			Wiring.Wire( player, 0 );
-			player.SetActive( true );
 			return player;
 		}
 	}

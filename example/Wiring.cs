@@ -1,35 +1,62 @@
-// The host's part of a scene: the references a scene would hold in its inspector. Every serialized
-// Component or GameObject field that is left empty gets a child object of its own carrying that
-// component, wired the same way in turn, before the tree is switched on.
+// The host's part of a scene: the references a scene would hold in its inspector. A serialized
+// reference to one of the game's components that the host placed in the scene points at it; every
+// other serialized Component or GameObject field left empty gets a child object of its own carrying
+// that component (with the parts its code looks up on it), wired the same way in turn.
 using System;
 using System.Collections.Generic;
 using System.Reflection;
 using UnityEngine;
+using UnityEngine.UI;
 
 namespace Example
 {
 	public static class Wiring
 	{
-		const int MaxDepth = 4;
+		const int MaxDepth = 5;
 
-		// Makes an inactive object with the given components under parent, wires it, switches it on.
+		// Parts a component's own code fetches with GetComponent(InChildren|InParent): on the object, on a
+		// child, and (optionally) on a parent made for it.
+		static readonly Dictionary<Type, Type[][]> Parts = new Dictionary<Type, Type[][]> {
+			{ typeof( FlashLight ), new[] { new[] { typeof( Light ) }, new Type[0] } },
+			{ typeof( LookButton ), new[] { new[] { typeof( Button ) }, new[] { typeof( Text ) } } },
+			{ typeof( Window ), new[] { new[] { typeof( CanvasGroup ) }, new Type[0] } },
+			{ typeof( ActionButton ), new[] { new[] { typeof( Image ), typeof( Button ) }, new[] { typeof( Text ), typeof( Image ) } } },
+			{ typeof( FadeText ), new[] { new Type[0], new Type[0], new[] { typeof( Image ), typeof( BackgroundUpdater ) } } },
+		};
+
+		static List<Component> placed = new List<Component>();
+
+		// An object the host places in the scene, with the given components.
 		public static GameObject Create( string name, Transform parent, params Type[] components )
 		{
 			var go = new GameObject( name );
-			go.SetActive( false );
 			if ( parent != null )
 				go.transform.SetParent( parent, false );
 			foreach ( var type in components )
-				go.AddComponent( type );
-			Wire( go, 0 );
-			go.SetActive( true );
+				Add( go, type );
 			return go;
 		}
 
-		public static void Wire( GameObject go, int depth )
+		// Wires every object placed so far in the scene being built.
+		public static void WireScene()
 		{
-			foreach ( var component in go.GetComponents<Component>() )
-				WireFields( component, go, depth );
+			placed = new List<Component>( UnityEngine.Object.FindObjectsOfType<Component>() );
+			foreach ( var component in placed.ToArray() )
+				WireFields( component, component.gameObject, 0 );
+		}
+
+		static Component Add( GameObject go, Type type )
+		{
+			var component = go.GetComponent( type ) ?? go.AddComponent( type );
+			Type[][] parts;
+			if ( Parts.TryGetValue( type, out parts ) ) {
+				foreach ( var own in parts[0] )
+					if ( go.GetComponent( own ) == null )
+						go.AddComponent( own );
+				foreach ( var child in parts[1] )
+					Create( child.Name, go.transform, child );
+			}
+			return component;
 		}
 
 		static void WireFields( object target, GameObject owner, int depth )
@@ -40,7 +67,7 @@ namespace Example
 				foreach ( var field in type.GetFields( BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly ) ) {
 					if ( !field.IsPublic && field.GetCustomAttribute<SerializeField>() == null )
 						continue;
-					if ( field.IsNotSerialized || field.IsInitOnly )
+					if ( field.GetCustomAttribute<NonSerializedAttribute>() != null || field.IsInitOnly )
 						continue;
 					var value = field.GetValue( target );
 					var fieldType = field.FieldType;
@@ -49,24 +76,35 @@ namespace Example
 							field.SetValue( target, Child( owner, field.Name, null, depth ) );
 					} else if ( typeof( Component ).IsAssignableFrom( fieldType ) ) {
 						if ( (UnityEngine.Object)value == null && !fieldType.IsAbstract )
-							field.SetValue( target, fieldType == typeof( Transform )
+							field.SetValue( target, Placed( fieldType ) ?? ( fieldType == typeof( Transform )
 								? Child( owner, field.Name, null, depth ).transform
-								: Child( owner, field.Name, fieldType, depth ).GetComponent( fieldType ) );
-					} else if ( value != null && !fieldType.IsValueType && fieldType.IsSerializable
-						&& !typeof( UnityEngine.Object ).IsAssignableFrom( fieldType ) && fieldType.Assembly.GetName().Name == "Game" ) {
+								: Child( owner, field.Name, fieldType, depth ).GetComponent( fieldType ) ) );
+					} else if ( value != null && !fieldType.IsValueType && fieldType.GetCustomAttribute<SerializableAttribute>() != null
+						&& fieldType.Assembly.GetName().Name == "Game" ) {
 						WireFields( value, owner, depth + 1 );
 					}
 				}
 			}
 		}
 
+		static Component Placed( Type type )
+		{
+			if ( type.Assembly.GetName().Name != "Game" )
+				return null;
+			return placed.Find( c => type.IsInstanceOfType( c ) );
+		}
+
 		static GameObject Child( GameObject owner, string name, Type component, int depth )
 		{
 			var go = new GameObject( name.TrimStart( '_' ) );
 			go.transform.SetParent( owner.transform, false );
+			Type[][] parts;
+			if ( component != null && Parts.TryGetValue( component, out parts ) && parts.Length > 2 )
+				go.transform.SetParent( Create( name + " background", owner.transform, parts[2] ).transform, false );
 			if ( component != null ) {
-				go.AddComponent( component );
-				Wire( go, depth + 1 );
+				var added = Add( go, component );
+				foreach ( var c in go.GetComponents<Component>() )
+					WireFields( c, go, depth + 1 );
 			}
 			return go;
 		}

@@ -2,6 +2,7 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Linq;
 using System.Reflection;
 using UnityEngine.SceneManagement;
 
@@ -83,6 +84,8 @@ namespace UnityEngine
         static readonly List<KeyValuePair<Object, double>> s_PendingDestroy = new List<KeyValuePair<Object, double>>();
         static readonly List<InvokeEntry> s_Invokes = new List<InvokeEntry>();
         internal static bool s_InFrame;
+        // While the host builds a scene, its objects wait for Awake/OnEnable until the whole scene exists, as in a scene load.
+        internal static bool s_SceneBuilding;
         internal static bool s_QuitPending;
         static bool s_NeedsCompact;
 
@@ -196,7 +199,7 @@ namespace UnityEngine
         {
             if (c.m_Destroyed) return;
             var go = c.m_GameObject;
-            if (go.m_IsAsset || go.m_Building || go.m_Destroyed) return;
+            if (go.m_IsAsset || go.m_Building || go.m_Destroyed || s_SceneBuilding) return;
             var mb = c as MonoBehaviour;
             if ((object)mb == null) return;
             bool active = go.activeInHierarchy;
@@ -430,8 +433,8 @@ namespace UnityEngine
                 Coroutines.ResumeFrame();
                 SendAll("LateUpdate");
                 Coroutines.ResumeEndOfFrame();
-                SceneManager.ProcessPending();
                 ProcessDestroys();
+                SceneManager.ProcessPending();
                 if (s_QuitPending) { s_QuitPending = false; SendQuit(); }
                 Coroutines.Compact();
                 Compact();
@@ -445,9 +448,12 @@ namespace UnityEngine
                 if (!mb.m_Destroyed && mb.m_Awoken && !mb.m_GameObject.m_IsAsset) Messages.Send(mb, "OnApplicationQuit");
         }
 
-        // Destroys every scene object (not assets nor ScriptableObjects) without sending messages, and clears queues.
+        // Destroys every scene object (not assets nor ScriptableObjects) as quitting the app does, and clears queues.
         internal static void ResetAll()
         {
+            foreach (var go in LiveGameObjects().ToList())
+                if (!go.m_Destroyed && (object)go.m_Transform.m_Parent == null)
+                    try { DestroyNow(go); } catch (Exception e) { Debug.LogException(e); }
             foreach (var go in s_GameObjects)
                 if (!go.m_IsAsset) { go.m_Destroyed = true; foreach (var c in go.m_Components) c.m_Destroyed = true; }
             foreach (var go in s_GameObjects)

@@ -99,8 +99,7 @@ namespace UnityEngine.SceneManagement
         public static void LoadScene(string sceneName, LoadSceneMode mode)
         {
             if (string.IsNullOrEmpty(sceneName)) { Debug.LogError("Cannot load scene: Invalid scene name (empty string) and invalid build index -1"); return; }
-            if (Engine.s_InFrame) s_Pending.Add(() => DoLoad(sceneName, mode));
-            else DoLoad(sceneName, mode);
+            s_Pending.Add(() => DoLoad(sceneName, mode));
         }
 
         public static AsyncOperation LoadSceneAsync(string sceneName) { return LoadSceneAsync(sceneName, LoadSceneMode.Single); }
@@ -121,6 +120,7 @@ namespace UnityEngine.SceneManagement
             return null;
         }
 
+        // LoadScene loads at the end of the current frame (or of the next one, when called between frames).
         // Called once per frame: async loads reach 0.9 over two frames, then load once activation is allowed.
         internal static void UpdateAsync()
         {
@@ -173,10 +173,12 @@ namespace UnityEngine.SceneManagement
             try
             {
                 var builder = EngineHost.SceneBuilder;
+                Engine.s_SceneBuilding = true;
                 if (builder != null) builder(name);
             }
             catch (Exception e) { Debug.LogException(e); }
-            finally { s_Creation = prevCreation; }
+            finally { s_Creation = prevCreation; Engine.s_SceneBuilding = false; }
+            foreach (var root in Engine.Roots(handle)) Engine.RefreshTree(root);
             var loaded = sceneLoaded;
             if (loaded != null)
             {
