@@ -19,7 +19,7 @@ namespace Example
 		}
 
 		// Fresh engine state over the app folders under root; the bundled Data.db is built into
-		// root/app/assets as Unity's build would pack StreamingAssets. Loads the main menu.
+		// root/app/assets as Unity's build would pack StreamingAssets. Loads the first scene and starts it.
 		public static void Start( string root, string firstScene = Scenes.MainMenu )
 		{
 			var dataPath = Path.Combine( root, "app" );
@@ -31,7 +31,7 @@ namespace Example
 			EngineHost.Reset( Path.Combine( root, "persistent" ), dataPath );
 			EngineHost.SceneBuilder = Scenes.Build;
 			SceneManager.LoadScene( firstScene );
-			EngineHost.Frame();
+			EngineHost.Frames( 2 );
 		}
 
 		// A click on the named button, as the UI's event system would deliver it.

@@ -9,6 +9,7 @@ namespace Example
 	public static class Scenes
 	{
 		public const string MainMenu = "MainMenu";
+		public const string StartMenu = "StartScreen";
 		public const string Level = "TestLevel_GlobalMap";
 		public const string NewGameButton = "New Game";
 		public const string ResumeButton = "Resume";
@@ -17,6 +18,8 @@ namespace Example
 		{
 			if ( scene == MainMenu )
 				BuildMainMenu();
+			else if ( scene == StartMenu )
+				BuildStartScreen( Level );
 			else
 				BuildLevel();
 		}
@@ -27,6 +30,15 @@ namespace Example
 			var controller = menu.GetComponent<MainMenuController>();
 			MenuButton( menu, NewGameButton, controller.OnNewGameClick );
 			MenuButton( menu, ResumeButton, controller.OnResumeGameClick );
+			Wiring.WireScene();
+		}
+
+		// The other menu variant: StartScreen wires its own buttons (newGame, resumeGame) to load the scene it names.
+		public static void BuildStartScreen( string loadSceneName )
+		{
+			var menu = Wiring.Create( "Start Screen", null, typeof( Canvas ), typeof( StartScreen ) );
+			typeof( StartScreen ).GetField( "loadSceneName", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic )
+				.SetValue( menu.GetComponent<StartScreen>(), loadSceneName );
 			Wiring.WireScene();
 		}
 
@@ -44,7 +56,7 @@ namespace Example
 			Wiring.Create( "Item Database", null, typeof( ItemDatabase ) );
 			Wiring.Create( "Audio Manager", null, typeof( AudioManager ) );
 			var hud = Wiring.Create( "HUD", null, typeof( Canvas ) );
-			Wiring.Create( "Equpment", hud.transform, typeof( RectTransform ), typeof( Equpment ) );
+			HandFrames( Wiring.Create( "Equpment", hud.transform, typeof( RectTransform ), typeof( Equpment ) ).GetComponent<Equpment>() );
 			Wiring.Create( "Drop Bag", hud.transform, typeof( RectTransform ), typeof( DropBag ) );
 			Wiring.Create( "Inventory", hud.transform, typeof( RectTransform ), typeof( Inventory ) );
 			var entry = new GameObject( "Entry Point" );
@@ -52,6 +64,20 @@ namespace Example
 			Player( new Vector3( 0f, 1f, 0f ) );
 			Wiring.Create( "UI Manager", hud.transform, typeof( RectTransform ), typeof( UIManager ) );
 			Wiring.WireScene();
+		}
+
+		// The equipment window's left- and right-hand frames, where weapons are worn (in its body holder).
+		static void HandFrames( Equpment equpment )
+		{
+			const System.Reflection.BindingFlags flags = System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic;
+			var field = typeof( Equpment ).GetField( "bodyHolder", flags );
+			var holder = (RectTransform)field.GetValue( equpment );
+			if ( holder == null )
+				field.SetValue( equpment, holder = Wiring.Create( "bodyHolder", equpment.transform, typeof( RectTransform ) ).GetComponent<RectTransform>() );
+			foreach ( var hand in new[] { WearTypes.LeftHand, WearTypes.RightHand } ) {
+				var frame = Wiring.Create( hand + " Frame", holder, typeof( RectTransform ), typeof( EqupmentFrame ) );
+				typeof( EqupmentFrame ).GetField( "wearType", flags ).SetValue( frame.GetComponent<EqupmentFrame>(), hand );
+			}
 		}
 
 		static GameObject Player( Vector3 position )
