@@ -29,6 +29,16 @@ namespace Example
 
 			EngineHost.AssetsPath = AssetsPath;
 			EngineHost.Reset( Path.Combine( root, "persistent" ), dataPath );
+			// A fresh process: the game's static event hub keeps no listener of an earlier run's destroyed objects
+			// and no frozen input.
+			typeof( EventManager ).GetField( "isInputFreezed", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic ).SetValue( EventManager.Instance, false );
+			foreach ( var field in typeof( EventManager ).GetFields( System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic ) ) {
+				var handlers = field.GetValue( EventManager.Instance ) as System.Delegate;
+				if ( handlers != null )
+					foreach ( var handler in handlers.GetInvocationList() )
+						if ( handler.Target is Object && (Object)handler.Target == null )
+							field.SetValue( EventManager.Instance, System.Delegate.Remove( (System.Delegate)field.GetValue( EventManager.Instance ), handler ) );
+			}
 			EngineHost.SceneBuilder = Scenes.Build;
 			SceneManager.LoadScene( firstScene );
 			EngineHost.Frames( 2 );

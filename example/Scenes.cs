@@ -11,8 +11,12 @@ namespace Example
 		public const string MainMenu = "MainMenu";
 		public const string StartMenu = "StartScreen";
 		public const string Level = "TestLevel_GlobalMap";
+		public const string Location = "TestLevel_Location"; // a second level, entered at its EntryPoint tagged LocationEntry
+		public const string LocationEntry = "FromGlobalMap";
+		public static readonly Vector3 LocationEntryPosition = new Vector3( 20f, 1f, 30f );
 		public const string NewGameButton = "New Game";
 		public const string ResumeButton = "Resume";
+		public const int PlayerLayer = 30; // the layer the game's triggers take for the player
 
 		public static void Build( string scene )
 		{
@@ -20,8 +24,14 @@ namespace Example
 				BuildMainMenu();
 			else if ( scene == StartMenu )
 				BuildStartScreen( Level );
-			else
+			else {
 				BuildLevel();
+				if ( scene == Location ) {
+					var entry = Wiring.Create( "Entry " + LocationEntry, null, typeof( EntryPoint ) );
+					entry.transform.position = LocationEntryPosition;
+					JsonUtility.FromJsonOverwrite( "{\"tag\":\"" + LocationEntry + "\"}", entry.GetComponent<EntryPoint>() );
+				}
+			}
 		}
 
 		static void BuildMainMenu()
@@ -52,18 +62,84 @@ namespace Example
 		// player with the first-person package's parts, then the HUD that binds the player.
 		static void BuildLevel()
 		{
-			Wiring.Create( "Application Manager", null, typeof( ApplicationManager ) );
+			// The application manager is the first level's and kept across loads (a later load holds no second one).
+			if ( UnityEngine.Object.FindObjectOfType<ApplicationManager>() == null )
+				Wiring.Create( "Application Manager", null, typeof( ApplicationManager ) );
 			Wiring.Create( "Item Database", null, typeof( ItemDatabase ) );
 			Wiring.Create( "Audio Manager", null, typeof( AudioManager ) );
+			Wiring.Create( "Time Counter", null, typeof( TimeCounter ) );
+			Wiring.Create( "Cheat Manager", null, typeof( CheatManager ) );
+			DialogueWindows();
+			Wiring.Create( "Recipes Holder", null, typeof( RecipesHolder ) );
 			var hud = Wiring.Create( "HUD", null, typeof( Canvas ) );
 			HandFrames( Wiring.Create( "Equpment", hud.transform, typeof( RectTransform ), typeof( Equpment ) ).GetComponent<Equpment>() );
-			Wiring.Create( "Drop Bag", hud.transform, typeof( RectTransform ), typeof( DropBag ) );
-			Wiring.Create( "Inventory", hud.transform, typeof( RectTransform ), typeof( Inventory ) );
+			ItemFrames( UnityEngine.Object.FindObjectOfType<Equpment>() );
+			Wiring.Create( "Script Executor", null, typeof( ScriptExecutor ) );
+			Wiring.Create( "Special Items", hud.transform, typeof( SpecialItemHoldersManager ) );
+			Wiring.Create( "Special Item Holder", GameObject.Find( "Special Items" ).transform, typeof( SpecialItemHolder ) );
+			// The drop bag as its inspector holds it: hidden until a box opens, its weight label format.
+			var dropBag = Wiring.Create( "Drop Bag", hud.transform, typeof( RectTransform ), typeof( DropBag ) );
+			dropBag.GetComponent<CanvasGroup>().alpha = 0f;
+			JsonUtility.FromJsonOverwrite( "{\"weightString\":{\"strings\":[{\"value\":\"{0:0.00}\"}]}}", dropBag.GetComponent<DropBag>() );
+			var inventory = Wiring.Create( "Inventory", hud.transform, typeof( RectTransform ), typeof( Inventory ) );
+			JsonUtility.FromJsonOverwrite( "{\"bottomString\":{\"strings\":[{\"value\":\"{0:0.0}/{1}\"}]}}", inventory.GetComponent<Inventory>() );
+			var notification = Wiring.Create( "Notification", hud.transform, typeof( RectTransform ), typeof( PopUpNotification ) );
+			JsonUtility.FromJsonOverwrite( "{\"notEnoughMoneyString\":{\"strings\":[{\"value\":\"Not enough money.\"}]}}", notification.GetComponent<PopUpNotification>() );
 			var entry = new GameObject( "Entry Point" );
 			entry.tag = "EntryPoint";
 			Player( new Vector3( 0f, 1f, 0f ) );
-			Wiring.Create( "UI Manager", hud.transform, typeof( RectTransform ), typeof( UIManager ) );
+			var ui = Wiring.Create( "UI Manager", hud.transform, typeof( RectTransform ), typeof( UIManager ) ).GetComponent<UIManager>();
 			Wiring.WireScene();
+			// The options window as the level holds it: hidden, its sliders ranging over the settings' values.
+			var options = UnityEngine.Object.FindObjectOfType<OptionsWindow>();
+			options.GetComponent<CanvasGroup>().alpha = 0f;
+			foreach ( var slider in options.GetComponentsInChildren<Slider>( true ) )
+				slider.maxValue = 10f;
+			ItemWindows( ui );
+			// The shop's trader side is the window of type Buy.
+			var flags = System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic;
+			typeof( Window ).GetField( "type", flags ).SetValue( typeof( UIManager ).GetField( "buyWindow", flags ).GetValue( ui ), Window.Type.Buy );
+			JsonUtility.FromJsonOverwrite( "{\"sellText\":{\"strings\":[{\"value\":\"The trader has only {0:0.00} RU. Sell for that?\"}]}}", (PopUpSell)typeof( UIManager ).GetField( "popUpSell", flags ).GetValue( ui ) );
+		}
+
+		// The equipment window's head, body and legs frames, its armour slots (locked until an armour opens
+		// them) and two quick-select frames; the item pop-up's button labels and the properties window's lines.
+		static void ItemFrames( Equpment equpment )
+		{
+			const System.Reflection.BindingFlags flags = System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic;
+			var wearType = typeof( EqupmentFrame ).GetField( "wearType", flags );
+			var body = (RectTransform)typeof( Equpment ).GetField( "bodyHolder", flags ).GetValue( equpment );
+			foreach ( var part in new[] { WearTypes.Head, WearTypes.Body, WearTypes.Legs } )
+				wearType.SetValue( Wiring.Create( part + " Frame", body, typeof( RectTransform ), typeof( EqupmentFrame ) ).GetComponent<EqupmentFrame>(), part );
+			var armor = Wiring.Create( "armorItemsHolder", equpment.transform, typeof( RectTransform ), typeof( ArmorSlotsManager ) );
+			typeof( Equpment ).GetField( "armorItemsHolder", flags ).SetValue( equpment, armor.GetComponent<RectTransform>() );
+			for ( var i = 0; i < 2; i++ )
+				wearType.SetValue( Wiring.Create( "Armor Slot " + i, armor.transform, typeof( RectTransform ), typeof( Image ), typeof( EqupmentFrame ) ).GetComponent<EqupmentFrame>(), WearTypes.ArmorSlot );
+			var quick = Wiring.Create( "quickSelectHolder", equpment.transform, typeof( RectTransform ) );
+			typeof( Equpment ).GetField( "quickSelectHolder", flags ).SetValue( equpment, quick.GetComponent<RectTransform>() );
+			for ( var i = 0; i < 2; i++ ) {
+				var frame = Wiring.Create( "Quick Slot " + i, quick.transform, typeof( RectTransform ), typeof( EqupmentFrameQuickSelect ) ).GetComponent<EqupmentFrameQuickSelect>();
+				JsonUtility.FromJsonOverwrite( "{\"wearType\":64,\"m_index\":" + i + "}", frame );
+			}
+		}
+
+		static void ItemWindows( UIManager ui )
+		{
+			const System.Reflection.BindingFlags flags = System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic;
+			// Where each holder's items are: the inventory (hidden until opened), the bag, the worn equipment.
+			var inventory = UnityEngine.Object.FindObjectOfType<Inventory>();
+			inventory.GetComponent<CanvasGroup>().alpha = 0f;
+			JsonUtility.FromJsonOverwrite( "{\"moneyString\":{\"strings\":[{\"value\":\"{0} RU\"}]}}", inventory );
+			( (CellHolder)typeof( Inventory ).GetField( "cellHolder", flags ).GetValue( inventory ) ).holderWear = WearState.Inventory;
+			( (CellHolder)typeof( DropBag ).GetField( "cellHolder", flags ).GetValue( UnityEngine.Object.FindObjectOfType<DropBag>() ) ).holderWear = WearState.Bag;
+			typeof( Equpment ).GetField( "holderWear", flags ).SetValue( UnityEngine.Object.FindObjectOfType<Equpment>(), WearState.Player );
+			Func<string, string> text = value => "{\"strings\":[{\"value\":\"" + value + "\"}]}";
+			var labels = new[] { "Wear", "Unload", "Drop", "", "Use", "", "Use", "Take off", "Move", "To the bag" };
+			JsonUtility.FromJsonOverwrite( "{\"buttonDescription\":[" + string.Join( ",", Array.ConvertAll( labels, l => "{\"name\":" + text( l ) + "}" ) ) + "]}",
+				(ActionPopUp)typeof( UIManager ).GetField( "popUp", flags ).GetValue( ui ) );
+			JsonUtility.FromJsonOverwrite( "{\"weightString\":" + text( "{0:0.##} kg" ) + ",\"moneyString\":" + text( "{0} RU" ) + ",\"questItemString\":" + text( "Quest item" )
+				+ ",\"lineDescription\":{\"description\":[" + string.Join( ",", Array.ConvertAll( ItemProperties.Description.Id.Names, n => "{\"text\":" + text( n ) + "}" ) ) + "]}}",
+				(ItemProperties)typeof( UIManager ).GetField( "propretiesWindow", flags ).GetValue( ui ) );
 		}
 
 		// The equipment window's left- and right-hand frames, where weapons are worn (in its body holder).
@@ -80,10 +156,19 @@ namespace Example
 			}
 		}
 
+		// The dialogue windows' manager, holding the window prefab it instantiates at Awake.
+		static void DialogueWindows()
+		{
+			var manager = Wiring.Create( "Dialogue Windows Manager", null, typeof( GalraVio.DialogueWindowsManager ) ).GetComponent<GalraVio.DialogueWindowsManager>();
+			typeof( GalraVio.DialogueWindowsManager ).GetField( "windowsToCreate", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic )
+				.SetValue( manager, new System.Collections.Generic.List<GameObject> { Resources.Load<GameObject>( "UI/MainDialogueWindow" ) } );
+		}
+
 		static GameObject Player( Vector3 position )
 		{
 			var player = new GameObject( "Player" );
 			player.tag = "Player";
+			player.layer = PlayerLayer;
 			player.transform.position = position;
 			player.AddComponent<CharacterController>();
 			player.AddComponent<FPController>();
@@ -95,12 +180,16 @@ namespace Example
 			camera.transform.SetParent( player.transform, false );
 			camera.AddComponent<Camera>();
 			camera.AddComponent<FPCamera>();
-			foreach ( var handler in new[] { typeof( RadiationHandler ), typeof( ToxicityHandler ), typeof( HungryHandler ), typeof( BleedingHandler ) } ) {
+			foreach ( var handler in new[] { typeof( RadiationHandler ), typeof( ToxicityHandler ), typeof( BleedingHandler ) } ) {
 				var child = new GameObject( handler.Name );
 				child.transform.SetParent( player.transform, false );
 				child.AddComponent( handler );
 			}
-			player.AddComponent<Player>();
+			player.AddComponent<DialogueInfoHolder>();
+			player.AddComponent<HungryHandler>(); // runs its damage through the damage handler on its own object
+			// The inspector's masks: interaction objects and drop obstacles on any layer but the player's.
+			JsonUtility.FromJsonOverwrite( "{\"itemMask\":{\"m_Mask\":" + ~( 1 << PlayerLayer | 1 << 2 ) + "},\"dropItemLayerMask\":{\"m_Mask\":"
+				+ ~( 1 << PlayerLayer | 1 << 2 ) + "}}", player.AddComponent<Player>() );
 			return player;
 		}
 	}

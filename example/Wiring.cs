@@ -22,6 +22,14 @@ namespace Example
 			{ typeof( Window ), new[] { new[] { typeof( CanvasGroup ) }, new Type[0] } },
 			{ typeof( ActionButton ), new[] { new[] { typeof( Image ), typeof( Button ) }, new[] { typeof( Text ), typeof( Image ) } } },
 			{ typeof( FadeText ), new[] { new Type[0], new Type[0], new[] { typeof( Image ), typeof( BackgroundUpdater ) } } },
+			{ typeof( UIManager ), new[] { new[] { typeof( CanvasGroup ) }, new Type[0] } },
+			{ typeof( Watch ), new[] { new[] { typeof( Text ) }, new Type[0] } },
+		};
+
+		// Parts a component's code fetches on the object one of its fields points at ("Type.field").
+		static readonly Dictionary<string, Type[]> FieldParts = new Dictionary<string, Type[]> {
+			{ "DropBag.craftButton", new[] { typeof( CanvasGroup ) } },
+			{ "DropBag.disasembleButton", new[] { typeof( CanvasGroup ) } },
 		};
 
 		static List<Component> placed = new List<Component>();
@@ -43,6 +51,14 @@ namespace Example
 			placed = new List<Component>( UnityEngine.Object.FindObjectsOfType<Component>() );
 			foreach ( var component in placed.ToArray() )
 				WireFields( component, component.gameObject, 0 );
+		}
+
+		// Wires one object placed after its scene was built.
+		public static void Wire( GameObject go )
+		{
+			placed = new List<Component>( UnityEngine.Object.FindObjectsOfType<Component>() );
+			foreach ( var component in go.GetComponents<Component>() )
+				WireFields( component, go, 0 );
 		}
 
 		static Component Add( GameObject go, Type type )
@@ -79,6 +95,12 @@ namespace Example
 							field.SetValue( target, Placed( fieldType ) ?? ( fieldType == typeof( Transform )
 								? Child( owner, field.Name, null, depth ).transform
 								: Child( owner, field.Name, fieldType, depth ).GetComponent( fieldType ) ) );
+						Type[] extra;
+						var part = (Component)field.GetValue( target );
+						if ( part != null && FieldParts.TryGetValue( type.Name + "." + field.Name, out extra ) )
+							foreach ( var t in extra )
+								if ( part.GetComponent( t ) == null )
+									part.gameObject.AddComponent( t );
 					} else if ( value != null && !fieldType.IsValueType && fieldType.GetCustomAttribute<SerializableAttribute>() != null
 						&& fieldType.Assembly.GetName().Name == "Game" ) {
 						WireFields( value, owner, depth + 1 );

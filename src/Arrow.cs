@@ -63,7 +63,7 @@ public class Arrow : MonoBehaviour
             var damagable = other.gameObject.GetComponent<IDestroyable>();
             if (damagable != null)
             {
-                damagable.GetDamage(this.damage, this.parent.transform.position, this.parent.GetComponentInParent<Sensors.DamageSensorDataProvider>());
+                damagable.GetDamage(this.damage, transform.forward, this.parent.GetComponentInParent<Sensors.DamageSensorDataProvider>());
                 Destroy(this.gameObject);
             }
         }

@@ -244,7 +244,7 @@ public class BleedingHandler : MonoBehaviour
             // yields 5, scaled by frame time.
             if (updating && bleedingLevel > bleedingThreshold)
             {
-                ApplyBleedingDamage(damageOverAmount.Evaluate(BleedingLevel) * Time.deltaTime);
+                ApplyBleedingDamage(damageOverAmount.Evaluate(BleedingLevel));
             }
 
             float ratio = bleedingLevel / maxBleedingLevel;

@@ -199,7 +199,7 @@ public class DialogueInfoHolder : MonoBehaviour
                     return data.DialoguesTags.Count;
                 }
 
-                DialogueData.DialogueInfo dialogueInfo = data.GetInfo(dialogue);
+                DialogueData.DialogueInfo dialogueInfo = data.GetInfo(dialogue, false);
                 if (dialogueInfo == null)
                 {
                     return 0;

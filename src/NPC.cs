@@ -8,7 +8,7 @@ using UnityEngine.UI;
 using GalteVel;
 using GalraVio;
 
-public class NPC : ItemHolder, IStateMachineOwner, InteractionObject
+public class NPC : ItemHolder, IStateMachineOwner, InteractionObject, IInteractionStartInfoProvider, IInteractionStopInfoProvider
 {
 	[HideInInspector]
 	[SerializeField]

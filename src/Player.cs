@@ -1102,6 +1102,11 @@ public class Player : Singleton<Player> {
             ZoomSensivity = PlayerSaveManager.GetSettings<float>("zoomsensivity");
         }
 
+        if (PlayerSaveManager.HasSettings("acceleration")) {
+
+            acceleration = PlayerSaveManager.GetSettings<float>("acceleration");
+        }
+
         if (PlayerSaveManager.HasKey("playermoney")) {
 
             money = PlayerSaveManager.LoadSave<float>("playermoney");

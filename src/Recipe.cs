@@ -109,7 +109,8 @@ public class Recipe : ScriptableObject
     {
         Assembly,
         Disassembly,
-        ONE_FROM_RANDOM
+        // An assembly yields one result drawn by the results' probabilities (what CraftPanel and RecipeItemIcon show).
+        ONE_FROM_RANDOM = Assembly
     }
     #endregion
     [SerializeField]

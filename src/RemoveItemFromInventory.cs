@@ -3,7 +3,7 @@ using UnityEngine;
 using System.Collections.Generic;
 
 [MenuLocation("Quest system/Inventory/Remove item")]
-public class RemoveItemFromInventory : Action
+public class RemoveItemFromInventory : Action, IOnEnterHandler
 {
     [SerializeField]
     private StringVariable prefabName;

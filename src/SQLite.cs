@@ -608,7 +608,7 @@ public class SQLite
 			connection.Close();
 		}
 
-		return items;
+		return itemArray == null ? null : items;
 	}
 
 	public void ClearSavedData(string connectionString)

@@ -2,7 +2,7 @@ using UnityEngine;
 using GalteVel;
 
 [MenuLocation("Unity/Objects/State/Set child active state")]
-public class SetChildsActiveState : Action
+public class SetChildsActiveState : Action, IOnEnterHandler
 {
     [SerializeField]
     private BoolVariable isActive;

@@ -3,7 +3,7 @@ using UnityEngine;
 using System;
 
 [MenuLocation("Quest system/NPC/Set markup")]
-public class SetMarkup : GalteVel.Action
+public class SetMarkup : GalteVel.Action, IOnEnterHandler
 {
     [SerializeField]
     private StringVariable charactedId;

@@ -3,7 +3,7 @@ using UnityEngine;
 using System;
 
 [MenuLocation("Dialogue system/Start dialogue")]
-public class StartDialogue : GalteVel.Action
+public class StartDialogue : GalteVel.Action, IOnEnterHandler
 {
     [SerializeField]
     private StringVariable npcID;

@@ -158,6 +158,7 @@ public class UIManager : Singleton<UIManager>
     void Start()
     {
         playerWeapon.Init( m_player.FPPlayer );
+        moveStateButton.Init( m_player.FPPlayer );
 
         RegisterControls();
         lookButton.AddListener( StartInteract );

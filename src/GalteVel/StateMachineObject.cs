@@ -151,7 +151,7 @@ namespace GalteVel
 						}
 					}
 				}
-				else
+				else if (!(fValue is UnityEngine.Object))
 				{
 					TraverseAllReferences(fValue, fieldAction, arrayAction);
 				}

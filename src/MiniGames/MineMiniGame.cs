@@ -88,6 +88,7 @@ namespace MiniGames
 					OnFailure.Invoke();
 
 					EventManager.Instance.FreezeInput(false);
+					UIManager.Instance.IsVisible = true;
 					Destroy(gameObject);
 					yield break;
 				}

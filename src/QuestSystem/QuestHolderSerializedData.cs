@@ -49,9 +49,7 @@ namespace QuestSystem
             {
                 var quests = new List<QuestStateMachine>();
 
-                var foundQuests = Array.FindAll(AvailableQuests, x => (activeQuestsData.Find(y => y.questID == x.QuestId) != null));
-
-                quests.AddRange(foundQuests);
+                quests.AddRange(activeQuestsData.ConvertAll(y => Array.Find(AvailableQuests, x => x.QuestId == y.questID)));
 
                 return quests;
             }

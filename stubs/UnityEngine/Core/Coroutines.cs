@@ -114,9 +114,9 @@ namespace UnityEngine
             c.m_WaitObj = null;
             bool more;
             try { more = c.m_Routine.MoveNext(); }
-            catch (Exception e) { Debug.LogException(e); c.m_Done = true; return; }
+            catch (Exception e) { Debug.LogException(e); Finish(c); return; }
             if (c.m_Done) return;
-            if (!more) { c.m_Done = true; return; }
+            if (!more) { Finish(c); return; }
             object y = c.m_Routine.Current;
             c.m_MinFrame = Time.frameCount + 1;
             if (y == null) { c.m_Wait = Wait.Frame; return; }
@@ -132,13 +132,21 @@ namespace UnityEngine
             {
                 var child = new Coroutine { m_Owner = c.m_Owner, m_Routine = nested };
                 c.m_Child = child;
-                c.m_Wait = Wait.Routine;
-                c.m_WaitObj = child;
                 s_All.Add(child);
                 Step(child);
+                c.m_Wait = Wait.Routine;
+                c.m_WaitObj = child;
                 return;
             }
             c.m_Wait = Wait.Frame;
+        }
+
+        // A coroutine finishing during a frame resumes the ones already waiting on it in the same frame.
+        static void Finish(Coroutine c)
+        {
+            c.m_Done = true;
+            foreach (var w in s_All.ToArray())
+                if (!w.m_Done && w.m_Wait == Wait.Routine && ReferenceEquals(w.m_WaitObj, c) && !w.m_Owner.m_Destroyed) Step(w);
         }
 
         static bool Ready(Coroutine c)

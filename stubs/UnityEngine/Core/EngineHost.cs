@@ -41,6 +41,7 @@ namespace UnityEngine
             Engine.ResetAll();
             SceneManagement.SceneManager.ResetScenes();
             Time.Reset();
+            Input.Reset();
             Application.s_QuitRequested = false;
             Application.s_LastURL = null;
             Application.persistentDataPath = persistentDataPath;

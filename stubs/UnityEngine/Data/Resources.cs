@@ -4,6 +4,7 @@
 //   <path>.txt .json .bytes .csv .xml .html .htm .yaml .fnt  -> TextAsset (name = file name without extension)
 //   <path>.asset.json                                        -> ScriptableObject
 //   <path>.prefab.json                                       -> GameObject (an asset tree outside every scene)
+//   <path>.wav                                               -> AudioClip (length, channels and frequency from the header)
 //
 // <path>.prefab.json is one object tree:
 //   { "name": "Root", "tag": "Untagged", "layer": 0 (or a layer name), "active": true,
@@ -38,7 +39,7 @@ namespace UnityEngine
 {
     public static class Resources
     {
-        enum Kind { None, Text, Asset, Prefab }
+        enum Kind { None, Text, Asset, Prefab, Audio }
 
         static readonly string[] textExtensions = { ".txt", ".json", ".bytes", ".csv", ".xml", ".html", ".htm", ".yaml", ".fnt" };
 
@@ -66,6 +67,11 @@ namespace UnityEngine
                 return Kind.Asset;
             }
             string ext = Path.GetExtension(name);
+            if (string.Equals(ext, ".wav", StringComparison.OrdinalIgnoreCase))
+            {
+                stem = Path.GetFileNameWithoutExtension(name);
+                return Kind.Audio;
+            }
             foreach (string t in textExtensions)
             {
                 if (string.Equals(ext, t, StringComparison.OrdinalIgnoreCase))
@@ -174,6 +180,10 @@ namespace UnityEngine
                     case Kind.Asset:
                         asset = LoadScriptableObject(file, stem, wanted);
                         break;
+                    case Kind.Audio:
+                        if (!wanted.IsAssignableFrom(typeof(AudioClip))) return null;
+                        asset = LoadWav(file, stem);
+                        break;
                 }
             }
             catch (Exception e)
@@ -183,6 +193,26 @@ namespace UnityEngine
             }
             if (asset != null) cache[file] = asset;
             return asset;
+        }
+
+        // A RIFF/WAVE file: channels, sample rate and bits from the "fmt " chunk, the sample count from the "data" chunk.
+        static AudioClip LoadWav(string file, string stem)
+        {
+            byte[] b = File.ReadAllBytes(file);
+            int channels = 1, frequency = 44100, bits = 16, samples = 0;
+            for (int i = 12; i + 8 <= b.Length; i += 8 + BitConverter.ToInt32(b, i + 4) + (BitConverter.ToInt32(b, i + 4) & 1))
+            {
+                string id = System.Text.Encoding.ASCII.GetString(b, i, 4);
+                if (id == "fmt ")
+                {
+                    channels = BitConverter.ToInt16(b, i + 10);
+                    frequency = BitConverter.ToInt32(b, i + 12);
+                    bits = BitConverter.ToInt16(b, i + 22);
+                }
+                else if (id == "data")
+                    samples = BitConverter.ToInt32(b, i + 4) / Math.Max(1, channels * bits / 8);
+            }
+            return AudioClip.Create(stem, samples, channels, frequency, false);
         }
 
         static Object LoadScriptableObject(string file, string stem, Type wanted)

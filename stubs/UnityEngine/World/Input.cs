@@ -1,4 +1,5 @@
-// Stand-in for Unity's Input with no device attached: nothing is pressed, no touches, a still gyroscope.
+// Stand-in for Unity's Input with no device attached: nothing is pressed, no touches, a still gyroscope,
+// except the mouse presses and touches the host gives (HostMouseDown, HostTouches).
 namespace UnityEngine
 {
     public enum TouchPhase { Began = 0, Moved = 1, Stationary = 2, Ended = 3, Canceled = 4 }
@@ -22,16 +23,45 @@ namespace UnityEngine
     {
         static readonly Gyroscope gyroscope = new Gyroscope();
 
-        public static Vector3 mousePosition { get { return Vector3.zero; } }
-        public static int touchCount { get { return 0; } }
-        public static Touch[] touches { get { return new Touch[0]; } }
+        static int s_MouseDownFrame = -1;
+        static int s_MouseDownButton;
+        static Vector3 s_MousePosition;
+
+        // Host side: the mouse button pressed at a screen position; GetMouseButtonDown is true during the next frame.
+        public static void HostMouseDown(int button, Vector3 position)
+        {
+            s_MouseDownButton = button;
+            s_MousePosition = position;
+            s_MouseDownFrame = Time.frameCount + 1;
+        }
+
+        static Touch[] s_Touches = new Touch[0];
+
+        // Host side: the touches on the screen from now on (none after HostTouches()).
+        public static void HostTouches(params Touch[] touches)
+        {
+            s_Touches = touches ?? new Touch[0];
+        }
+
+        internal static void Reset()
+        {
+            s_Touches = new Touch[0];
+            s_MouseDownFrame = -1;
+            s_MousePosition = Vector3.zero;
+        }
+
+        public static Vector3 mousePosition { get { return s_MousePosition; } }
+        public static int touchCount { get { return s_Touches.Length; } }
+        public static Touch[] touches { get { return (Touch[])s_Touches.Clone(); } }
         public static bool multiTouchEnabled { get; set; } = true;
         public static Gyroscope gyro { get { return gyroscope; } }
         public static Vector3 acceleration { get { return Vector3.zero; } }
 
         public static Touch GetTouch(int index)
         {
-            throw new System.ArgumentException("Index out of bounds.");
+            if (index < 0 || index >= s_Touches.Length)
+                throw new System.ArgumentException("Index out of bounds.");
+            return s_Touches[index];
         }
 
         public static float GetAxis(string axisName) { return 0f; }
@@ -46,7 +76,7 @@ namespace UnityEngine
         public static bool GetKeyUp(KeyCode key) { return false; }
         public static bool GetKeyUp(string name) { return false; }
         public static bool GetMouseButton(int button) { return false; }
-        public static bool GetMouseButtonDown(int button) { return false; }
+        public static bool GetMouseButtonDown(int button) { return button == s_MouseDownButton && Time.frameCount == s_MouseDownFrame; }
         public static bool GetMouseButtonUp(int button) { return false; }
     }
 

@@ -1,0 +1,425 @@
+// Items, inventory, equipment and looting: each job started where the player or the engine starts it.
+using System.Linq;
+using System.Reflection;
+using Example;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+
+namespace Tests
+{
+	public class ItemsTests
+	{
+		const BindingFlags Flags = BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public;
+
+		static T Field<T>( object target, string name )
+		{
+			for ( var type = target.GetType(); type != null; type = type.BaseType ) {
+				var field = type.GetField( name, Flags | BindingFlags.DeclaredOnly );
+				if ( field != null )
+					return (T)field.GetValue( target );
+			}
+			return default( T );
+		}
+
+		static BaseItem Catalogue( string name )
+		{
+			return SQLite.Instance.GetAllItems( true ).First( i => i.Name == name );
+		}
+
+		// The player interacts with a world item of the catalogue; returns its inventory icon.
+		static IconItem PickUp( string name )
+		{
+			var pickUp = PickUpManager.Instance.GetPickUp( Catalogue( name ) );
+			pickUp.OnUse( Player.Instance );
+			EngineHost.Frames( 2 );
+			return Icon( name );
+		}
+
+		static IconItem Icon( string name )
+		{
+			return Object.FindObjectsOfType<IconItem>().FirstOrDefault( i => i.Item.Name == name );
+		}
+
+		static CellHolder Grid( object holder )
+		{
+			return Field<CellHolder>( holder, "cellHolder" );
+		}
+
+		static UIManager UI { get { return Object.FindObjectOfType<UIManager>(); } }
+
+		// The pop-up's buttons now showing a label.
+		static string[] Actions()
+		{
+			return Object.FindObjectsOfType<ActionButton>().Select( b => b.GetComponentInChildren<Text>() )
+				.Where( t => t.enabled ).Select( t => t.text ).OrderBy( t => t ).ToArray();
+		}
+
+		static void Press( string action )
+		{
+			Object.FindObjectsOfType<ActionButton>().First( b => b.GetComponentInChildren<Text>().enabled && b.GetComponentInChildren<Text>().text == action )
+				.GetComponent<Button>().onClick.Invoke();
+			EngineHost.Frames( 2 );
+		}
+
+		// The how-many pop-up: slider to count, OK.
+		static void HowMany( int count )
+		{
+			var window = Field<PopUpHowMany>( UI, "howManyWindow" );
+			Field<Slider>( window, "m_slider" ).value = count;
+			Field<Button>( window, "confirmButton" ).onClick.Invoke();
+			EngineHost.Frames( 2 );
+		}
+
+		[Fact]
+		public void PickingUpAWorldItemPutsItsIconInTheInventory()
+		{
+			Game.NewGame();
+			var pickUp = PickUpManager.Instance.GetPickUp( Catalogue( "food_bread" ) );
+
+			pickUp.OnUse( Player.Instance );
+			EngineHost.Frames( 2 );
+
+			Assert.True( pickUp == null );
+			Assert.Single( Inventory.Instance.Items );
+			Assert.Equal( WearState.Inventory, Icon( "food_bread" ).Item.wearState );
+			Assert.Equal( 0.3f, Inventory.Instance.Weight, 3 );
+			Assert.Equal( "0.3/70", Field<Text>( Inventory.Instance, "weight" ).text );
+		}
+
+		[Fact]
+		public void TheInventoryButtonOpensAndClosesUnlessAccessIsLockedOrTheBagIsOpen()
+		{
+			Game.NewGame();
+			var button = Field<Button>( Field<object>( UI, "inventoryButton" ), "button" );
+
+			button.onClick.Invoke();
+			Assert.True( Inventory.Instance.isActive );
+			Assert.True( Equpment.Instance.isActive );
+			Field<Button>( Equpment.Instance, "exitButton" ).onClick.Invoke();
+			Assert.False( Inventory.Instance.isActive );
+			Assert.False( Equpment.Instance.isActive );
+
+			// An animator state that locks access (e.g. while reloading).
+			var locker = ScriptableObject.CreateInstance<InventoryAccessStateChanger>();
+			JsonUtility.FromJsonOverwrite( "{\"mode\":1}", locker );
+			locker.OnStateEnter( null, default( AnimatorStateInfo ), 0 );
+			button.onClick.Invoke();
+			Assert.False( Inventory.Instance.isActive );
+
+			EventManager.Instance.SendInventoryAccessStateChanged( true );
+			DropBag.Instance.GetComponent<CanvasGroup>().alpha = 1f;
+			button.onClick.Invoke();
+			Assert.False( Inventory.Instance.isActive );
+		}
+
+		[Fact]
+		public void ThePopUpDropsPartOfAStackIntoTheWorld()
+		{
+			Game.NewGame();
+			var ammo = PickUp( "ammo_9x18" );
+			UI.OnInventoryButtonClick();
+
+			ammo.OnPointerClick( null );
+			Assert.Equal( new[] { "Drop" }, Actions() );
+			Assert.True( Field<ItemProperties>( UI, "propretiesWindow" ).isActive );
+			Press( "Drop" );
+			HowMany( 10 );
+
+			Assert.Equal( 14, ammo.Item.Count );
+			var dropped = Object.FindObjectsOfType<PickUpItem>().Single();
+			Assert.Equal( 10, dropped.Item.Count );
+			Assert.Equal( 0.14f, Inventory.Instance.Weight, 3 );
+		}
+
+		[Fact]
+		public void UsingFoodRunsItsScriptAndFeedsTheHungerUntilTheStackIsGone()
+		{
+			Game.NewGame();
+			var bread = PickUp( "food_bread" );
+			var hungry = Player.Instance.HungryHandler.HungryLevel;
+			hungry.hungry = 900f;
+			UI.OnInventoryButtonClick();
+
+			bread.OnPointerClick( null );
+			Assert.Contains( "Use", Actions() );
+			Press( "Use" );
+			EngineHost.Frames( 10, 1f );
+
+			Assert.True( bread == null );
+			Assert.Empty( Inventory.Instance.Items );
+			// 300 calories from the item, 200 from its script over 4 s, +1 a second from the clock.
+			Assert.InRange( hungry.hungry, 400f, 420f );
+		}
+
+		[Fact]
+		public void TheGridPlacesIconsFirstFitGrowsWhenFullAndTheWeightStopsThePlayer()
+		{
+			Game.NewGame();
+			var grid = Grid( Inventory.Instance );
+			var bread = PickUp( "food_bread" );
+			var jackets = Enumerable.Range( 0, 19 ).Select( i => { PickUp( "armor_jacket" ); return grid.icons.Last(); } ).ToList();
+
+			// Beside the bread three 2x3 jackets fit, then four a band: 19 fill the 16 rows.
+			Assert.Equal( new ItemSize( 0, 0 ), bread.position );
+			Assert.Equal( new ItemSize( 0, 1 ), jackets[0].position );
+			Assert.Equal( new ItemSize( 3, 0 ), jackets[3].position );
+			Assert.Equal( new ItemSize( 12, 6 ), jackets[18].position );
+			Assert.Equal( 16, Field<int>( grid, "row" ) );
+
+			PickUp( "armor_jacket" );
+			Assert.Equal( 32, Field<int>( grid, "row" ) );
+			Assert.Equal( new ItemSize( 15, 0 ), grid.icons.Last().position );
+			Assert.Equal( "70.3/70", Field<Text>( Inventory.Instance, "weight" ).text );
+			Assert.False( Player.Instance.FPController.StateEnabled( "Stuck" ) );
+			PickUp( "armor_jacket" );
+			PickUp( "armor_jacket" );
+			Assert.False( Player.Instance.FPController.StateEnabled( "Stuck" ) );
+			PickUp( "armor_jacket" );
+			Assert.True( Player.Instance.FPController.StateEnabled( "Stuck" ) );
+			Assert.True( Field<Text>( UI, "overload" ).enabled );
+		}
+
+		static Box LootBox( string items, IDKeyPair key = null )
+		{
+			var loot = ScriptableObject.CreateInstance<ItemsGroupSet>();
+			JsonUtility.FromJsonOverwrite( "{\"groups\":[{\"chance\":1,\"items\":[" + items + "]}]}", loot );
+			var box = new GameObject( "Box" ).AddComponent<Box>();
+			typeof( ItemHolder ).GetField( "loot", Flags ).SetValue( box, loot );
+			typeof( ItemHolder ).GetField( "id", Flags ).SetValue( box, key );
+			EngineHost.Frames( 3 );
+			return box;
+		}
+
+		[Fact]
+		public void LootingABoxMovesItemsBothWaysAndClosingPutsTheRestBack()
+		{
+			Game.NewGame();
+			var box = LootBox( "{\"prefabName\":\"Assets/Resources/Items/PickUps/Ammo9x18.prefab\",\"count\":24},{\"prefabName\":\"Assets/Resources/Items/PickUps/Scrap.prefab\"}" );
+			var bread = PickUp( "food_bread" );
+
+			box.OnUse( Player.Instance );
+			Assert.True( DropBag.Instance.isActive );
+			Assert.True( Inventory.Instance.isActive );
+			Assert.Equal( 0, box.ItemsCount );
+			var ammo = Icon( "ammo_9x18" );
+			Assert.Equal( WearState.Bag, ammo.Item.wearState );
+
+			ammo.OnPointerClick( null );
+			Assert.Equal( new[] { "Take off" }, Actions() );
+			Press( "Take off" );
+			HowMany( 4 );
+			Assert.Equal( 20, ammo.Item.Count );
+			Assert.Equal( 4, Inventory.Instance.Items.Single( i => i.Name == "ammo_9x18" ).Count );
+
+			bread.OnPointerClick( null );
+			Assert.Contains( "To the bag", Actions() );
+			Press( "To the bag" );
+			Assert.Equal( WearState.Bag, bread.Item.wearState );
+
+			Field<Button>( Equpment.Instance, "exitButton" ).onClick.Invoke();
+			Assert.False( DropBag.Instance.isActive );
+			Assert.Equal( new[] { "ammo_9x18", "food_bread", "garbage_scrap" }, box.Items.Select( i => i.Name ).OrderBy( n => n ) );
+			Assert.Equal( 20, box.Items.Single( i => i.Name == "ammo_9x18" ).Count );
+
+			box.OnUse( Player.Instance );
+			Field<Button>( DropBag.Instance, "takeAll" ).onClick.Invoke();
+			Assert.Equal( 24, Inventory.Instance.Items.Single( i => i.Name == "ammo_9x18" ).Count );
+			Assert.Equal( 3, Inventory.Instance.Items.Count );
+		}
+
+		[Fact]
+		public void WearingArmourShowsItsProtectionAndOpensArmourSlotsForAWornGadget()
+		{
+			Game.NewGame();
+			var jacket = PickUp( "armor_jacket" );
+			var dosimeter = PickUp( "gadget_dosimeter" );
+			UI.OnInventoryButtonClick();
+
+			dosimeter.OnPointerClick( null );
+			Assert.DoesNotContain( "Wear", Actions() );
+			jacket.OnPointerClick( null );
+			Assert.Contains( "Wear", Actions() );
+			Press( "Wear" );
+			Assert.Equal( WearState.Player, jacket.Item.wearState );
+			Assert.Equal( "20", Field<Text>( Equpment.Instance, "armorText" ).text );
+
+			dosimeter.OnPointerClick( null );
+			Press( "Wear" );
+			Assert.Equal( WearState.Player, dosimeter.Item.wearState );
+			var worn = Object.FindObjectOfType<IrradiatePlayerFeature>();
+			Assert.Equal( Player.Instance.FPCamera.transform, worn.transform.parent );
+			Assert.Equal( 5f, worn.AmountPerSecond );
+			EngineHost.Frames( 30, 0.1f );
+			Assert.InRange( Field<float>( Player.Instance.RadiationHandler, "accumulatedRadiation" ), 14f, 16f );
+
+			jacket.OnPointerClick( null );
+			Press( "Take off" );
+			Assert.Equal( WearState.Inventory, jacket.Item.wearState );
+			Assert.Equal( "0", Field<Text>( Equpment.Instance, "armorText" ).text );
+			Assert.Equal( WearState.Inventory, dosimeter.Item.wearState );
+			Assert.True( worn == null );
+		}
+
+		[Fact]
+		public void QuickSlotsUseTheirItemAndAntiradinLowersTheDose()
+		{
+			Game.NewGame();
+			var antiradin = PickUp( "drug_antiradin" );
+			PickUp( "drug_antiradin" );
+			Player.Instance.RadiationHandler.Irradiate( 70f );
+			UI.OnInventoryButtonClick();
+			antiradin.OnPointerClick( null );
+			Press( "Wear" );
+			Assert.Equal( WearState.Player, antiradin.Item.wearState );
+
+			EventManager.Instance.UseSlot( 0 );
+			Assert.Equal( 1, antiradin.Item.Count );
+			Assert.InRange( Field<float>( Player.Instance.RadiationHandler, "accumulatedRadiation" ), 19f, 21f );
+			EventManager.Instance.UseSlot( 1 );
+			Assert.Equal( 1, antiradin.Item.Count );
+			EventManager.Instance.UseSlot( 0 );
+			EngineHost.Frames( 2 );
+			Assert.True( antiradin == null );
+			Assert.True( Equpment.Instance.CanPutOnQuickSelect );
+		}
+
+		[Fact]
+		public void ThePropertiesWindowListsTheItemsStats()
+		{
+			Game.NewGame();
+			var medkit = PickUp( "drug_medkit" );
+			UI.OnInventoryButtonClick();
+			medkit.OnPointerClick( null );
+
+			var window = Field<ItemProperties>( UI, "propretiesWindow" );
+			Assert.True( window.isActive );
+			Assert.Equal( "Medkit", Field<Text>( window, "itemName" ).text );
+			Assert.Equal( "Heals wounds, lowers radiation and toxins.", Field<Text>( window, "description" ).text );
+			Assert.Equal( "0.2 kg", Field<Text>( window, "weight" ).text );
+			Assert.Equal( "80 RU", Field<Text>( window, "price" ).text );
+			var lines = Field<System.Collections.Generic.List<ItemPropertiesLine>>( window, "lineHolder" )
+				.Select( l => Field<Text>( l, "text" ).text + "=" + Field<Text>( l, "count" ).text );
+			Assert.Equal( new[] { "heal=50", "radiation=10", "time=2" }, lines );
+		}
+
+		[Fact]
+		public void AmmoAndItsWeaponHighlightEachOther()
+		{
+			Game.NewGame();
+			var pistol = PickUp( "pistol_pm" );
+			var ammo = PickUp( "ammo_9x18" );
+			UI.OnInventoryButtonClick();
+			var grid = Grid( Inventory.Instance );
+
+			ammo.OnPointerClick( null );
+			var lit = Field<System.Collections.Generic.List<Transform>>( grid, "backlight" );
+			Assert.Equal( 2, lit.Count );
+			Assert.Contains( lit, b => b.GetComponent<RectTransform>().anchoredPosition == pistol.GetComponent<RectTransform>().anchoredPosition );
+			Field<Button>( Field<ActionPopUp>( UI, "popUp" ), "close" ).onClick.Invoke();
+			Assert.Empty( lit );
+
+			pistol.OnPointerClick( null );
+			Assert.Equal( 2, lit.Count );
+			Assert.Contains( lit, b => b.GetComponent<RectTransform>().anchoredPosition == ammo.GetComponent<RectTransform>().anchoredPosition );
+		}
+
+		static void Use( string name )
+		{
+			Icon( name ).OnPointerClick( null );
+			Press( "Use" );
+		}
+
+		[Fact]
+		public void DrugsWaterEnergyAndBatteriesEachDoTheirPart()
+		{
+			Game.NewGame();
+			foreach ( var name in new[] { "drug_medkit", "water_bottle", "drink_energy", "battery_small" } )
+				PickUp( name );
+			var player = Player.Instance;
+			player.DamageHandler.Damage( new DamageInfo( 60f, null, DamageInfo.DamageType.Unknown ) );
+			player.HungryHandler.ThirstyLevel.hungry = 500f;
+			player.EnergyHandler.Energy = 50f;
+			var flashLight = Object.FindObjectOfType<FlashLight>();
+			typeof( FlashLight ).GetProperty( "BatteryCharge" ).SetValue( flashLight, 20f );
+			var growth = player.EnergyHandler.GrowthSpeed;
+			UI.OnInventoryButtonClick();
+
+			Use( "drug_medkit" );
+			Use( "water_bottle" );
+			Use( "drink_energy" );
+			Use( "battery_small" );
+			Assert.Equal( growth + 2f, player.EnergyHandler.GrowthSpeed );
+			Assert.Equal( 200f, flashLight.BatteryCharge );
+			EngineHost.Frames( 40, 0.1f );
+
+			Assert.InRange( player.DamageHandler.CurrentHealth, 89f, 91f );
+			Assert.InRange( player.HungryHandler.ThirstyLevel.hungry, 185f, 210f );
+			Assert.Empty( Inventory.Instance.Items );
+			EngineHost.Frames( 30, 1f );
+			Assert.Equal( growth, player.EnergyHandler.GrowthSpeed );
+		}
+
+		[Fact]
+		public void TheWeaponPopUpUnloadsItsRoundsIntoTheInventory()
+		{
+			Game.NewGame();
+			var pistol = PickUp( "pistol_pm" );
+			UI.OnInventoryButtonClick();
+
+			pistol.OnPointerClick( null );
+			Assert.Equal( new[] { "Drop", "Unload", "Wear" }, Actions() );
+			Press( "Unload" );
+
+			Assert.Equal( 0, ( (WeaponItem)pistol.Item ).Ammo.Count );
+			Assert.Equal( 8, Icon( "ammo_9x18" ).Item.Count );
+			pistol.OnPointerClick( null );
+			Assert.Equal( new[] { "Drop", "Wear" }, Actions() );
+		}
+
+		[Fact]
+		public void AHolderTakesItsSavedItemsElseItsLootElseNothing()
+		{
+			Game.NewGame();
+			var key = ScriptableObject.CreateInstance<IDKeyPair>();
+			JsonUtility.FromJsonOverwrite( "{\"key\":\"Box\",\"id\":7}", key );
+			var box = LootBox( "{\"prefabName\":\"Assets/Resources/Items/PickUps/Scrap.prefab\",\"count\":2}", key );
+			Assert.Equal( "garbage_scrap", box.Items.Single().Name );
+			Assert.Equal( 2, box.Items.Single().Count );
+
+			box.Clear();
+			box.AddItem( Catalogue( "food_bread" ) );
+			SQLite.Instance.UpdateBoxItems( new ItemHolder[] { box } );
+			Assert.Equal( new[] { "food_bread" }, LootBox( "{\"prefabName\":\"Assets/Resources/Items/PickUps/Scrap.prefab\"}", key ).Items.Select( i => i.Name ) );
+
+			Assert.Empty( new GameObject( "Empty Box" ).AddComponent<Box>().Items ?? LootBoxItemsAfterStart() );
+		}
+
+		static System.Collections.Generic.IList<BaseItem> LootBoxItemsAfterStart()
+		{
+			EngineHost.Frames( 3 );
+			return Object.FindObjectsOfType<Box>().Single( b => b.name == "Empty Box" ).Items;
+		}
+
+		[Fact]
+		public void DroppingAWornHelmetTakesItsArmourOffAndLaysItInTheWorld()
+		{
+			Game.NewGame();
+			var helmet = PickUp( "armor_helmet" );
+			UI.OnInventoryButtonClick();
+			helmet.OnPointerClick( null );
+			Press( "Wear" );
+			Assert.Equal( "10", Field<Text>( Equpment.Instance, "armorText" ).text );
+
+			helmet.OnPointerClick( null );
+			Assert.Equal( new[] { "Drop", "Take off" }, Actions() );
+			Press( "Drop" );
+
+			Assert.True( helmet == null );
+			Assert.Equal( "0", Field<Text>( Equpment.Instance, "armorText" ).text );
+			Assert.Equal( "armor_helmet", Object.FindObjectsOfType<PickUpItem>().Single().Item.Name );
+			Assert.Empty( Inventory.Instance.Items );
+			Assert.Equal( 0f, Inventory.Instance.Weight );
+		}
+	}
+}

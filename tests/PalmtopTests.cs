@@ -1,0 +1,277 @@
+using System;
+using System.Reflection;
+using Example;
+using UnityEngine;
+using UnityEngine.EventSystems;
+using UnityEngine.UI;
+using Xunit;
+
+namespace Tests
+{
+	// The inspector's part for the objects these tests place: serialized fields set by name, and prefabs
+	// kept under an inactive holder so that, like assets, they never run until instantiated.
+	static class UiScene
+	{
+		public static T Set<T>( T target, string field, object value )
+		{
+			for ( var type = target.GetType(); type != null; type = type.BaseType ) {
+				var f = type.GetField( field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly );
+				if ( f != null ) {
+					f.SetValue( target, value );
+					return target;
+				}
+			}
+			throw new MissingFieldException( target.GetType().Name, field );
+		}
+
+		public static object Get( object target, string field )
+		{
+			for ( var type = target.GetType(); type != null; type = type.BaseType ) {
+				var f = type.GetField( field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly );
+				if ( f != null )
+					return f.GetValue( target );
+			}
+			throw new MissingFieldException( target.GetType().Name, field );
+		}
+
+		public static GameObject Prefab( string name, params Type[] components )
+		{
+			var holder = GameObject.Find( "Prefabs" ) ?? new GameObject( "Prefabs" );
+			holder.SetActive( false );
+			return Wiring.Create( name, holder.transform, components );
+		}
+
+		public static T Add<T>( Transform parent, string name, params Type[] components ) where T : Component
+		{
+			var all = new Type[components.Length + 1];
+			components.CopyTo( all, 0 );
+			all[components.Length] = typeof( T );
+			var go = Wiring.Create( name, parent, all );
+			Wiring.Wire( go );
+			return go.GetComponent<T>();
+		}
+
+		public static Localization.LocalizedStringBundle Text( string english )
+		{
+			var bundle = new Localization.LocalizedStringBundle();
+			var list = (System.Collections.IList)Get( bundle, "strings" );
+			list.Add( new Localization.LocalizedString( english, SystemLanguage.English ) );
+			return bundle;
+		}
+
+		public static TimeCounter Clock()
+		{
+			return TimeCounter.Instance;
+		}
+	}
+
+	public class PalmtopTests
+	{
+		// A palmtop prefab: main page, GPS page (zoom slider, map camera over a terrain), quest description,
+		// close button; the HUD's palmtop button instantiates it.
+		static GameObject PalmtopPrefab()
+		{
+			var palmtop = UiScene.Prefab( "Palmtop", typeof( RectTransform ), typeof( CanvasGroup ), typeof( Palmtop ) );
+			var main = Wiring.Create( "Main Page", palmtop.transform, typeof( RectTransform ) );
+			var gps = UiScene.Add<GPSPage>( palmtop.transform, "GPS Page", typeof( RectTransform ) );
+			var zoom = UiScene.Add<Slider>( gps.transform, "Zoom", typeof( RectTransform ) );
+			zoom.minValue = 1f;
+			zoom.maxValue = 100f;
+			var map = UiScene.Add<MapCamera>( gps.transform, "Map Camera", typeof( Camera ) );
+			map.GetComponent<Camera>().orthographic = true;
+			map.GetComponent<Camera>().orthographicSize = 20f;
+			var image = UiScene.Add<RectTransform>( gps.transform, "Map Image" );
+			image.sizeDelta = new Vector2( 100f, 100f );
+			UiScene.Set( gps, "mapImage", image );
+			gps.gameObject.SetActive( false );
+			UiScene.Add<QuestDescriptionPanel>( palmtop.transform, "Quest Description", typeof( CanvasGroup ) );
+			var close = UiScene.Add<PalmtopCloseButton>( palmtop.transform, "Palmtop Close", typeof( Button ) );
+			UiScene.Set( close, "pages", new System.Collections.Generic.List<GameObject> { gps.gameObject } );
+			UiScene.Set( close, "mainPage", main );
+			return palmtop;
+		}
+
+		static GameObject PalmtopButton()
+		{
+			var button = UiScene.Add<PaltopButton>( UIManager.Instance.transform, "Palmtop Button", typeof( Button ) );
+			UiScene.Set( button, "palmtopPrefab", PalmtopPrefab() );
+			var terrain = new GameObject( "Terrain" ).AddComponent<Terrain>();
+			terrain.terrainData = new TerrainData { size = new Vector3( 200f, 50f, 200f ) };
+			var handler = Player.Instance.FPCamera.gameObject.AddComponent<PalmtopStateCameraHandler>();
+			UiScene.Set( handler, "onPalmtopLayers", (LayerMask)( 1 << 5 ) );
+			EngineHost.Frame();
+			return button.gameObject;
+		}
+
+		[Fact]
+		public void PalmtopOpensHidesTheHudAndClosesPageByPage()
+		{
+			Game.NewGame();
+			PalmtopButton();
+			var camera = Player.Instance.FPCamera.GetComponent<Camera>();
+			var normalMask = camera.cullingMask;
+
+			Host.Click( "Palmtop Button" );
+			EngineHost.Frames( 2 );
+			var palmtop = UnityEngine.Object.FindObjectOfType<Palmtop>();
+			Assert.NotNull( palmtop );
+			Assert.False( UIManager.Instance.IsVisible );
+			Assert.Equal( 1 << 5, camera.cullingMask );
+
+			var gps = palmtop.GetComponentInChildren<GPSPage>( true ).gameObject;
+			var main = palmtop.transform.Find( "Main Page" ).gameObject;
+			main.SetActive( false );
+			gps.SetActive( true );
+			Host.Click( "Palmtop Close" );
+			Assert.False( gps.activeSelf );
+			Assert.True( main.activeSelf );
+			Assert.NotNull( UnityEngine.Object.FindObjectOfType<Palmtop>() );
+
+			Host.Click( "Palmtop Close" );
+			Assert.True( UIManager.Instance.IsVisible );
+			Assert.Equal( normalMask, camera.cullingMask );
+			Assert.Equal( 0f, palmtop.GetComponent<CanvasGroup>().alpha );
+			EngineHost.Frames( 100 );
+			Assert.True( palmtop == null );
+		}
+
+		[Fact]
+		public void CloseHidesAnOpenQuestDescriptionFirst()
+		{
+			Game.NewGame();
+			PalmtopButton();
+			Host.Click( "Palmtop Button" );
+			EngineHost.Frames( 2 );
+			var description = UnityEngine.Object.FindObjectOfType<QuestDescriptionPanel>();
+			UiScene.Set( description, "questName", description.gameObject.AddComponent<Text>() );
+			UiScene.Set( description, "questDescription", new GameObject( "d" ).AddComponent<Text>() );
+			description.Show( "Quest", "Find the bunker" );
+
+			Host.Click( "Palmtop Close" );
+
+			Assert.False( description.IsVisible );
+			Assert.False( UIManager.Instance.IsVisible );
+		}
+
+		[Fact]
+		public void GpsMapZoomsWithinLimitsPansInsideTheTerrainAndCentresOnThePlayer()
+		{
+			Game.NewGame();
+			PalmtopButton();
+			Player.Instance.transform.position = new Vector3( 60f, 1f, 70f );
+			Host.Click( "Palmtop Button" );
+			EngineHost.Frame();
+			var palmtop = UnityEngine.Object.FindObjectOfType<Palmtop>();
+			var gps = palmtop.GetComponentInChildren<GPSPage>( true );
+			gps.gameObject.SetActive( true );
+			EngineHost.Frame();
+			var map = gps.GetComponentInChildren<Camera>();
+			Assert.Equal( 60f, map.transform.position.x, 3 );
+			Assert.Equal( 70f, map.transform.position.z, 3 );
+
+			var slider = gps.GetComponentInChildren<Slider>();
+			slider.onValueChanged.Invoke( 100f );
+			EngineHost.Frames( 60 );
+			Assert.Equal( 40f, slider.value );
+			Assert.Equal( 40f, map.orthographicSize, 1 );
+			gps.OnZoom( new PointerEventData( null ) { scrollDelta = new Vector2( 0f, -100f ) } );
+			EngineHost.Frames( 60 );
+			Assert.Equal( 5f, map.orthographicSize, 1 );
+
+			gps.OnDrag( new PointerEventData( null ) { delta = new Vector2( 10000f, 10000f ) } );
+			EngineHost.Frame();
+			var half = 5f * map.aspect;
+			Assert.Equal( half, map.transform.position.x, 2 );
+			Assert.Equal( 5f, map.transform.position.z, 2 );
+
+			var center = UiScene.Add<CenterOnPlayerButton>( gps.transform, "Center", typeof( Button ) );
+			Host.Click( "Center" );
+			Assert.Equal( 60f, map.transform.position.x, 3 );
+		}
+
+		[Fact]
+		public void WatchShowsTheGameClockIn12Or24Hours()
+		{
+			Game.NewGame();
+			var clock = UiScene.Clock();
+			var watch = UiScene.Add<Watch>( UIManager.Instance.transform, "Watch", typeof( Text ) );
+			EngineHost.Frames( 3 );
+			Assert.Matches( "^09:3. AM$", watch.GetComponent<Text>().text );
+
+			clock.AddTimeAmount( 4 * 3600 );
+			Localization.LocalizationManager.CurrentLanguage = SystemLanguage.Russian;
+			try {
+				EngineHost.Frame();
+				Assert.Matches( "^13:3.$", watch.GetComponent<Text>().text );
+			} finally {
+				Localization.LocalizationManager.CurrentLanguage = SystemLanguage.English;
+			}
+			EngineHost.Frame();
+			Assert.Matches( "^01:3. PM$", watch.GetComponent<Text>().text );
+		}
+
+		static SleepPanel SleepPanel( out Slider slider )
+		{
+			var panel = UiScene.Add<SleepPanel>( UIManager.Instance.transform, "Sleep Panel", typeof( RectTransform ) );
+			UiScene.Set( panel, "hourText", UiScene.Text( "{0} h" ) );
+			slider = (Slider)UiScene.Get( panel, "timeSlider" );
+			slider.maxValue = 24f;
+			UiScene.Set( UiScene.Get( panel, "targetTimeWatch" ), "manualUpdate", true );
+			EngineHost.Frame();
+			return panel;
+		}
+
+		[Fact]
+		public void SleepRunsTheClockFastToTheChosenHourThenClosesThePanel()
+		{
+			Game.NewGame();
+			var clock = UiScene.Clock();
+			EngineHost.Frames( 2 );
+			bool started = false, ended = false;
+			EventManager.Instance.OnSleepStart += () => started = true;
+			EventManager.Instance.OnSleepEnd += () => ended = true;
+			Slider slider;
+			var panel = SleepPanel( out slider );
+			Assert.True( EventManager.Instance.IsInputFreezed );
+			Assert.Equal( "1 h", ( (Text)UiScene.Get( panel, "timeText" ) ).text );
+
+			slider.value = 8f;
+			Assert.Equal( "8 h", ( (Text)UiScene.Get( panel, "timeText" ) ).text );
+			var watch = (Watch)UiScene.Get( panel, "targetTimeWatch" );
+			EngineHost.Frame();
+			Assert.StartsWith( "05:3", watch.GetComponent<Text>().text );
+
+			var before = clock.HoursSinceStart;
+			Host.Click( "sleepButton" );
+			Assert.True( started );
+			Assert.False( ( (Button)UiScene.Get( panel, "sleepButton" ) ).interactable );
+			EngineHost.Frames( 10 );
+			Assert.Equal( 600f, clock.TimeScale );
+			EngineHost.Frames( 100 );
+
+			Assert.True( clock.HoursSinceStart - before >= 8.0 );
+			Assert.True( clock.HoursSinceStart - before < 9.0 );
+			Assert.Equal( 1f, clock.TimeScale );
+			Assert.True( ended );
+			Assert.True( panel == null );
+			Assert.False( EventManager.Instance.IsInputFreezed );
+		}
+
+		[Fact]
+		public void CancelBeforeSleepingClosesThePanelAndLeavesTheClock()
+		{
+			Game.NewGame();
+			var clock = UiScene.Clock();
+			Slider slider;
+			var panel = SleepPanel( out slider );
+			var before = clock.HoursSinceStart;
+
+			Host.Click( "cancelButton" );
+			EngineHost.Frames( 2 );
+
+			Assert.True( panel == null );
+			Assert.True( clock.HoursSinceStart - before < 0.1 );
+			Assert.False( EventManager.Instance.IsInputFreezed );
+		}
+	}
+}

@@ -1,0 +1,226 @@
+using GalteVel;
+using QuestSystem;
+using UnityEngine;
+using UnityEngine.Events;
+using UnityEngine.UI;
+using Xunit;
+
+namespace Tests
+{
+	public class QuestTests
+	{
+		static QuestStateMachine Quest0
+		{
+			get { return Resources.Load<QuestStateMachine>( "Quests/Quest 0" ); }
+		}
+
+		// The level with the player's quest holder, updating quests every 0.1 s.
+		static PlayerQuestsHolder Level()
+		{
+			Game.NewGame();
+			// the inventory's labels as its inspector holds them
+			JsonUtility.FromJsonOverwrite( "{\"bottomString\":{\"strings\":[{\"value\":\"{0}/{1}\"}]},\"moneyString\":{\"strings\":[{\"value\":\"{0}\"}]}}", Inventory.Instance );
+			var holder = new GameObject( "Quests" ).AddComponent<PlayerQuestsHolder>();
+			Blueprint.Set( holder, "questUpdateDelay", 0.1f );
+			EngineHost.Frames( 2 );
+			return holder;
+		}
+
+		static void GiveBread( int count )
+		{
+			var bread = Inventory.AllItems.Find( x => x.PrefabName == "Bread" ).Copy();
+			bread.Count = count;
+			Inventory.Instance.CreateIcon( bread );
+		}
+
+		static int Bread
+		{
+			get {
+				int count = 0;
+				foreach ( var item in Inventory.Instance.Items )
+					if ( item.PrefabName == "Bread" )
+						count += item.Count;
+				return count;
+			}
+		}
+
+		// The game's save event. Player.OnDisable throws at a scene unload before it unsubscribes its Save
+		// (src/Player.cs:417, :436), so a player of an earlier test's level would still be called: dropped here.
+		static void Save()
+		{
+			var field = typeof( EventManager ).GetField( "OnSaveGame", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic );
+			var handlers = (System.Action)field.GetValue( EventManager.Instance );
+			foreach ( var handler in handlers.GetInvocationList() )
+				if ( handler.Target is Object && (Object)handler.Target == null )
+					handlers -= (System.Action)handler;
+			field.SetValue( EventManager.Instance, handlers );
+			EventManager.Instance.SaveGame();
+		}
+
+		static ActionsLayer Main( PlayerQuestsHolder holder, string questId = "Quest 0" )
+		{
+			for ( int i = 0; i < holder.ActiveQuestsCount; i++ )
+				if ( holder.GetActiveQuest( i ).Key.QuestId == questId )
+					return holder.GetActiveQuest( i ).Value.Find<ActionsLayer>( x => x.LayerName == "Main" );
+			return null;
+		}
+
+		[Fact]
+		public void TheOfferTickLayerStartsTheQuestOnceThePlayerHasBreadAndLocksItself()
+		{
+			var holder = Level();
+			EngineHost.Frames( 10 );
+			Assert.Equal( 0, holder.ActiveQuestsCount );
+
+			GiveBread( 1 );
+			EngineHost.Frames( 10 );
+
+			Assert.Equal( 1, holder.ActiveQuestsCount );
+			Assert.True( holder.HasActiveQuest( Quest0 ) );
+			Assert.Equal( "bring", Main( holder ).CurrentNode.name );
+			Save();
+			Assert.Contains( "Offer", PlayerSaveManager.LoadSave<string>( "Deactivated layers" ) );
+			EngineHost.Frames( 10 );
+			Assert.Equal( 1, holder.ActiveQuestsCount );
+		}
+
+		[Fact]
+		public void BringingTheBreadTakesItPaysAndCompletesTheQuest()
+		{
+			var holder = Level();
+			var money = Player.Instance.Money;
+			GiveBread( 3 );
+			EngineHost.Frames( 30 );
+
+			Assert.Equal( 0, holder.ActiveQuestsCount );
+			Assert.Equal( 1, holder.CompletedQuestsCount );
+			Assert.True( holder.HasCompletedQuest( Quest0 ) );
+			Assert.Equal( 1, Bread );
+			Assert.Equal( money + 50f, Player.Instance.Money );
+		}
+
+		[Fact]
+		public void QuestsSavedMidwayResumeFromTheirSavedNodesAfterALoad()
+		{
+			var holder = Level();
+			holder.StartQuest( Resources.Load<QuestStateMachine>( "Quests/Quest 1" ) );
+			GiveBread( 2 );
+			for ( int i = 0; i < 60 && ( Main( holder ) == null || Main( holder ).CurrentNode == null || Main( holder ).CurrentNode.name != "deliver" ); i++ )
+				EngineHost.Frame();
+			Assert.Equal( "deliver", Main( holder ).CurrentNode.name );
+			Save();
+			Object.Destroy( holder.gameObject );
+			EngineHost.Frame();
+			var money = Player.Instance.Money;
+			GiveBread( 1 );
+
+			holder = new GameObject( "Quests" ).AddComponent<PlayerQuestsHolder>();
+			EngineHost.Frames( 30 );
+
+			Assert.Equal( 1, holder.CompletedQuestsCount );
+			Assert.Equal( money + 50f, Player.Instance.Money );
+			Assert.Equal( 1, Bread );
+			Assert.Equal( 1, holder.ActiveQuestsCount );
+			Assert.Equal( "bring", Main( holder, "Quest 1" ).CurrentNode.name );
+		}
+
+		[Fact]
+		public void TheQuestLogListsActiveQuestsAndAClickShowsTheDescription()
+		{
+			var holder = Level();
+			holder.StartQuest( Quest0 );
+			var description = new GameObject( "Description" ).AddComponent<CanvasGroup>().gameObject.AddComponent<QuestDescriptionPanel>();
+			Blueprint.Set( description, "questName", new GameObject( "Name" ).AddComponent<Text>() );
+			Blueprint.Set( description, "questDescription", new GameObject( "Text" ).AddComponent<Text>() );
+			Blueprint.Set( description, "onShow", new UnityEvent() );
+			Blueprint.Set( description, "onHide", new UnityEvent() );
+			var page = new GameObject( "Quests Page" ).AddComponent<QuestsPage>();
+			var item = new GameObject( "Quest Item" );
+			item.AddComponent<RectTransform>();
+			item.AddComponent<LayoutElement>().preferredHeight = 40f;
+			item.AddComponent<Button>();
+			Blueprint.Set( item.AddComponent<QuestPalmtopItem>(), "questName", item.AddComponent<Text>() );
+			var log = new GameObject( "Active" );
+			log.transform.SetParent( page.transform, false );
+			log.AddComponent<RectTransform>();
+			log.AddComponent<VerticalLayoutGroup>().spacing = 5f;
+			log.SetActive( false );
+			var panel = log.AddComponent<QuestLogPanel>();
+			Blueprint.Set( panel, "questItemPrefab", item );
+
+			log.SetActive( true );
+			EngineHost.Frame();
+
+			Assert.Equal( 1, log.transform.childCount );
+			Assert.Equal( 40f, ( (RectTransform)log.transform ).rect.height );
+			var listed = log.transform.GetChild( 0 );
+			Assert.Equal( "Bread for the camp", listed.GetComponent<Text>().text );
+			listed.GetComponent<Button>().onClick.Invoke();
+			Assert.True( description.IsVisible );
+			Assert.Equal( "Bring two loaves of bread to the camp.", ( (Text)Blueprint.Get( description, "questDescription" ) ).text );
+			Assert.False( page.gameObject.activeSelf );
+			description.Hide();
+			Assert.True( page.gameObject.activeSelf );
+		}
+
+		[Fact]
+		public void QuestWorldNodesFindTaggedObjectsAndChangeTheInventoryMoneyAndMap()
+		{
+			Level();
+			var cook = new GameObject( "Cook" ).AddComponent<Tag>();
+			Blueprint.Set( cook, "objectTag", "Cook" );
+			Blueprint.Set( new GameObject( "Cook 2" ).AddComponent<Tag>(), "objectTag", "Cook" );
+			EngineHost.Frame();
+			var money = Player.Instance.Money;
+			var m = Blueprint.Machine<StateMachine>();
+			var tag = Blueprint.Var<StringVariable>( m, "value", "Cook" );
+			var bread = Blueprint.Var<StringVariable>( m, "value", "Bread" );
+			var found = Blueprint.Var<GameObjectVariable>( m );
+			var count = Blueprint.Var<IntegerVariable>( m );
+			var ten = Blueprint.Var<FloatVariable>( m, "floatValue", 10f );
+			var layer = Blueprint.Layer<ActionsLayer>( m, "Main" );
+			var node = Blueprint.Node( layer );
+			Blueprint.Act<FindObjectWithQuestTag>( node, "tag", tag, "target", found );
+			Blueprint.Act<GetObjectsWithQuestTagCount>( node, "tag", tag, "target", count );
+			Blueprint.Act<AddItemToInventory>( node, "prefabName", bread );
+			Blueprint.Act<ChangeMoney>( node, "action", ChangeMoney.MoneyActionType.RemoveMoney, "moneyAmount", ten );
+			Blueprint.Act<ChangeLocationState>( node, "locationID", "Village" );
+			var owner = Blueprint.Owner( m );
+
+			EngineHost.Frames( 2 );
+
+			var clone = owner.RuntimeStateMachine;
+			Assert.Same( cook.gameObject, Blueprint.In( clone, found ).GameObject );
+			Assert.Equal( 2, Blueprint.In( clone, count ).IntegerValue );
+			Assert.Equal( 1, Bread );
+			Assert.Equal( money - 10f, Player.Instance.Money );
+			Assert.False( PlayerSaveManager.HasKey( GlobalMapLocation.Key + "Village" ) );
+			Save();
+			Assert.True( PlayerSaveManager.LoadSave<bool>( GlobalMapLocation.Key + "Village" ) );
+		}
+
+		[Fact]
+		public void HasQuestAndHasItemFollowTheirStates()
+		{
+			var holder = Level();
+			var m = Blueprint.Machine<StateMachine>();
+			var bread = Blueprint.Var<StringVariable>( m, "value", "Bread" );
+			var two = Blueprint.Var<IntegerVariable>( m, "integerValue", 2 );
+			System.Func<object, bool> quest = state => Blueprint.Cond<HasQuest>( m, "quest", Quest0, "state", state ).IsSatisfied;
+			System.Func<object, bool> has = type => Blueprint.Cond<HasItem>( m, "prefabName", bread, "count", two, "comparingType", type ).IsSatisfied;
+
+			Assert.True( quest( HasQuest.QuestState.Unassigned ) );
+			Assert.False( quest( HasQuest.QuestState.Active ) );
+			Assert.False( has( HasItem.ComparingType.Simple ) );
+			Assert.True( has( HasItem.ComparingType.Less ) );
+			holder.StartQuest( Quest0 );
+			GiveBread( 2 );
+			Assert.True( quest( HasQuest.QuestState.Active ) );
+			Assert.False( quest( HasQuest.QuestState.Unassigned ) );
+			Assert.True( quest( HasQuest.QuestState.NotCompleted ) );
+			Assert.True( has( HasItem.ComparingType.Equal ) );
+			Assert.False( has( HasItem.ComparingType.Greater ) );
+			Assert.True( has( HasItem.ComparingType.LessOrEqual ) );
+		}
+	}
+}

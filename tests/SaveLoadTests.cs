@@ -1,0 +1,446 @@
+// Save, load, save slots and travel between levels: each job started where the player or the engine starts it.
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using Example;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using UnityEngine.UI;
+using Xunit;
+
+namespace Tests
+{
+	public class SaveLoadTests
+	{
+		const BindingFlags Fields = BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public;
+
+		static void Set( object target, string field, object value )
+		{
+			for ( var type = target.GetType(); type != null; type = type.BaseType ) {
+				var f = type.GetField( field, Fields | BindingFlags.DeclaredOnly );
+				if ( f != null ) {
+					f.SetValue( target, value );
+					return;
+				}
+			}
+			throw new System.MissingFieldException( target.GetType().Name, field );
+		}
+
+		// An object placed in the scene: its serialized fields are set before it wakes.
+		static GameObject Make( string name, params System.Type[] components )
+		{
+			var go = new GameObject( name );
+			go.SetActive( false );
+			foreach ( var type in components )
+				go.AddComponent( type );
+			Wiring.Wire( go );
+			go.SetActive( true );
+			return go;
+		}
+
+		static Button MakeButton( string name, Transform parent )
+		{
+			var button = Wiring.Create( name, parent, typeof( Image ), typeof( Button ) ).GetComponent<Button>();
+			button.targetGraphic = button.GetComponent<Image>();
+			Wiring.Create( "Label", button.transform, typeof( Text ) );
+			return button;
+		}
+
+		static BaseItem Catalogue( string name )
+		{
+			return SQLite.Instance.GetAllItems( true ).First( i => i.Name == name );
+		}
+
+		static Box MakeBox( int id )
+		{
+			var box = Make( "Box " + id, typeof( BoxCollider ), typeof( Box ) ).GetComponent<Box>();
+			var key = ScriptableObject.CreateInstance<IDKeyPair>();
+			key.Id = id;
+			key.Key = "box";
+			Set( box, "id", key );
+			return box;
+		}
+
+		static Localization.LocalizedStringBundle Text( string english )
+		{
+			var bundle = new Localization.LocalizedStringBundle();
+			Set( bundle, "strings", new List<Localization.LocalizedString> { new Localization.LocalizedString( english, SystemLanguage.English ) } );
+			return bundle;
+		}
+
+		static string Toast
+		{
+			get { return Object.FindObjectOfType<FadeText>().text; }
+		}
+
+		// The slot window as the palmtop holds it: buttons 0..3 with a label, and the slot dialogue.
+		static SaveLoadWindow MakeSlotWindow( out SaveDialogue dialogue, out List<Button> buttons )
+		{
+			var window = Wiring.Create( "Save Load Window", null, typeof( RectTransform ) );
+			buttons = new List<Button>();
+			for ( int i = 0; i < 4; i++ )
+				buttons.Add( MakeButton( "Slot " + i, window.transform ) );
+			var dialogueObject = Wiring.Create( "Save Dialogue", window.transform, typeof( RectTransform ) );
+			dialogue = dialogueObject.AddComponent<SaveDialogue>();
+			foreach ( var name in new[] { "save", "load", "cancel" } )
+				Set( dialogue, name, MakeButton( name, dialogueObject.transform ) );
+			dialogueObject.SetActive( false );
+			var slots = window.AddComponent<SaveLoadWindow>();
+			Set( slots, "dialogue", dialogue );
+			Set( slots, "saveButtons", buttons );
+			Set( slots, "autosave", Text( "Autosave" ) );
+			Set( slots, "save", Text( "Save" ) );
+			return slots;
+		}
+
+		static Button DialogueButton( SaveDialogue dialogue, string name )
+		{
+			return (Button)typeof( SaveDialogue ).GetField( name, Fields ).GetValue( dialogue );
+		}
+
+		// Job 10/84: the save point saves boxes, pick-ups, the player's place and every listener's data.
+		[Fact]
+		public void SavePointSavesTheWorldAndShowsGameSaved()
+		{
+			Game.NewGame();
+			var box = MakeBox( 900 );
+			var pick = PickUpManager.Instance.GetPickUp( Catalogue( "food_bread" ) );
+			pick.transform.position = new Vector3( 3f, 0f, 4f );
+			EngineHost.Frames( 3 );
+			box.AddItem( Catalogue( "drug_medkit" ) );
+			Player.Instance.transform.position = new Vector3( 5f, 1f, 7f );
+			var saved = 0;
+			EventManager.Instance.OnGameSaved += () => saved++;
+
+			var savePoint = Make( "Save Point", typeof( BoxCollider ), typeof( SaveButton ) ).GetComponent<SaveButton>();
+			savePoint.OnUse( Player.Instance );
+			savePoint.OnUse( Player.Instance );
+			EngineHost.Frames( 2 );
+
+			Assert.Equal( 1, saved );
+			Assert.Equal( "Game Saved", Toast );
+			Assert.True( PlayerSaveManager.HasSave( SaveInfo.DefaultName ) );
+			PlayerSaveManager.Reload();
+			var place = PlayerSaveManager.LoadSave<Transfer>( "playerLocation" );
+			Assert.Equal( Scenes.Level, place.Scene.SceneName );
+			Assert.Equal( new Vector3( 5f, 1f, 7f ), place.Position );
+			Assert.Equal( new[] { "drug_medkit" }, SQLite.Instance.GetItems( 900 ).Select( i => i.Name ) );
+			var pickUps = SQLite.Instance.GetPickUp( Scenes.Level );
+			Assert.Equal( "food_bread", Assert.Single( pickUps ).Item.Name );
+			Assert.Equal( new Vector3( 3f, 0f, 4f ), pickUps[0].Position );
+
+			savePoint.OnUse( Player.Instance );
+			EngineHost.Frames( 2 );
+			Assert.Equal( 2, saved );
+		}
+
+		// Job 10: a scene whose pick-ups were all taken is saved empty, so its default items don't come back.
+		[Fact]
+		public void ASceneSavedEmptyKeepsItsDefaultPickUpsAway()
+		{
+			Game.NewGame();
+			Assert.Single( SQLite.Instance.GetPickUp( Scenes.Location ) );
+			PickUpManager.Instance.SavePickUpItems( Scenes.Location );
+			Assert.Empty( SQLite.Instance.GetPickUp( Scenes.Location ) );
+		}
+
+		// Save slots: the window shows each slot's state; saving into slot 1 through the dialogue fills it.
+		[Fact]
+		public void SlotWindowSavesIntoTheChosenSlot()
+		{
+			Game.NewGame();
+			SaveDialogue dialogue;
+			List<Button> buttons;
+			MakeSlotWindow( out dialogue, out buttons );
+			EngineHost.Frames( 2 );
+			Assert.Equal( new[] { "Autosave", "Save 1", "Save 2", "Save 3" }, buttons.Select( b => b.GetComponentInChildren<Text>().text ) );
+			Assert.All( buttons, b => Assert.Equal( Color.red, b.image.color ) );
+
+			buttons[0].onClick.Invoke();
+			Assert.True( dialogue.gameObject.activeSelf );
+			Assert.False( DialogueButton( dialogue, "save" ).interactable );
+			Assert.False( DialogueButton( dialogue, "load" ).interactable );
+
+			buttons[1].onClick.Invoke();
+			Assert.True( DialogueButton( dialogue, "save" ).interactable );
+			DialogueButton( dialogue, "save" ).onClick.Invoke();
+			EngineHost.Frames( 2 );
+
+			Assert.False( dialogue.gameObject.activeSelf );
+			Assert.Equal( 1, ApplicationManager.CurrentSaveIndex );
+			Assert.True( PlayerSaveManager.HasSave( "save_1" ) );
+			Assert.Equal( Color.green, buttons[1].image.color );
+			Assert.Equal( PlayerSaveManager.GetSaveDateTime( "save_1" ).ToString(), buttons[1].GetComponentInChildren<Text>().text );
+			Assert.Equal( Color.red, buttons[2].image.color );
+			buttons[1].onClick.Invoke();
+			Assert.True( DialogueButton( dialogue, "load" ).interactable );
+		}
+
+		// LoadWindow names its buttons after the slots.
+		[Fact]
+		public void LoadWindowNamesItsButtonsAfterTheSlots()
+		{
+			Game.NewGame();
+			var window = Wiring.Create( "Load Window", null, typeof( RectTransform ) );
+			for ( int i = 0; i < 3; i++ )
+				MakeButton( "Slot " + i, window.transform );
+			window.AddComponent<LoadWindow>();
+			EngineHost.Frame();
+			Assert.Equal( new[] { "autosave", "save_1", "save_2" }, window.GetComponentsInChildren<Text>().Select( t => t.text ) );
+		}
+
+		// Job 5 through the slot dialogue: loading slot 1 brings back its level and place, and listeners reload.
+		[Fact]
+		public void LoadingASlotRestoresItsPlaceAndReloadsListeners()
+		{
+			Game.NewGame();
+			SaveDialogue dialogue;
+			List<Button> buttons;
+			MakeSlotWindow( out dialogue, out buttons );
+			EngineHost.Frames( 2 );
+			Player.Instance.transform.position = new Vector3( 5f, 1f, 7f );
+			buttons[1].onClick.Invoke();
+			DialogueButton( dialogue, "save" ).onClick.Invoke();
+			EngineHost.Frames( 2 );
+			Player.Instance.transform.position = new Vector3( 50f, 1f, 70f );
+			var reloaded = 0;
+			EventManager.Instance.OnLevelReloadEnd += () => reloaded++;
+
+			buttons[1].onClick.Invoke();
+			DialogueButton( dialogue, "load" ).onClick.Invoke();
+			EngineHost.Frames( 30 );
+
+			Assert.Equal( 1, reloaded );
+			Assert.False( SceneLoadManager.Instance.LevelLoading );
+			Assert.Equal( Scenes.Level, SceneManager.GetActiveScene().name );
+			Assert.Equal( new Vector3( 5f, 1f, 7f ), Player.Instance.transform.position );
+			Assert.Single( Object.FindObjectsOfType<ApplicationManager>() );
+		}
+
+		// Job 5 from the death screen: restart brings the player back to the last save, reborn.
+		[Fact]
+		public void DeathScreenRestartRebornsThePlayerAtTheLastSave()
+		{
+			Game.NewGame();
+			Player.Instance.transform.position = new Vector3( 5f, 1f, 7f );
+			ApplicationManager.Instance.SaveGame();
+			EngineHost.Frames( 2 );
+			Player.Instance.transform.position = new Vector3( 50f, 1f, 70f );
+			Player.Instance.GetComponent<FPPlayerDamageHandler>().SetCurrentHealth( 0f );
+			var popUp = Make( "Player Die", typeof( RectTransform ), typeof( PopUpPlayerDie ) ).GetComponent<PopUpPlayerDie>();
+			popUp.Open();
+			EngineHost.Frame();
+
+			((Button)typeof( PopUpPlayerDie ).GetField( "restart", Fields ).GetValue( popUp )).onClick.Invoke();
+			EngineHost.Frames( 30 );
+
+			Assert.Equal( new Vector3( 5f, 1f, 7f ), Player.Instance.transform.position );
+			Assert.Equal( 100f, Player.Instance.GetComponent<FPPlayerDamageHandler>().CurrentHealth );
+		}
+
+		// Job 4: the teleport takes the player to the other level's tagged entry point, with its pick-ups and an autosave.
+		[Fact]
+		public void TeleportTravelsToTheTaggedEntryPointAndAutosaves()
+		{
+			Game.NewGame();
+			ApplicationManager.CurrentSaveIndex = 2;
+			var teleport = Make( "Teleport", typeof( BoxCollider ), typeof( Teleport ) ).GetComponent<Teleport>();
+			Set( teleport, "transfer", new Transfer( new SceneReference( "Assets/Scenes/" + Scenes.Location + ".unity" ), Scenes.LocationEntry ) );
+			var box = MakeBox( 901 );
+			EngineHost.Frames( 3 );
+			box.AddItem( Catalogue( "water_bottle" ) );
+
+			teleport.OnUse( Player.Instance );
+			teleport.OnUse( Player.Instance );
+			// Load gives the new scene's item database 0.2 s to make the slot databases (a frame each in
+			// Unity, where a coroutine waiting on a nested one resumes in the frame it ends; the stand-in
+			// resumes it a frame later), so the frames are run at 60 fps.
+			EngineHost.Frames( 40, 1f / 60f );
+
+			Assert.Equal( Scenes.Location, SceneManager.GetActiveScene().name );
+			Assert.False( SceneLoadManager.Instance.LevelLoading );
+			Assert.Equal( Scenes.LocationEntryPosition, Player.Instance.transform.position );
+			Assert.Equal( "food_bread", Assert.Single( Object.FindObjectsOfType<PickUpItem>() ).Item.Name );
+			Assert.Equal( "Game Saved", Toast );
+			Assert.Equal( 0, ApplicationManager.CurrentSaveIndex );
+			var place = PlayerSaveManager.LoadSave<Transfer>( "playerLocation" );
+			Assert.Equal( Scenes.Location, place.Scene.SceneName );
+			Assert.Equal( Scenes.LocationEntryPosition, place.Position );
+			ApplicationManager.CurrentSaveIndex = 2;
+			Assert.Equal( new[] { "water_bottle" }, SQLite.Instance.GetItems( 901 ).Select( i => i.Name ) );
+		}
+
+		// Job 77 into job 4: the global-map walker reaches an open entry point, Go in the transfer dialogue uses its teleport.
+		[Fact]
+		public void GlobalMapEntryPointGoTravelsThroughItsTeleport()
+		{
+			Game.NewGame();
+			var dialogue = Make( "Transfer Dialogue", typeof( RectTransform ), typeof( CanvasGroup ), typeof( GlobalMapTransferDialogue ) ).GetComponent<GlobalMapTransferDialogue>();
+			var point = Make( "Location Entry", typeof( BoxCollider ), typeof( Teleport ), typeof( GlobalMapEntryPoint ) );
+			Set( point.GetComponent<Teleport>(), "transfer", new Transfer( new SceneReference( "Assets/Scenes/" + Scenes.Location + ".unity" ), Scenes.LocationEntry ) );
+			var walker = Make( "Walker", typeof( CapsuleCollider ), typeof( NavMeshAgent ), typeof( Animator ), typeof( GlobalMapCharacter ) );
+			EngineHost.Frames( 2 );
+
+			point.SendMessage( "OnTriggerEnter", walker.GetComponent<Collider>() );
+			Assert.Equal( 1f, dialogue.CanvasGroup.alpha );
+			((Button)typeof( GlobalMapTransferDialogue ).GetField( "goButton", Fields ).GetValue( dialogue )).onClick.Invoke();
+			EngineHost.Frames( 40, 1f / 60f );
+
+			Assert.Equal( Scenes.Location, SceneManager.GetActiveScene().name );
+			Assert.Equal( Scenes.LocationEntryPosition, Player.Instance.transform.position );
+		}
+
+		// Job 6: the level is reloaded from its default transfer, its pick-ups recreated, listeners reloaded.
+		[Fact]
+		public void ReloadLevelRecreatesTheSceneAndItsPickUps()
+		{
+			Game.NewGame();
+			var pick = PickUpManager.Instance.GetPickUp( Catalogue( "food_bread" ) );
+			ApplicationManager.Instance.SaveGame();
+			EngineHost.Frames( 2 );
+			Object.Destroy( pick.gameObject );
+			var reloaded = 0;
+			EventManager.Instance.OnLevelReloadEnd += () => reloaded++;
+
+			ApplicationManager.Instance.ReloadLevel();
+			EngineHost.Frames( 10 );
+
+			Assert.Equal( 1, reloaded );
+			Assert.Equal( Scenes.Level, SceneManager.GetActiveScene().name );
+			Assert.Equal( "food_bread", Assert.Single( Object.FindObjectsOfType<PickUpItem>() ).Item.Name );
+		}
+
+		// The objects a level holds with per-object saves: a crate keeping its place and states, a box counting its opens.
+		static GameObject MakeSavedObjects( List<string> loaded )
+		{
+			Make( "Key Holder", typeof( KeyHolder ) );
+			var crate = Make( "Crate", typeof( SaveKey ), typeof( PositionSaver ), typeof( StateSaver ) );
+			var events = new List<StateSaverLoadingEvent>();
+			foreach ( var state in new[] { "open", "lit" } ) {
+				var e = new StateSaverLoadingEvent();
+				Set( e, "stateName", state );
+				Set( e, "onStateLoaded", new UnityEngine.Events.UnityEvent() );
+				e.OnStateLoaded.AddListener( () => loaded.Add( state ) );
+				events.Add( e );
+			}
+			Set( crate.GetComponent<StateSaver>(), "events", events );
+			var well = new GameObject( "Well" );
+			well.SetActive( false );
+			well.AddComponent<BoxCollider>();
+			Set( well.AddComponent<Box>(), "m_name", Text( "Well" ) );
+			Set( well.AddComponent<InteractionSaver>(), "id", "well" );
+			well.SetActive( true );
+			return crate;
+		}
+
+		// Per-object saves: place, states and interaction counts are saved with the game and come back with the level.
+		[Fact]
+		public void PerObjectSavesComeBackWithTheLevel()
+		{
+			Game.NewGame();
+			var loaded = new List<string>();
+			var crate = MakeSavedObjects( loaded );
+			EngineHost.Frames( 3 );
+			crate.transform.position = new Vector3( 1f, 2f, 3f );
+			var states = crate.GetComponent<StateSaver>();
+			states.AddState( "open" );
+			states.AddState( "open" );
+			states.AddState( "lit" );
+			states.RemoveState( "lit" );
+			var well = Object.FindObjectOfType<Box>();
+			well.OnStartInteraction.Invoke();
+			well.OnStartInteraction.Invoke();
+			ApplicationManager.Instance.SaveGame();
+			EngineHost.Frames( 2 );
+			crate.transform.position = Vector3.zero;
+			well.OnStartInteraction.Invoke();
+
+			EventManager.Instance.RestartGame();
+			EngineHost.Frames( 20 );
+			Assert.Equal( 2, InteractionSaver.GetInteractionsCount( "well" ) );
+			crate = MakeSavedObjects( loaded );
+			EngineHost.Frames( 3 );
+
+			Assert.Equal( new Vector3( 1f, 2f, 3f ), crate.transform.position );
+			Assert.Equal( new[] { "open" }, loaded );
+			Assert.Equal( 2, InteractionSaver.GetInteractionsCount( "well" ) );
+			var check = ScriptableObject.CreateInstance<CheckInteraction>();
+			Set( check, "interactionKey", "well" );
+			Set( check, "count", 2 );
+			Set( check, "compareType", CheckInteraction.CompareType.Equal );
+			Assert.True( check.IsSatisfied );
+			Set( check, "compareType", CheckInteraction.CompareType.Greater );
+			Assert.False( check.IsSatisfied );
+		}
+
+		// The time of day is saved with the game and restored when the resume button reloads the level.
+		[Fact]
+		public void TimeOfDayIsSavedAndRestored()
+		{
+			Game.NewGame();
+			var clock = TimeCounter.Instance;
+			Assert.InRange( clock.HoursSinceStart, 9.5, 10.0 );
+			clock.AddTimeAmount( 10 * TimeCounter.SecondsInHour );
+			ApplicationManager.Instance.SaveGame();
+			EngineHost.Frames( 2 );
+			clock.AddTimeAmount( 24 * TimeCounter.SecondsInHour );
+
+			Make( "Resume Game", typeof( Image ), typeof( Button ), typeof( ResumeGameButton ) ).GetComponent<Button>().onClick.Invoke();
+			EngineHost.Frames( 20 );
+
+			Assert.InRange( TimeCounter.Instance.HoursSinceStart, 19.5, 20.5 );
+		}
+
+		// The item database: a new bundle replaces data.db and updates the slot's catalogue rows, keeping its saved boxes.
+		[Fact]
+		public void ANewBundleUpdatesTheSlotCatalogueAndKeepsItsSaves()
+		{
+			var root = Game.NewGame();
+			var box = MakeBox( 900 );
+			EngineHost.Frames( 3 );
+			box.AddItem( Catalogue( "drug_medkit" ) );
+			ApplicationManager.Instance.SaveGame();
+			EngineHost.Frames( 2 );
+			var sql = Path.Combine( root, "Data.sql" );
+			File.WriteAllText( sql, File.ReadAllText( Path.Combine( Host.AssetsPath, "StreamingAssets", "Data.sql" ) )
+				.Replace( "'drug_medkit', 'drug_medkit_desc', 0.2, 80,", "'drug_medkit', 'drug_medkit_desc', 0.2, 95," ) );
+			DatabaseBundle.Build( sql, Path.Combine( root, "app", "assets", "Data.db" ) );
+
+			EventManager.Instance.RestartGame();
+			EngineHost.Frames( 20 );
+
+			Assert.True( ItemDatabase.Instance.Ready );
+			Assert.Equal( 95f, Catalogue( "drug_medkit" ).Price );
+			var kept = Assert.Single( SQLite.Instance.GetItems( 900 ) );
+			Assert.Equal( "drug_medkit", kept.Name );
+			Assert.Equal( 95f, kept.Price );
+		}
+
+		// Without a bundled database the slots stay unmade, but the database still reports ready.
+		[Fact]
+		public void WithoutABundleTheDatabaseStillGetsReady()
+		{
+			var root = Game.Start();
+			File.Delete( Path.Combine( root, "app", "assets", "Data.db" ) );
+			Host.Click( Scenes.NewGameButton );
+			EngineHost.Frames( 30 );
+			Assert.True( ItemDatabase.Instance.Ready );
+			Assert.False( File.Exists( Path.Combine( root, "persistent", "autosave", "autosave.db" ) ) );
+		}
+
+		// DataPrefs writes Unity vectors and rotations through its surrogates and reads them back; no file reads as default.
+		[Fact]
+		public void DataPrefsRoundTripsUnityValues()
+		{
+			var root = Game.Start();
+			var path = Path.Combine( root, "pose.dat" );
+			DataPrefs.SaveWithUnityData( path, new object[] { new Vector2( 1f, 2f ), new Vector3( 3f, 4f, 5f ), new Quaternion( 0f, 0.6f, 0f, 0.8f ) } );
+			var back = DataPrefs.LoadWithUnityData<object[]>( path );
+			Assert.Equal( new Vector2( 1f, 2f ), back[0] );
+			Assert.Equal( new Vector3( 3f, 4f, 5f ), back[1] );
+			Assert.Equal( new Quaternion( 0f, 0.6f, 0f, 0.8f ), back[2] );
+			Assert.Null( DataPrefs.LoadWithUnityData<object[]>( path + ".none" ) );
+		}
+	}
+}
