@@ -71,6 +71,13 @@ namespace Example
 			Wiring.Create( "Cheat Manager", null, typeof( CheatManager ) );
 			DialogueWindows();
 			Wiring.Create( "Recipes Holder", null, typeof( RecipesHolder ) );
+			// The player, with the HUD under it, is kept across loads: a later load makes only the level's own objects.
+			if ( UnityEngine.Object.FindObjectOfType<Player>() != null ) {
+				Wiring.Create( "Script Executor", null, typeof( ScriptExecutor ) );
+				new GameObject( "Entry Point" ).tag = "EntryPoint";
+				Wiring.WireScene();
+				return;
+			}
 			var hud = Wiring.Create( "HUD", null, typeof( Canvas ) );
 			HandFrames( Wiring.Create( "Equpment", hud.transform, typeof( RectTransform ), typeof( Equpment ) ).GetComponent<Equpment>() );
 			ItemFrames( UnityEngine.Object.FindObjectOfType<Equpment>() );
@@ -83,11 +90,15 @@ namespace Example
 			JsonUtility.FromJsonOverwrite( "{\"weightString\":{\"strings\":[{\"value\":\"{0:0.00}\"}]}}", dropBag.GetComponent<DropBag>() );
 			var inventory = Wiring.Create( "Inventory", hud.transform, typeof( RectTransform ), typeof( Inventory ) );
 			JsonUtility.FromJsonOverwrite( "{\"bottomString\":{\"strings\":[{\"value\":\"{0:0.0}/{1}\"}]}}", inventory.GetComponent<Inventory>() );
+			// The inventory's id asset, as its inspector holds it: its items are saved and reloaded under it.
+			var inventoryId = ScriptableObject.CreateInstance<IDKeyPair>();
+			JsonUtility.FromJsonOverwrite( "{\"key\":\"Inventory\",\"id\":1}", inventoryId );
+			typeof( ItemHolder ).GetField( "id", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic ).SetValue( inventory.GetComponent<Inventory>(), inventoryId );
 			var notification = Wiring.Create( "Notification", hud.transform, typeof( RectTransform ), typeof( PopUpNotification ) );
 			JsonUtility.FromJsonOverwrite( "{\"notEnoughMoneyString\":{\"strings\":[{\"value\":\"Not enough money.\"}]}}", notification.GetComponent<PopUpNotification>() );
 			var entry = new GameObject( "Entry Point" );
 			entry.tag = "EntryPoint";
-			Player( new Vector3( 0f, 1f, 0f ) );
+			var player = Player( new Vector3( 0f, 1f, 0f ) );
 			var ui = Wiring.Create( "UI Manager", hud.transform, typeof( RectTransform ), typeof( UIManager ) ).GetComponent<UIManager>();
 			Wiring.WireScene();
 			// The options window as the level holds it: hidden, its sliders ranging over the settings' values.
@@ -100,6 +111,7 @@ namespace Example
 			var flags = System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic;
 			typeof( Window ).GetField( "type", flags ).SetValue( typeof( UIManager ).GetField( "buyWindow", flags ).GetValue( ui ), Window.Type.Buy );
 			JsonUtility.FromJsonOverwrite( "{\"sellText\":{\"strings\":[{\"value\":\"The trader has only {0:0.00} RU. Sell for that?\"}]}}", (PopUpSell)typeof( UIManager ).GetField( "popUpSell", flags ).GetValue( ui ) );
+			hud.transform.SetParent( player.transform, false );
 		}
 
 		// The equipment window's head, body and legs frames, its armour slots (locked until an armour opens
@@ -185,6 +197,9 @@ namespace Example
 				child.transform.SetParent( player.transform, false );
 				child.AddComponent( handler );
 			}
+			// The radiation handler's field clips, as its inspector holds them.
+			typeof( RadiationHandler ).GetField( "radiationSound", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic )
+				.SetValue( player.GetComponentInChildren<RadiationHandler>(), new[] { Resources.Load<AudioClip>( "Sounds/radiation" ) } );
 			player.AddComponent<DialogueInfoHolder>();
 			player.AddComponent<HungryHandler>(); // runs its damage through the damage handler on its own object
 			// The inspector's masks: interaction objects and drop obstacles on any layer but the player's.

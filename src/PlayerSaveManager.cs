@@ -1,4 +1,4 @@
-// Keeps the game's saves: per-slot values (slot = ApplicationManager.SaveName) staged in memory by AddSave and written by WriteSave to one file per slot under persistentDataPath/saves/, and slot-independent settings written at once to their own file. Each value is stored field by field with BinaryFormatter (Unity vectors through surrogates) as its own block, so a stored value is a snapshot.
+// Keeps the game's saves: the game's values, read from a slot's file (slot = ApplicationManager.SaveName) when the game first asks or on Reload, changed in memory by AddSave and written by WriteSave to the current slot's file, one file per slot under persistentDataPath/saves/, and slot-independent settings written at once to their own file. Each value is stored field by field with BinaryFormatter (Unity vectors through surrogates) as its own block, so a stored value is a snapshot.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -13,17 +13,11 @@ public static class PlayerSaveManager
 	private const string settingsFileName = "settings.sav";
 
 	/// <summary>
-	/// The values of the slot named loadedSlot: what its file held, changed by AddSave.
+	/// What the last read slot file held, changed by AddSave. A change of the slot index alone reads
+	/// nothing (ItemDatabase steps the index through every slot while a level boots).
 	/// </summary>
 	private static Dictionary<string, byte[]> data = new Dictionary<string, byte[]>();
 
-	/// <summary>
-	/// Values added since the slot was last read or written. They are the game's unsaved state, so
-	/// when the slot changes they are laid over the newly read slot.
-	/// </summary>
-	private static Dictionary<string, byte[]> pending = new Dictionary<string, byte[]>();
-
-	private static string loadedSlot;
 	private static string loadedPath;
 
 	private static Dictionary<string, byte[]> settings;
@@ -53,7 +47,6 @@ public static class PlayerSaveManager
 		if (bytes == null)
 			return;
 		data[key] = bytes;
-		pending[key] = bytes;
 	}
 
 	public static bool HasKey(string key)
@@ -74,17 +67,15 @@ public static class PlayerSaveManager
 	public static void WriteSave()
 	{
 		EnsureSlot();
-		WriteFile(GetSavePath(loadedSlot), data);
-		pending.Clear();
+		WriteFile(GetSavePath(ApplicationManager.SaveName), data);
 	}
 
 	/// <summary>
-	/// Drops the staged values and reads the current slot's file again.
+	/// Drops the values in memory and reads the current slot's file.
 	/// </summary>
 	public static void Reload()
 	{
-		pending.Clear();
-		loadedSlot = null;
+		loadedPath = null;
 		EnsureSlot();
 	}
 
@@ -108,13 +99,12 @@ public static class PlayerSaveManager
 	}
 
 	/// <summary>
-	/// Forgets the staged values of the current slot; its file stays as it is.
+	/// Forgets the values in memory; the slot files stay as they are.
 	/// </summary>
 	public static void ClearData()
 	{
 		EnsureSlot();
 		data.Clear();
-		pending.Clear();
 	}
 
 	#endregion
@@ -161,8 +151,7 @@ public static class PlayerSaveManager
 	}
 
 	/// <summary>
-	/// Binds the staged data to the current slot: a new data folder starts afresh, a new slot name
-	/// reads that slot's file (keeping the values not yet written).
+	/// On first use (and for a new data folder) reads the current slot's file.
 	/// </summary>
 	private static void EnsureSlot()
 	{
@@ -170,19 +159,7 @@ public static class PlayerSaveManager
 		if (path != loadedPath)
 		{
 			loadedPath = path;
-			loadedSlot = null;
-			pending.Clear();
-		}
-
-		string slot = ApplicationManager.SaveName;
-		if (slot != loadedSlot)
-		{
-			loadedSlot = slot;
-			data = ReadFile(GetSavePath(slot));
-			foreach (KeyValuePair<string, byte[]> pair in pending)
-			{
-				data[pair.Key] = pair.Value;
-			}
+			data = ReadFile(GetSavePath(ApplicationManager.SaveName));
 		}
 	}
 

@@ -395,6 +395,30 @@ namespace Tests
 			Assert.Empty( new GameObject( "Empty Box" ).AddComponent<Box>().Items ?? LootBoxItemsAfterStart() );
 		}
 
+		// Job 26: the inventory and its worn items are saved with the game and come back, once, when it restarts from the save.
+		[Fact]
+		public void TheInventoryAndItsWornItemsComeBackFromTheSave()
+		{
+			Game.NewGame();
+			PickUp( "food_bread" );
+			var helmet = PickUp( "armor_helmet" );
+			UI.OnInventoryButtonClick();
+			helmet.OnPointerClick( null );
+			Press( "Wear" );
+			ApplicationManager.Instance.SaveGame();
+			EngineHost.Frames( 2 );
+			PickUp( "water_bottle" );
+
+			EventManager.Instance.RestartGame();
+			EngineHost.Frames( 30 );
+
+			Assert.Equal( new[] { "armor_helmet", "food_bread" }, Inventory.Instance.Items.Select( i => i.Name ).OrderBy( n => n ) );
+			Assert.Equal( new[] { "armor_helmet", "food_bread" }, Object.FindObjectsOfType<IconItem>().Select( i => i.Item.Name ).OrderBy( n => n ) );
+			Assert.Equal( WearState.Player, Icon( "armor_helmet" ).Item.wearState );
+			Assert.Equal( "10", Field<Text>( Equpment.Instance, "armorText" ).text );
+			Assert.Equal( 1.5f, Inventory.Instance.Weight, 3 );
+		}
+
 		static System.Collections.Generic.IList<BaseItem> LootBoxItemsAfterStart()
 		{
 			EngineHost.Frames( 3 );

@@ -118,6 +118,7 @@ namespace Tests
 			EngineHost.Frames( 200, 1f );
 			Assert.False( P.FPPlayer.Run.Active );
 			Assert.Same( Get<Sprite>( runButton, "moveSkin" ), Get<Image>( runButton, "icon" ).sprite );
+			Assert.Contains( AudioManager.Instance.GetComponentsInChildren<AudioSource>(), s => s.clip != null && s.clip.name == "pant" );
 			Get<Button>( runButton, "button" ).onClick.Invoke();
 			Assert.False( P.FPPlayer.Run.Active ); // under 20 stamina
 
@@ -147,6 +148,37 @@ namespace Tests
 			P.FPController.SetState( "Crouch", true, false, false );
 			Press( jump, true );
 			Assert.False( P.FPPlayer.Jump.Active );
+		}
+
+		[Fact]
+		public void AWeaponThatForbidsRunAndJumpStopsTheRunAndHidesTheirButtonsUntilPutAway()
+		{
+			WeaponTests.NewGame();
+			var run = Get<Button>( Get<object>( UIManager.Instance, "moveStateButton" ), "button" );
+			var jump = Get<EventTrigger>( Get<object>( UIManager.Instance, "jumpTrigger" ), "eventTrigger" );
+			P.FPController.MoveDirection = Vector3.forward;
+			EngineHost.Frames( 5 );
+			run.onClick.Invoke();
+			Assert.True( P.FPPlayer.Run.Active );
+
+			var icon = WeaponTests.InInventory( WeaponTests.Item<WeaponItem>( 8 ) );
+			Equpment.Instance.AddItem( icon );
+			var minigun = System.Linq.Enumerable.First( P.GetComponentsInChildren<Weapon>( true ), w => ReferenceEquals( w.WeaponItem, icon.Item ) );
+			Set( minigun, "canRun", false ); // the prefab's inspector values
+			Set( minigun, "canJump", false );
+			EngineHost.Frames( 2 );
+			Assert.False( P.FPPlayer.Run.Active );
+			Assert.False( run.gameObject.activeSelf );
+			Assert.False( jump.gameObject.activeSelf );
+			Assert.False( P.IsAllowedToRun || P.IsAllowedToJump );
+
+			P.SwitchWeaponHideState();
+			EngineHost.Frames( 1 );
+			WeaponTests.Exit<PutAwayStateHandler>( minigun );
+			EngineHost.Frames( 2 );
+			Assert.True( run.gameObject.activeSelf );
+			Assert.True( jump.gameObject.activeSelf );
+			Assert.True( P.IsAllowedToRun && P.IsAllowedToJump );
 		}
 
 		[Fact]

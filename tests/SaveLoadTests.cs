@@ -218,6 +218,36 @@ namespace Tests
 			Assert.Single( Object.FindObjectsOfType<ApplicationManager>() );
 		}
 
+		// Job 11 from the main menu: loading slot 2 resumes the game at slot 2's place, not the autosave's.
+		[Fact]
+		public void LoadingASlotFromTheMainMenuResumesAtItsPlace()
+		{
+			Game.NewGame();
+			ApplicationManager.CurrentSaveIndex = 2;
+			Player.Instance.transform.position = new Vector3( 5f, 1f, 7f );
+			ApplicationManager.Instance.SaveGame();
+			EngineHost.Frames( 2 );
+			ApplicationManager.CurrentSaveIndex = 0;
+			Player.Instance.transform.position = new Vector3( 50f, 1f, 70f );
+			ApplicationManager.Instance.SaveGame();
+			EngineHost.Frames( 2 );
+			Host.Click( "exitGame" );
+			EngineHost.Frames( 5 );
+			SaveDialogue dialogue;
+			List<Button> buttons;
+			MakeSlotWindow( out dialogue, out buttons );
+			Set( dialogue, "isMainMenu", true );
+			EngineHost.Frames( 2 );
+
+			buttons[2].onClick.Invoke();
+			DialogueButton( dialogue, "load" ).onClick.Invoke();
+			EngineHost.Frames( 60 );
+
+			Assert.Equal( Scenes.Level, SceneManager.GetActiveScene().name );
+			Assert.Equal( 2, ApplicationManager.CurrentSaveIndex );
+			Assert.Equal( new Vector3( 5f, 1f, 7f ), Player.Instance.transform.position );
+		}
+
 		// Job 5 from the death screen: restart brings the player back to the last save, reborn.
 		[Fact]
 		public void DeathScreenRestartRebornsThePlayerAtTheLastSave()
@@ -253,10 +283,7 @@ namespace Tests
 
 			teleport.OnUse( Player.Instance );
 			teleport.OnUse( Player.Instance );
-			// Load gives the new scene's item database 0.2 s to make the slot databases (a frame each in
-			// Unity, where a coroutine waiting on a nested one resumes in the frame it ends; the stand-in
-			// resumes it a frame later), so the frames are run at 60 fps.
-			EngineHost.Frames( 40, 1f / 60f );
+			EngineHost.Frames( 40 );
 
 			Assert.Equal( Scenes.Location, SceneManager.GetActiveScene().name );
 			Assert.False( SceneLoadManager.Instance.LevelLoading );

@@ -50,6 +50,8 @@ namespace Tests
 			Assert.False( inZone );
 			zone.SendMessage( "OnTriggerEnter", Body );
 			Assert.True( inZone );
+			var clips = rad.GetComponent<AudioSource>();
+			Assert.True( clips.isPlaying );
 			EngineHost.Frames( 30 * 5 + 5 );
 			Assert.Equal( 50f, Get<float>( rad, "accumulatedRadiation" ) );
 			Assert.True( skin.gameObject.activeSelf );
@@ -57,8 +59,11 @@ namespace Tests
 			Assert.False( rad.IsSafeDose );
 			Assert.InRange( P.DamageHandler.CurrentHealth, 90f, 99f ); // yellow state: 1 per second
 
+			Assert.True( clips.isPlaying ); // the field clips repeat while in the field
 			zone.SendMessage( "OnTriggerExit", Body );
 			Assert.False( inZone );
+			EngineHost.Frames( 15 );
+			Assert.False( clips.isPlaying );
 			Save();
 			rad.Deradiate( 45f );
 			Assert.True( rad.IsSafeDose );
@@ -206,6 +211,26 @@ namespace Tests
 			field.SendMessage( "OnTriggerExit", Body );
 			EngineHost.Frames( 60 );
 			Assert.Equal( 15f, Get<float>( P.RadiationHandler, "accumulatedRadiation" ) );
+		}
+
+		[Fact]
+		public void BelowAFifthOfHealthThePlayerPantsUntilHealedOrDead()
+		{
+			Game.NewGame();
+			var pant = System.Linq.Enumerable.Single( P.RadiationHandler.GetComponentsInChildren<AudioSource>(), s => s.name == "Pant" );
+			P.DamageHandler.Damage( new DamageInfo( 80f, null, DamageInfo.DamageType.Bullet ) );
+			EngineHost.Frames( 30 );
+			Assert.False( pant.isPlaying ); // 20 % is not below
+			P.DamageHandler.Damage( new DamageInfo( 1f, null, DamageInfo.DamageType.Bullet ) );
+			EngineHost.Frames( 1 );
+			Assert.True( pant.isPlaying );
+			Assert.Equal( "pant", pant.clip.name );
+			EngineHost.Frames( 30 );
+			Assert.True( pant.isPlaying ); // again when the clip ends
+
+			P.DamageHandler.Damage( new DamageInfo( 50f, null, DamageInfo.DamageType.Bullet ) );
+			EngineHost.Frames( 1 );
+			Assert.False( pant.isPlaying );
 		}
 
 		[Fact]

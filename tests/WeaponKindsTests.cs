@@ -153,5 +153,234 @@ namespace Tests
 			Assert.True( scope.enabled );
 			Assert.Equal( -5f, camera.ZoomOffset );
 		}
+	
+		[Fact]
+		public void TheCrossbowLoosesItsBoltAndLoadsTheNextFromTheInventory()
+		{
+			NewGame();
+			InInventory( Item<AmmoItem>( 5 ) );
+			var crossbow = (Crossbow)Wear( 10, false );
+			var animator = crossbow.GetComponent<Animator>();
+			var bolt = crossbow.GetComponentInChildren<Arrow>( true );
+			Assert.True( animator.GetBool( "Has arrow" ) );
+
+			Fire( crossbow );
+			Assert.Equal( 0, crossbow.WeaponItem.Ammo.Count );
+			Assert.False( bolt.gameObject.activeSelf );
+			Assert.False( animator.GetBool( "Has arrow" ) );
+			Assert.Equal( 30f, Object.FindObjectsOfType<Arrow>().Single( a => a != bolt ).GetComponent<Rigidbody>().velocity.magnitude, 3 );
+			Assert.True( animator.GetBool( "Reload" ) );
+
+			Enter<ReloadStateHandler>( crossbow, "Reload" );
+			Assert.True( Player.Instance.FPPlayer.Reload.Active );
+			EngineHost.Frames( 2 );
+			Exit<ReloadStateHandler>( crossbow );
+
+			Assert.Equal( 1, crossbow.WeaponItem.Ammo.Count );
+			Assert.True( bolt.gameObject.activeSelf );
+			Assert.True( animator.GetBool( "Has arrow" ) );
+			Assert.False( Player.Instance.FPPlayer.Reload.Active );
+			Assert.DoesNotContain( Icons(), i => i.Item is AmmoItem );
+		}
+	
+		[Fact]
+		public void TheLightFlamerBurnsFuelWhileHeldAndItsFlameSetsAFlamableAlight()
+		{
+			NewGame();
+			var flamer = (LightFlamer)Wear( 11, false );
+			var flame = flamer.GetComponentInChildren<Flame>();
+			var crate = new GameObject( "Crate" );
+			var flamable = crate.AddComponent<Flamable>();
+
+			Assert.True( Player.Instance.FPPlayer.Attack.TryStart( true ) );
+			Assert.True( flamer.GetComponent<Animator>().GetBool( "Fire" ) );
+			Assert.True( flame.GetComponent<ParticleSystem>().isPlaying );
+			EngineHost.Frames( 20 );
+			Assert.Equal( 98, flamer.WeaponItem.Ammo.Count );
+			// The engine reports the flame's particles reaching the crate.
+			flame.SendMessage( "OnParticleCollision", crate );
+			flame.SendMessage( "OnParticleCollision", crate );
+			Assert.Equal( 20f, Get<float>( flamable, "flamingAmount" ) );
+
+			Player.Instance.FPPlayer.Attack.TryStop( true );
+			Assert.False( flame.GetComponent<ParticleSystem>().isPlaying );
+			EngineHost.Frames( 30 );
+			Assert.Equal( 98, flamer.WeaponItem.Ammo.Count );
+		}
+	
+		[Fact]
+		public void DroppingTheWeaponInHandLeavesItsPickUpBesideThePlayer()
+		{
+			NewGame();
+			var pistol = WearPistol();
+			var holder = Player.Instance.GetComponentInChildren<PlayerWeapon>();
+			var icon = Equpment.Instance.GetComponentsInChildren<EqupmentFrame>().First( f => f.Full ).IconItem;
+
+			Equpment.Instance.DropItem( icon );
+			EngineHost.Frames( 2 );
+
+			Assert.True( pistol == null );
+			Assert.True( holder.UsedWeapon == null );
+			Assert.Equal( 0, holder.WeaponCount );
+			Assert.DoesNotContain( Equpment.Instance.GetComponentsInChildren<EqupmentFrame>(), f => f.Full );
+			var pickUp = Object.FindObjectsOfType<PickUpItem>().Single( p => ReferenceEquals( p.Item, icon.Item ) );
+			Assert.True( Vector3.Distance( pickUp.transform.position, Player.Instance.transform.position ) < 3f );
+			Assert.Equal( 8, ( (WeaponItem)pickUp.Item ).Ammo.Count );
+		}
+	
+		static GameObject Plate( Vector3 at, Vector3 size )
+		{
+			var go = new GameObject( "Plate" );
+			go.transform.position = at;
+			go.AddComponent<BoxCollider>().size = size;
+			go.AddComponent<Decorations.BallisticObject>();
+			return go;
+		}
+
+		[Fact]
+		public void ABulletPiercesAThinPlateHeadOnAndRicochetsOffAWallItGrazes()
+		{
+			NewGame();
+			var sniper = Wear( 9, false );
+			var plate = Plate( new Vector3( 0f, 1f, 3f ), new Vector3( 4f, 4f, 0.1f ) );
+			var behind = CombatTests.Enemy( new Vector3( 0f, 1f, 6f ), 100f );
+
+			Fire( sniper );
+			Assert.Equal( 100f - 90f * 0.5f, Get<float>( behind, "hp" ), 2 );
+			Object.Destroy( plate );
+			Object.Destroy( behind.gameObject );
+			EngineHost.Frames( 40 );
+
+			// Turned 80 degrees right: the shot grazes a long wall and bounces off it into an enemy on the far side.
+			Player.Instance.transform.rotation = Quaternion.Euler( 0f, 80f, 0f );
+			Plate( new Vector3( 10f, 1f, 2.05f ), new Vector3( 20f, 4f, 0.1f ) );
+			var aside = CombatTests.Enemy( new Vector3( 16f, 1f, 1.2f ), 100f );
+			Fire( sniper );
+			Assert.Equal( 100f - 90f * 0.3f, Get<float>( aside, "hp" ), 2 );
+		}
+	
+		// A prefab stand-in kept in the scene (inactive unless the game's code instantiates it as it is).
+		static GameObject Template( string name, bool active, params System.Type[] components )
+		{
+			var go = new GameObject( name, components );
+			go.transform.position = Vector3.down * 100f;
+			go.SetActive( active );
+			return go;
+		}
+
+		[Fact]
+		public void AShotLeavesItsImpactTracerPlasmaTrailAndASpentShell()
+		{
+			NewGame();
+			var pistol = WearPistol();
+			var enemy = CombatTests.Enemy( new Vector3( 0f, 1f, 6f ), 100f );
+			Set( enemy.gameObject.AddComponent<SFX.SFXHitManager>(), "impactEffect", Template( "Impact", true ) );
+			var shell = Get<AmmoShell>( pistol, "ammoShell" );
+			Set( shell, "prefab", Template( "Shell", true, typeof( Rigidbody ) ) );
+			Set( shell, "ejectSpawnPoint", pistol.transform.Find( "ShootingPlace" ) );
+			var effects = new GameObject( "Shot Effects" );
+			effects.SetActive( false );
+			effects.transform.SetParent( Player.Instance.transform, false );
+			var creator = effects.AddComponent<SFX.TracerCreator>();
+			Set( creator, "tracerPrefab", Template( "Tracer", false, typeof( SFX.Tracer ) ) );
+			var listener = effects.AddComponent<SFX.HitMakerListener>();
+			listener.OnShootEvent.AddListener( creator.CreateTracer );
+			Set( effects.AddComponent<PlasmaTrail>(), "effect", Template( "Plasma", false ) );
+			effects.SetActive( true );
+			EngineHost.Frames( 1 );
+
+			Fire( pistol );
+			EngineHost.Frames( 1 );
+
+			var impact = GameObject.Find( "Impact(Clone)" );
+			Assert.Equal( 5.5f, impact.transform.position.z, 2 );
+			Assert.Equal( Vector3.back, impact.transform.forward );
+			var plasma = GameObject.Find( "Plasma(Clone)" );
+			Assert.True( plasma.activeSelf );
+			Assert.Equal( 5.5f, plasma.transform.position.z, 2 );
+			var tracer = Object.FindObjectOfType<SFX.Tracer>();
+			Assert.True( tracer.transform.position.z > 0f && tracer.transform.parent == null );
+			var spent = GameObject.Find( "Shell(Clone)" );
+			Assert.True( spent.GetComponent<Rigidbody>().velocity.z > 0f );
+
+			EngineHost.Frames( 60 );
+			Assert.True( plasma == null && impact == null );
+			Assert.False( tracer.gameObject.activeSelf );
+			Assert.Same( creator.transform, tracer.transform.parent );
+		}
+	
+		[Fact]
+		public void TheCrosshairTakesTheWeaponsLookMarksWhatItAimsAtAndHidesWhileZoomed()
+		{
+			NewGame();
+			var pistol = WearPistol();
+			var hud = new GameObject( "Crosshair" );
+			hud.SetActive( false );
+			var image = hud.AddComponent<UnityEngine.UI.Image>();
+			image.sprite = Sprite.Create( new Texture2D( 1, 1 ), new Rect( 0, 0, 1, 1 ), Vector2.zero );
+			image.color = Color.white;
+			var mark = System.Activator.CreateInstance( typeof( Crosshair ).GetNestedType( "LayerSetup", System.Reflection.BindingFlags.NonPublic ) );
+			Set( mark, "layerName", "Water" );
+			Set( mark, "layerColor", Color.red );
+			var marks = System.Array.CreateInstance( mark.GetType(), 1 );
+			marks.SetValue( mark, 0 );
+			Set( hud.AddComponent<Crosshair>(), "layerView", marks );
+			hud.SetActive( true );
+			var look = new CrosshairSetup();
+			Set( look, "sprite", Sprite.Create( new Texture2D( 1, 1 ), new Rect( 0, 0, 1, 1 ), Vector2.zero ) );
+			Set( look, "size", new Vector2( 48f, 48f ) );
+			Set( pistol, "crosshairView", look );
+
+			Player.Instance.SwitchWeaponHideState();
+			EngineHost.Frames( 1 );
+			Exit<PutAwayStateHandler>( pistol );
+			EngineHost.Frames( 2 );
+			Player.Instance.SwitchWeaponHideState();
+			EngineHost.Frames( 2 );
+			Assert.Same( look.Sprite, image.sprite );
+			Assert.Equal( new Vector2( 48f, 48f ), image.rectTransform.sizeDelta );
+
+			var crate = new GameObject( "Crate" );
+			crate.layer = 4;
+			crate.transform.position = new Vector3( 0f, 1f, 5f );
+			crate.AddComponent<BoxCollider>().size = Vector3.one * 2f;
+			EngineHost.Frames( 1 );
+			Assert.Equal( Color.red, image.color );
+			crate.transform.position = new Vector3( 10f, 1f, 5f );
+			EngineHost.Frames( 1 );
+			Assert.Equal( Color.white, image.color );
+
+			Assert.True( Player.Instance.FPPlayer.Zoom.TryStart( true ) );
+			Assert.False( image.enabled );
+			Assert.True( Player.Instance.FPPlayer.Zoom.TryStop( true ) );
+			Assert.True( image.enabled );
+		}
+	
+		[Fact]
+		public void AQuickSlotKeyStopsTheReloadPutsTheWeaponAwayAndTakesThatSlotsWeapon()
+		{
+			NewGame();
+			var pistol = WearPistol();
+			var rifle = Wear( 3, false );
+			var holder = Player.Instance.GetComponentInChildren<PlayerWeapon>();
+			var wear = Player.Instance.FPPlayer.WearWeapon;
+			Assert.Equal( 1, rifle.WeaponItem.currentSlot );
+			Fire( pistol );
+			Assert.True( Player.Instance.FPPlayer.Reload.TryStart( true ) );
+
+			Assert.True( wear.TryStart( 1 ) );
+			Assert.False( Player.Instance.FPPlayer.Reload.Active );
+			Assert.False( wear.Active );
+			Assert.False( wear.TryStart( 0 ) );
+			EngineHost.Frames( 1 );
+			Exit<PutAwayStateHandler>( pistol );
+			EngineHost.Frames( 2 );
+
+			Assert.Same( rifle, holder.UsedWeapon );
+			Assert.True( rifle.gameObject.activeSelf );
+			Assert.False( pistol.gameObject.activeSelf );
+			Assert.Equal( "Ammo\n30/0", AmmoText().Replace( "\r", "" ) );
+			Assert.False( wear.TryStart( 1 ) );
+		}
 	}
 }
