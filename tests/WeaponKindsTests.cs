@@ -59,7 +59,7 @@ namespace Tests
 			Assert.False( Player.Instance.FPPlayer.Reload.Active );
 			Assert.Equal( "Ammo\n6/8", AmmoText().Replace( "\r", "" ) );
 		}
-	
+
 		[Fact]
 		public void TheMinigunFiresOnlyOnceItsBarrelsHaveSpunUpAndSpinsDownWhenReleased()
 		{
@@ -88,7 +88,7 @@ namespace Tests
 			Assert.True( minigun.Barrels.Speed < spinning );
 			Assert.Equal( 98, minigun.WeaponItem.Ammo.Count );
 		}
-	
+
 		[Fact]
 		public void TheRevolverDropsItsSpentRoundsAndLoadsRoundByRound()
 		{
@@ -102,26 +102,26 @@ namespace Tests
 
 			Assert.True( Player.Instance.FPPlayer.Reload.TryStart( true ) );
 			Assert.Equal( 2, animator.GetInteger( "Ammo to reload" ) );
-			Enter<ReloadStateHandler>( revolver, "Reload start" );
 			Enter<DropBullets>( revolver, "Reload start" );
 			EngineHost.Frames( 18 );
 			Assert.Equal( 8, cylinder.childCount );
 			Assert.False( cylinder.GetChild( 0 ).gameObject.activeSelf );
 			Assert.False( cylinder.GetChild( 1 ).gameObject.activeSelf );
 			Assert.True( cylinder.GetChild( 2 ).gameObject.activeSelf );
-			Exit<ReloadStateHandler>( revolver );
 			EngineHost.Frames( 35 );
 			Assert.Equal( 6, cylinder.childCount );
 
+			Enter<ReloadStateHandler>( revolver, "Insert round" );
 			Enter<ActivateBullet>( revolver, "Insert round" );
 			EngineHost.Frames( 8 );
+			Exit<ReloadStateHandler>( revolver );
 			Assert.True( cylinder.GetChild( 0 ).gameObject.activeSelf );
 			Assert.False( cylinder.GetChild( 1 ).gameObject.activeSelf );
 			Assert.Equal( 5, revolver.WeaponItem.Ammo.Count );
 			Assert.Equal( 23, revolver.PlayerAmmo.Count );
 			Assert.Equal( "Ammo\n5/23", AmmoText().Replace( "\r", "" ) );
 		}
-	
+
 		[Fact]
 		public void TheSniperScopeZoomsInStepsAndIsLaidAsideWhileTheBoltIsWorked()
 		{
@@ -130,6 +130,7 @@ namespace Tests
 			var camera = Player.Instance.FPCamera;
 			var view = Get<object>( UIManager.Instance, "sniperView" );
 			var scope = Get<UnityEngine.UI.Image>( view, "scope" );
+			var fieldOfView = camera.GetComponent<Camera>().fieldOfView;
 
 			Assert.True( Player.Instance.FPPlayer.Zoom.TryStart( true ) );
 			Enter<ZoomInStateHandler>( sniper, "Zoom in" );
@@ -138,6 +139,7 @@ namespace Tests
 			Assert.Equal( -5f, camera.ZoomOffset );
 			Get<UnityEngine.UI.Button>( view, "zoomX3" ).onClick.Invoke();
 			Assert.Equal( -15f, camera.ZoomOffset );
+			Assert.Equal( fieldOfView - 15f, camera.GetComponent<Camera>().fieldOfView, 3 );
 
 			Fire( sniper );
 			Assert.Equal( 4, sniper.WeaponItem.Ammo.Count );
@@ -153,7 +155,7 @@ namespace Tests
 			Assert.True( scope.enabled );
 			Assert.Equal( -5f, camera.ZoomOffset );
 		}
-	
+
 		[Fact]
 		public void TheCrossbowLoosesItsBoltAndLoadsTheNextFromTheInventory()
 		{
@@ -182,7 +184,7 @@ namespace Tests
 			Assert.False( Player.Instance.FPPlayer.Reload.Active );
 			Assert.DoesNotContain( Icons(), i => i.Item is AmmoItem );
 		}
-	
+
 		[Fact]
 		public void TheLightFlamerBurnsFuelWhileHeldAndItsFlameSetsAFlamableAlight()
 		{
@@ -207,7 +209,7 @@ namespace Tests
 			EngineHost.Frames( 30 );
 			Assert.Equal( 98, flamer.WeaponItem.Ammo.Count );
 		}
-	
+
 		[Fact]
 		public void DroppingTheWeaponInHandLeavesItsPickUpBesideThePlayer()
 		{
@@ -227,7 +229,7 @@ namespace Tests
 			Assert.True( Vector3.Distance( pickUp.transform.position, Player.Instance.transform.position ) < 3f );
 			Assert.Equal( 8, ( (WeaponItem)pickUp.Item ).Ammo.Count );
 		}
-	
+
 		static GameObject Plate( Vector3 at, Vector3 size )
 		{
 			var go = new GameObject( "Plate" );
@@ -258,7 +260,7 @@ namespace Tests
 			Fire( sniper );
 			Assert.Equal( 100f - 90f * 0.3f, Get<float>( aside, "hp" ), 2 );
 		}
-	
+
 		// A prefab stand-in kept in the scene (inactive unless the game's code instantiates it as it is).
 		static GameObject Template( string name, bool active, params System.Type[] components )
 		{
@@ -308,7 +310,7 @@ namespace Tests
 			Assert.False( tracer.gameObject.activeSelf );
 			Assert.Same( creator.transform, tracer.transform.parent );
 		}
-	
+
 		[Fact]
 		public void TheCrosshairTakesTheWeaponsLookMarksWhatItAimsAtAndHidesWhileZoomed()
 		{
@@ -355,7 +357,7 @@ namespace Tests
 			Assert.True( Player.Instance.FPPlayer.Zoom.TryStop( true ) );
 			Assert.True( image.enabled );
 		}
-	
+
 		[Fact]
 		public void AQuickSlotKeyStopsTheReloadPutsTheWeaponAwayAndTakesThatSlotsWeapon()
 		{
@@ -381,6 +383,86 @@ namespace Tests
 			Assert.False( pistol.gameObject.activeSelf );
 			Assert.Equal( "Ammo\n30/0", AmmoText().Replace( "\r", "" ) );
 			Assert.False( wear.TryStart( 1 ) );
+		}
+
+		[Fact]
+		public void AnEmptiedShotgunReloadsWhenItsFireStateEndsOnlyIfShellsAreAtHand()
+		{
+			NewGame();
+			var shotgun = (Shotgun)Wear( 6, false );
+			var animator = shotgun.GetComponent<Animator>();
+			shotgun.WeaponItem.Ammo.Count = 1;
+
+			Assert.True( Player.Instance.FPPlayer.Attack.TryStart( true ) );
+			Enter<FireStateHandler>( shotgun, "Fire" );
+			Assert.Equal( 0, shotgun.WeaponItem.Ammo.Count );
+			Assert.False( animator.GetBool( "Reload" ) );
+			Assert.False( Player.Instance.FPPlayer.Attack.Active );
+			Assert.False( Player.Instance.FPPlayer.Attack.TryStart( true ) );
+
+			InInventory( Item<AmmoItem>( 7 ) );
+			Exit<FireStateHandler>( shotgun );
+			Assert.True( Player.Instance.FPPlayer.Reload.Active );
+			Assert.True( animator.GetBool( "Reload" ) );
+			Assert.Equal( 6, animator.GetInteger( "Ammo to reload" ) );
+		}
+
+		[Fact]
+		public void ReleasingTheMinigunBeforeItsBarrelsAreUpFiresNothing()
+		{
+			NewGame();
+			var minigun = (MiniGun)Wear( 8, false );
+
+			Assert.True( Player.Instance.FPPlayer.Attack.TryStart( true ) );
+			EngineHost.Frames( 2 );
+			Player.Instance.FPPlayer.Attack.TryStop( true );
+			EngineHost.Frames( 10 );
+
+			Assert.False( minigun.Barrels.IsActive );
+			Assert.False( minigun.GetComponent<Animator>().GetBool( "Fire" ) );
+			Assert.Equal( 100, minigun.WeaponItem.Ammo.Count );
+		}
+
+		[Fact]
+		public void ALightFlamerRunDryGoesOutAndRefillsItsTankFromTheInventory()
+		{
+			NewGame();
+			InInventory( Item<AmmoItem>( 13 ) );
+			var flamer = (LightFlamer)Wear( 11, false );
+			var animator = flamer.GetComponent<Animator>();
+			var flame = flamer.GetComponentInChildren<ParticleSystem>();
+			flamer.WeaponItem.Ammo.Count = 2;
+
+			Assert.True( Player.Instance.FPPlayer.Attack.TryStart( true ) );
+			EngineHost.Frames( 20 );
+			Assert.Equal( 0, flamer.WeaponItem.Ammo.Count );
+			Assert.False( animator.GetBool( "Fire" ) );
+			Assert.False( flame.isPlaying );
+			Assert.True( animator.GetBool( "Reload" ) );
+
+			Enter<ReloadStateHandler>( flamer, "Reload" );
+			Exit<ReloadStateHandler>( flamer );
+			Assert.Equal( 100, flamer.WeaponItem.Ammo.Count );
+			Assert.DoesNotContain( Icons(), i => i.Item is AmmoItem );
+		}
+
+		[Fact]
+		public void ABulletPiercesNoMorePlatesThanItsWeaponAllowsAndAStrongPlateStopsIt()
+		{
+			NewGame();
+			var sniper = Wear( 9, false );
+			Plate( new Vector3( 0f, 1f, 3f ), new Vector3( 4f, 4f, 0.1f ) );
+			Plate( new Vector3( 0f, 1f, 4f ), new Vector3( 4f, 4f, 0.1f ) );
+			var enemy = CombatTests.Enemy( new Vector3( 0f, 1f, 6f ), 100f );
+			Fire( sniper );
+			Assert.Equal( 100f, Get<float>( enemy, "hp" ) );
+
+			Object.Destroy( GameObject.Find( "Plate" ) );
+			EngineHost.Frames( 40 );
+			Set( GameObject.Find( "Plate" ).GetComponent<Decorations.BallisticObject>(), "penetrationThreshold", 60f );
+			Fire( sniper );
+			Assert.Equal( 100f, Get<float>( enemy, "hp" ) );
+			Assert.Equal( 3, sniper.WeaponItem.Ammo.Count );
 		}
 	}
 }

@@ -20,12 +20,12 @@ public class FPCamera : FPStateComponent
         get { return transform; }
     }
 
-    // Degrees taken off the camera's field of view (scope zoom); reached gradually, or at once by SnapZoom.
+    // Degrees added to the camera's field of view (a scope's negative offset narrows it); reached gradually, or at once by SnapZoom.
     public float ZoomOffset { get; set; }
 
     float TargetFieldOfView
     {
-        get { return Mathf.Clamp(BaseFieldOfView - ZoomOffset, 1f, 179f); }
+        get { return Mathf.Clamp(BaseFieldOfView + ZoomOffset, 1f, 179f); }
     }
 
     float BaseFieldOfView
