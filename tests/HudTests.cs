@@ -268,4 +268,114 @@ namespace Tests
 			}
 		}
 	}
+
+	// The weapon HUD buttons as UIManager binds them (PlayerWeapon.Init), pressed as the player presses them.
+	public class HudWeaponButtonTests
+	{
+		static T Hud<T>( string field )
+		{
+			return WeaponTests.Get<T>( WeaponTests.Get<object>( UIManager.Instance, "playerWeapon" ), field );
+		}
+
+		static void Click( string button )
+		{
+			Hud<Button>( button ).OnPointerClick( new PointerEventData( EventSystem.current ) );
+			EngineHost.Frames( 2 );
+		}
+
+		static bool Shown( string button )
+		{
+			return Hud<Button>( button ).gameObject.activeSelf;
+		}
+
+		static GameObject Fire()
+		{
+			return Hud<UIManager.FireTrigger>( "fireTrigger" ).GameObject;
+		}
+
+		[Fact]
+		public void FireReloadAndZoomShowWithThePistolAndWorkFromTheHud()
+		{
+			WeaponTests.NewGame();
+			Assert.False( Fire().activeSelf );
+			Assert.False( Shown( "zoom" ) );
+			Assert.False( Shown( "reload" ) );
+
+			var pistol = WeaponTests.WearPistol();
+			Assert.True( Fire().activeSelf );
+			Assert.True( Shown( "zoom" ) );
+			Assert.False( Shown( "reload" ) );
+
+			var trigger = Fire().GetComponent<EventTrigger>();
+			trigger.OnPointerDown( new PointerEventData( EventSystem.current ) );
+			WeaponTests.Enter<FireStateHandler>( pistol, "Fire" );
+			trigger.OnPointerUp( new PointerEventData( EventSystem.current ) );
+			WeaponTests.Exit<FireStateHandler>( pistol );
+			Assert.Equal( 7, pistol.WeaponItem.Ammo.Count );
+			Assert.True( Shown( "reload" ) );
+
+			Click( "reload" );
+			Assert.True( Player.Instance.FPPlayer.Reload.Active );
+			WeaponTests.Enter<ReloadStateHandler>( pistol, "Reload" );
+			WeaponTests.Exit<ReloadStateHandler>( pistol );
+			Assert.Equal( 8, pistol.WeaponItem.Ammo.Count );
+			Assert.False( Shown( "reload" ) );
+
+			Click( "zoom" );
+			Assert.True( Player.Instance.FPPlayer.Zoom.Active );
+			Click( "zoom" );
+			Assert.False( Player.Instance.FPPlayer.Zoom.Active );
+		}
+
+		[Fact]
+		public void TheHideButtonPutsTheWeaponAndItsButtonsAwayAndBack()
+		{
+			WeaponTests.NewGame();
+			var pistol = WeaponTests.WearPistol();
+
+			Click( "hideWeapon" );
+			WeaponTests.Exit<PutAwayStateHandler>( pistol );
+			EngineHost.Frames( 2 );
+			Assert.True( pistol.InHideState );
+			Assert.False( Fire().activeSelf );
+			Assert.False( Shown( "zoom" ) );
+			Assert.False( Hud<Text>( "ammo" ).enabled );
+
+			Click( "hideWeapon" );
+			Assert.False( pistol.InHideState );
+			Assert.True( pistol.gameObject.activeSelf );
+			Assert.True( Fire().activeSelf );
+			Assert.True( Shown( "zoom" ) );
+			Assert.True( Hud<Text>( "ammo" ).enabled );
+		}
+
+		[Fact]
+		public void NextAndPreviousButtonsSwitchBetweenTheTwoSlotsUnlessTheBinocularsAreUp()
+		{
+			WeaponTests.NewGame();
+			var first = WeaponTests.WearPistol();
+			var second = WeaponTests.WearPistol( false );
+			var holder = Player.Instance.GetComponentInChildren<PlayerWeapon>();
+
+			Click( "nextWeapon" );
+			WeaponTests.Exit<PutAwayStateHandler>( first );
+			EngineHost.Frames( 2 );
+			Assert.Same( second, holder.UsedWeapon );
+
+			Click( "previosWeapon" );
+			WeaponTests.Exit<PutAwayStateHandler>( second );
+			EngineHost.Frames( 2 );
+			Assert.Same( first, holder.UsedWeapon );
+
+			Host.Click( "binocularsButton" );
+			EngineHost.Frames( 1 );
+			WeaponTests.Exit<PutAwayStateHandler>( first );
+			EngineHost.Frames( 2 );
+			Assert.False( Hud<Button>( "nextWeapon" ).interactable );
+			Assert.False( Fire().activeSelf );
+			Click( "nextWeapon" );
+			Assert.False( holder.ChangeWeaponNow );
+			Assert.Same( first, holder.UsedWeapon );
+		}
+	}
 }
