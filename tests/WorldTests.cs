@@ -39,6 +39,33 @@ namespace Tests
 			return go.AddComponent<T>();
 		}
 
+		// Job 9: the developer controller; Space frees the mouse, then a click on an interactable object starts its interaction.
+		[Fact]
+		public void TheDeveloperControllerClicksAnInteractableOnlyOnceSpaceFreesTheMouse()
+		{
+			Game.Start();
+			var character = Make<Character>( "Character", null, typeof( CharacterController ) );
+			var view = Make<Camera>( "View", character.transform );
+			view.gameObject.tag = "MainCamera";
+			Set( character, "viewCamera", view );
+			var note = Make<Interactables.InteractableObject>( "Note", null, typeof( BoxCollider ) );
+			note.transform.position = new Vector3( 0f, 0f, 5f );
+			note.transform.localScale = new Vector3( 50f, 500f, 1f );
+			int used = 0;
+			note.OnInteraction.AddListener( () => used++ );
+			var centre = new Vector3( Screen.width / 2f, Screen.height / 2f, 0f );
+
+			Input.HostMouseDown( 0, centre );
+			EngineHost.Frames( 2 );
+			Assert.Equal( 0, used );
+
+			Input.HostKeyDown( KeyCode.Space );
+			EngineHost.Frame();
+			Input.HostMouseDown( 0, centre );
+			EngineHost.Frames( 2 );
+			Assert.Equal( 1, used );
+		}
+
 		static AudioClip Clip( string name, float seconds = 0.5f )
 		{
 			return AudioClip.Create( name, (int)( seconds * 8000 ), 1, 8000, false );

@@ -1,11 +1,11 @@
-// An object the player can look at and use; using it raises OnInteraction.
+// An object the player can look at and use, or click with the developer controller; either raises OnInteraction.
 using Localization;
 using UnityEngine;
 using UnityEngine.Events;
 
 namespace Interactables
 {
-    public class InteractableObject : MonoBehaviour, InteractionObject
+    public class InteractableObject : MonoBehaviour, InteractionObject, IInteractable
     {
         [SerializeField]
         private LocalizedStringBundle m_name;
@@ -30,6 +30,11 @@ namespace Interactables
         }
 
         public void OnUse(Player player)
+        {
+            onInteraction.Invoke();
+        }
+
+        public void StartInteraction()
         {
             onInteraction.Invoke();
         }

@@ -1,5 +1,5 @@
 // Stand-in for Unity's Input with no device attached: nothing is pressed, no touches, a still gyroscope,
-// except the mouse presses and touches the host gives (HostMouseDown, HostTouches).
+// except the key and mouse presses and touches the host gives (HostKeyDown, HostMouseDown, HostTouches).
 namespace UnityEngine
 {
     public enum TouchPhase { Began = 0, Moved = 1, Stationary = 2, Ended = 3, Canceled = 4 }
@@ -35,6 +35,16 @@ namespace UnityEngine
             s_MouseDownFrame = Time.frameCount + 1;
         }
 
+        static int s_KeyDownFrame = -1;
+        static KeyCode s_KeyDown;
+
+        // Host side: the key pressed; GetKeyDown is true for it during the next frame.
+        public static void HostKeyDown(KeyCode key)
+        {
+            s_KeyDown = key;
+            s_KeyDownFrame = Time.frameCount + 1;
+        }
+
         static Touch[] s_Touches = new Touch[0];
 
         // Host side: the touches on the screen from now on (none after HostTouches()).
@@ -47,6 +57,7 @@ namespace UnityEngine
         {
             s_Touches = new Touch[0];
             s_MouseDownFrame = -1;
+            s_KeyDownFrame = -1;
             s_MousePosition = Vector3.zero;
         }
 
@@ -71,7 +82,7 @@ namespace UnityEngine
         public static bool GetButtonUp(string buttonName) { return false; }
         public static bool GetKey(KeyCode key) { return false; }
         public static bool GetKey(string name) { return false; }
-        public static bool GetKeyDown(KeyCode key) { return false; }
+        public static bool GetKeyDown(KeyCode key) { return key == s_KeyDown && Time.frameCount == s_KeyDownFrame; }
         public static bool GetKeyDown(string name) { return false; }
         public static bool GetKeyUp(KeyCode key) { return false; }
         public static bool GetKeyUp(string name) { return false; }
