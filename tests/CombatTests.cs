@@ -5,6 +5,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 using static Tests.WeaponTests;
+using static Tests.Inspector;
 
 namespace Tests
 {

@@ -6,6 +6,7 @@ using Interactables;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
+using static Tests.Inspector;
 
 namespace Tests
 {
@@ -13,28 +14,6 @@ namespace Tests
 	public class CraftingTests
 	{
 		const string Medkit = "drug_medkit", Bandage = "drug_bandage", Scrap = "garbage_scrap", Jacket = "armor_jacket";
-
-		static object Get( object o, string name )
-		{
-			for ( var t = o.GetType(); t != null; t = t.BaseType ) {
-				var f = t.GetField( name, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly );
-				if ( f != null )
-					return f.GetValue( o );
-			}
-			throw new System.MissingFieldException( name );
-		}
-
-		static void Set( object o, string name, object value )
-		{
-			for ( var t = o.GetType(); t != null; t = t.BaseType ) {
-				var f = t.GetField( name, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly );
-				if ( f != null ) {
-					f.SetValue( o, value );
-					return;
-				}
-			}
-			throw new System.MissingFieldException( name );
-		}
 
 		static GameObject Make( string name, Transform parent, params System.Type[] components )
 		{

@@ -11,6 +11,7 @@ using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
 using Xunit;
+using static Tests.Inspector;
 
 namespace Tests
 {
@@ -35,18 +36,6 @@ namespace Tests
 			go.SetActive( true );
 			EngineHost.Frames( 5 );
 			return npc;
-		}
-
-		internal static void Set( object target, string field, object value )
-		{
-			for ( var type = target.GetType(); type != null; type = type.BaseType ) {
-				var f = type.GetField( field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly );
-				if ( f != null ) {
-					f.SetValue( target, value );
-					return;
-				}
-			}
-			throw new ArgumentException( field );
 		}
 
 		internal static MainDialogueWindow Window()

@@ -50,4 +50,35 @@ namespace Tests
 			return root;
 		}
 	}
+
+	// Host's part: inspector values of scene objects, serialized fields found up the type's bases
+	// (an int given for an enum field is converted, as the inspector stores enums).
+	public static class Inspector
+	{
+		public static void Set( object target, string field, object value )
+		{
+			var f = Field( target, field );
+			f.SetValue( target, f.FieldType.IsEnum && value != null && !f.FieldType.IsInstanceOfType( value ) ? Enum.ToObject( f.FieldType, value ) : value );
+		}
+
+		public static object Get( object target, string field )
+		{
+			return Field( target, field ).GetValue( target );
+		}
+
+		public static T Get<T>( object target, string field )
+		{
+			return (T)Get( target, field );
+		}
+
+		static System.Reflection.FieldInfo Field( object target, string name )
+		{
+			for ( var type = target.GetType(); type != null; type = type.BaseType ) {
+				var f = type.GetField( name, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.DeclaredOnly );
+				if ( f != null )
+					return f;
+			}
+			throw new MissingFieldException( target.GetType().Name, name );
+		}
+	}
 }

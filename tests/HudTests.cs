@@ -274,7 +274,7 @@ namespace Tests
 	{
 		static T Hud<T>( string field )
 		{
-			return WeaponTests.Get<T>( WeaponTests.Get<object>( UIManager.Instance, "playerWeapon" ), field );
+			return Inspector.Get<T>( Inspector.Get<object>( UIManager.Instance, "playerWeapon" ), field );
 		}
 
 		static void Click( string button )

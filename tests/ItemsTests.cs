@@ -5,22 +5,13 @@ using Example;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
+using static Tests.Inspector;
 
 namespace Tests
 {
 	public class ItemsTests
 	{
 		const BindingFlags Flags = BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public;
-
-		static T Field<T>( object target, string name )
-		{
-			for ( var type = target.GetType(); type != null; type = type.BaseType ) {
-				var field = type.GetField( name, Flags | BindingFlags.DeclaredOnly );
-				if ( field != null )
-					return (T)field.GetValue( target );
-			}
-			return default( T );
-		}
 
 		static BaseItem Catalogue( string name )
 		{
@@ -43,7 +34,7 @@ namespace Tests
 
 		static CellHolder Grid( object holder )
 		{
-			return Field<CellHolder>( holder, "cellHolder" );
+			return Get<CellHolder>( holder, "cellHolder" );
 		}
 
 		static UIManager UI { get { return Object.FindObjectOfType<UIManager>(); } }
@@ -65,9 +56,9 @@ namespace Tests
 		// The how-many pop-up: slider to count, OK.
 		static void HowMany( int count )
 		{
-			var window = Field<PopUpHowMany>( UI, "howManyWindow" );
-			Field<Slider>( window, "m_slider" ).value = count;
-			Field<Button>( window, "confirmButton" ).onClick.Invoke();
+			var window = Get<PopUpHowMany>( UI, "howManyWindow" );
+			Get<Slider>( window, "m_slider" ).value = count;
+			Get<Button>( window, "confirmButton" ).onClick.Invoke();
 			EngineHost.Frames( 2 );
 		}
 
@@ -84,19 +75,19 @@ namespace Tests
 			Assert.Single( Inventory.Instance.Items );
 			Assert.Equal( WearState.Inventory, Icon( "food_bread" ).Item.wearState );
 			Assert.Equal( 0.3f, Inventory.Instance.Weight, 3 );
-			Assert.Equal( "0.3/70", Field<Text>( Inventory.Instance, "weight" ).text );
+			Assert.Equal( "0.3/70", Get<Text>( Inventory.Instance, "weight" ).text );
 		}
 
 		[Fact]
 		public void TheInventoryButtonOpensAndClosesUnlessAccessIsLockedOrTheBagIsOpen()
 		{
 			Game.NewGame();
-			var button = Field<Button>( Field<object>( UI, "inventoryButton" ), "button" );
+			var button = Get<Button>( Get<object>( UI, "inventoryButton" ), "button" );
 
 			button.onClick.Invoke();
 			Assert.True( Inventory.Instance.isActive );
 			Assert.True( Equpment.Instance.isActive );
-			Field<Button>( Equpment.Instance, "exitButton" ).onClick.Invoke();
+			Get<Button>( Equpment.Instance, "exitButton" ).onClick.Invoke();
 			Assert.False( Inventory.Instance.isActive );
 			Assert.False( Equpment.Instance.isActive );
 
@@ -122,7 +113,7 @@ namespace Tests
 
 			ammo.OnPointerClick( null );
 			Assert.Equal( new[] { "Drop" }, Actions() );
-			Assert.True( Field<ItemProperties>( UI, "propretiesWindow" ).isActive );
+			Assert.True( Get<ItemProperties>( UI, "propretiesWindow" ).isActive );
 			Press( "Drop" );
 			HowMany( 10 );
 
@@ -165,19 +156,19 @@ namespace Tests
 			Assert.Equal( new ItemSize( 0, 1 ), jackets[0].position );
 			Assert.Equal( new ItemSize( 3, 0 ), jackets[3].position );
 			Assert.Equal( new ItemSize( 12, 6 ), jackets[18].position );
-			Assert.Equal( 16, Field<int>( grid, "row" ) );
+			Assert.Equal( 16, Get<int>( grid, "row" ) );
 
 			PickUp( "armor_jacket" );
-			Assert.Equal( 32, Field<int>( grid, "row" ) );
+			Assert.Equal( 32, Get<int>( grid, "row" ) );
 			Assert.Equal( new ItemSize( 15, 0 ), grid.icons.Last().position );
-			Assert.Equal( "70.3/70", Field<Text>( Inventory.Instance, "weight" ).text );
+			Assert.Equal( "70.3/70", Get<Text>( Inventory.Instance, "weight" ).text );
 			Assert.False( Player.Instance.FPController.StateEnabled( "Stuck" ) );
 			PickUp( "armor_jacket" );
 			PickUp( "armor_jacket" );
 			Assert.False( Player.Instance.FPController.StateEnabled( "Stuck" ) );
 			PickUp( "armor_jacket" );
 			Assert.True( Player.Instance.FPController.StateEnabled( "Stuck" ) );
-			Assert.True( Field<Text>( UI, "overload" ).enabled );
+			Assert.True( Get<Text>( UI, "overload" ).enabled );
 		}
 
 		static Box LootBox( string items, IDKeyPair key = null )
@@ -217,13 +208,13 @@ namespace Tests
 			Press( "To the bag" );
 			Assert.Equal( WearState.Bag, bread.Item.wearState );
 
-			Field<Button>( Equpment.Instance, "exitButton" ).onClick.Invoke();
+			Get<Button>( Equpment.Instance, "exitButton" ).onClick.Invoke();
 			Assert.False( DropBag.Instance.isActive );
 			Assert.Equal( new[] { "ammo_9x18", "food_bread", "garbage_scrap" }, box.Items.Select( i => i.Name ).OrderBy( n => n ) );
 			Assert.Equal( 20, box.Items.Single( i => i.Name == "ammo_9x18" ).Count );
 
 			box.OnUse( Player.Instance );
-			Field<Button>( DropBag.Instance, "takeAll" ).onClick.Invoke();
+			Get<Button>( DropBag.Instance, "takeAll" ).onClick.Invoke();
 			Assert.Equal( 24, Inventory.Instance.Items.Single( i => i.Name == "ammo_9x18" ).Count );
 			Assert.Equal( 3, Inventory.Instance.Items.Count );
 		}
@@ -242,7 +233,7 @@ namespace Tests
 			Assert.Contains( "Wear", Actions() );
 			Press( "Wear" );
 			Assert.Equal( WearState.Player, jacket.Item.wearState );
-			Assert.Equal( "20", Field<Text>( Equpment.Instance, "armorText" ).text );
+			Assert.Equal( "20", Get<Text>( Equpment.Instance, "armorText" ).text );
 
 			dosimeter.OnPointerClick( null );
 			Press( "Wear" );
@@ -251,12 +242,12 @@ namespace Tests
 			Assert.Equal( Player.Instance.FPCamera.transform, worn.transform.parent );
 			Assert.Equal( 5f, worn.AmountPerSecond );
 			EngineHost.Frames( 30, 0.1f );
-			Assert.InRange( Field<float>( Player.Instance.RadiationHandler, "accumulatedRadiation" ), 14f, 16f );
+			Assert.InRange( Get<float>( Player.Instance.RadiationHandler, "accumulatedRadiation" ), 14f, 16f );
 
 			jacket.OnPointerClick( null );
 			Press( "Take off" );
 			Assert.Equal( WearState.Inventory, jacket.Item.wearState );
-			Assert.Equal( "0", Field<Text>( Equpment.Instance, "armorText" ).text );
+			Assert.Equal( "0", Get<Text>( Equpment.Instance, "armorText" ).text );
 			Assert.Equal( WearState.Inventory, dosimeter.Item.wearState );
 			Assert.True( worn == null );
 		}
@@ -275,7 +266,7 @@ namespace Tests
 
 			EventManager.Instance.UseSlot( 0 );
 			Assert.Equal( 1, antiradin.Item.Count );
-			Assert.InRange( Field<float>( Player.Instance.RadiationHandler, "accumulatedRadiation" ), 19f, 21f );
+			Assert.InRange( Get<float>( Player.Instance.RadiationHandler, "accumulatedRadiation" ), 19f, 21f );
 			EventManager.Instance.UseSlot( 1 );
 			Assert.Equal( 1, antiradin.Item.Count );
 			EventManager.Instance.UseSlot( 0 );
@@ -292,14 +283,14 @@ namespace Tests
 			UI.OnInventoryButtonClick();
 			medkit.OnPointerClick( null );
 
-			var window = Field<ItemProperties>( UI, "propretiesWindow" );
+			var window = Get<ItemProperties>( UI, "propretiesWindow" );
 			Assert.True( window.isActive );
-			Assert.Equal( "Medkit", Field<Text>( window, "itemName" ).text );
-			Assert.Equal( "Heals wounds, lowers radiation and toxins.", Field<Text>( window, "description" ).text );
-			Assert.Equal( "0.2 kg", Field<Text>( window, "weight" ).text );
-			Assert.Equal( "80 RU", Field<Text>( window, "price" ).text );
-			var lines = Field<System.Collections.Generic.List<ItemPropertiesLine>>( window, "lineHolder" )
-				.Select( l => Field<Text>( l, "text" ).text + "=" + Field<Text>( l, "count" ).text );
+			Assert.Equal( "Medkit", Get<Text>( window, "itemName" ).text );
+			Assert.Equal( "Heals wounds, lowers radiation and toxins.", Get<Text>( window, "description" ).text );
+			Assert.Equal( "0.2 kg", Get<Text>( window, "weight" ).text );
+			Assert.Equal( "80 RU", Get<Text>( window, "price" ).text );
+			var lines = Get<System.Collections.Generic.List<ItemPropertiesLine>>( window, "lineHolder" )
+				.Select( l => Get<Text>( l, "text" ).text + "=" + Get<Text>( l, "count" ).text );
 			Assert.Equal( new[] { "heal=50", "radiation=10", "time=2" }, lines );
 		}
 
@@ -313,10 +304,10 @@ namespace Tests
 			var grid = Grid( Inventory.Instance );
 
 			ammo.OnPointerClick( null );
-			var lit = Field<System.Collections.Generic.List<Transform>>( grid, "backlight" );
+			var lit = Get<System.Collections.Generic.List<Transform>>( grid, "backlight" );
 			Assert.Equal( 2, lit.Count );
 			Assert.Contains( lit, b => b.GetComponent<RectTransform>().anchoredPosition == pistol.GetComponent<RectTransform>().anchoredPosition );
-			Field<Button>( Field<ActionPopUp>( UI, "popUp" ), "close" ).onClick.Invoke();
+			Get<Button>( Get<ActionPopUp>( UI, "popUp" ), "close" ).onClick.Invoke();
 			Assert.Empty( lit );
 
 			pistol.OnPointerClick( null );
@@ -415,7 +406,7 @@ namespace Tests
 			Assert.Equal( new[] { "armor_helmet", "food_bread" }, Inventory.Instance.Items.Select( i => i.Name ).OrderBy( n => n ) );
 			Assert.Equal( new[] { "armor_helmet", "food_bread" }, Object.FindObjectsOfType<IconItem>().Select( i => i.Item.Name ).OrderBy( n => n ) );
 			Assert.Equal( WearState.Player, Icon( "armor_helmet" ).Item.wearState );
-			Assert.Equal( "10", Field<Text>( Equpment.Instance, "armorText" ).text );
+			Assert.Equal( "10", Get<Text>( Equpment.Instance, "armorText" ).text );
 			Assert.Equal( 1.5f, Inventory.Instance.Weight, 3 );
 		}
 
@@ -433,14 +424,14 @@ namespace Tests
 			UI.OnInventoryButtonClick();
 			helmet.OnPointerClick( null );
 			Press( "Wear" );
-			Assert.Equal( "10", Field<Text>( Equpment.Instance, "armorText" ).text );
+			Assert.Equal( "10", Get<Text>( Equpment.Instance, "armorText" ).text );
 
 			helmet.OnPointerClick( null );
 			Assert.Equal( new[] { "Drop", "Take off" }, Actions() );
 			Press( "Drop" );
 
 			Assert.True( helmet == null );
-			Assert.Equal( "0", Field<Text>( Equpment.Instance, "armorText" ).text );
+			Assert.Equal( "0", Get<Text>( Equpment.Instance, "armorText" ).text );
 			Assert.Equal( "armor_helmet", Object.FindObjectsOfType<PickUpItem>().Single().Item.Name );
 			Assert.Empty( Inventory.Instance.Items );
 			Assert.Equal( 0f, Inventory.Instance.Weight );

@@ -14,24 +14,13 @@ namespace Tests
 	{
 		public static T Set<T>( T target, string field, object value )
 		{
-			for ( var type = target.GetType(); type != null; type = type.BaseType ) {
-				var f = type.GetField( field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly );
-				if ( f != null ) {
-					f.SetValue( target, value );
-					return target;
-				}
-			}
-			throw new MissingFieldException( target.GetType().Name, field );
+			Inspector.Set( target, field, value );
+			return target;
 		}
 
 		public static object Get( object target, string field )
 		{
-			for ( var type = target.GetType(); type != null; type = type.BaseType ) {
-				var f = type.GetField( field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly );
-				if ( f != null )
-					return f.GetValue( target );
-			}
-			throw new MissingFieldException( target.GetType().Name, field );
+			return Inspector.Get( target, field );
 		}
 
 		public static GameObject Prefab( string name, params Type[] components )

@@ -4,6 +4,7 @@ using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
 using Xunit;
+using static Tests.Inspector;
 
 namespace Tests
 {
@@ -11,25 +12,6 @@ namespace Tests
 	// footsteps, cheats and options.
 	public class PlayerTests
 	{
-		// Host's part: an inspector value of a scene object.
-		internal static void Set( object target, string field, object value )
-		{
-			for ( var t = target.GetType(); t != null; t = t.BaseType ) {
-				var f = t.GetField( field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly );
-				if ( f != null ) { f.SetValue( target, value ); return; }
-			}
-			throw new System.MissingMemberException( target.GetType().Name, field );
-		}
-
-		internal static T Get<T>( object target, string field )
-		{
-			for ( var t = target.GetType(); t != null; t = t.BaseType ) {
-				var f = t.GetField( field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly );
-				if ( f != null ) return (T)f.GetValue( target );
-			}
-			throw new System.MissingMemberException( target.GetType().Name, field );
-		}
-
 		static Player P { get { return Player.Instance; } }
 
 		static void Hit( float damage )

@@ -21,7 +21,7 @@ namespace Tests
 			// the inventory's labels as its inspector holds them
 			JsonUtility.FromJsonOverwrite( "{\"bottomString\":{\"strings\":[{\"value\":\"{0}/{1}\"}]},\"moneyString\":{\"strings\":[{\"value\":\"{0}\"}]}}", Inventory.Instance );
 			var holder = new GameObject( "Quests" ).AddComponent<PlayerQuestsHolder>();
-			Blueprint.Set( holder, "questUpdateDelay", 0.1f );
+			Inspector.Set( holder, "questUpdateDelay", 0.1f );
 			EngineHost.Frames( 2 );
 			return holder;
 		}
@@ -130,23 +130,23 @@ namespace Tests
 			var holder = Level();
 			holder.StartQuest( Quest0 );
 			var description = new GameObject( "Description" ).AddComponent<CanvasGroup>().gameObject.AddComponent<QuestDescriptionPanel>();
-			Blueprint.Set( description, "questName", new GameObject( "Name" ).AddComponent<Text>() );
-			Blueprint.Set( description, "questDescription", new GameObject( "Text" ).AddComponent<Text>() );
-			Blueprint.Set( description, "onShow", new UnityEvent() );
-			Blueprint.Set( description, "onHide", new UnityEvent() );
+			Inspector.Set( description, "questName", new GameObject( "Name" ).AddComponent<Text>() );
+			Inspector.Set( description, "questDescription", new GameObject( "Text" ).AddComponent<Text>() );
+			Inspector.Set( description, "onShow", new UnityEvent() );
+			Inspector.Set( description, "onHide", new UnityEvent() );
 			var page = new GameObject( "Quests Page" ).AddComponent<QuestsPage>();
 			var item = new GameObject( "Quest Item" );
 			item.AddComponent<RectTransform>();
 			item.AddComponent<LayoutElement>().preferredHeight = 40f;
 			item.AddComponent<Button>();
-			Blueprint.Set( item.AddComponent<QuestPalmtopItem>(), "questName", item.AddComponent<Text>() );
+			Inspector.Set( item.AddComponent<QuestPalmtopItem>(), "questName", item.AddComponent<Text>() );
 			var log = new GameObject( "Active" );
 			log.transform.SetParent( page.transform, false );
 			log.AddComponent<RectTransform>();
 			log.AddComponent<VerticalLayoutGroup>().spacing = 5f;
 			log.SetActive( false );
 			var panel = log.AddComponent<QuestLogPanel>();
-			Blueprint.Set( panel, "questItemPrefab", item );
+			Inspector.Set( panel, "questItemPrefab", item );
 
 			log.SetActive( true );
 			EngineHost.Frame();
@@ -157,7 +157,7 @@ namespace Tests
 			Assert.Equal( "Bread for the camp", listed.GetComponent<Text>().text );
 			listed.GetComponent<Button>().onClick.Invoke();
 			Assert.True( description.IsVisible );
-			Assert.Equal( "Bring two loaves of bread to the camp.", ( (Text)Blueprint.Get( description, "questDescription" ) ).text );
+			Assert.Equal( "Bring two loaves of bread to the camp.", ( (Text)Inspector.Get( description, "questDescription" ) ).text );
 			Assert.False( page.gameObject.activeSelf );
 			description.Hide();
 			Assert.True( page.gameObject.activeSelf );
@@ -168,8 +168,8 @@ namespace Tests
 		{
 			Level();
 			var cook = new GameObject( "Cook" ).AddComponent<Tag>();
-			Blueprint.Set( cook, "objectTag", "Cook" );
-			Blueprint.Set( new GameObject( "Cook 2" ).AddComponent<Tag>(), "objectTag", "Cook" );
+			Inspector.Set( cook, "objectTag", "Cook" );
+			Inspector.Set( new GameObject( "Cook 2" ).AddComponent<Tag>(), "objectTag", "Cook" );
 			EngineHost.Frame();
 			var money = Player.Instance.Money;
 			var m = Blueprint.Machine<StateMachine>();

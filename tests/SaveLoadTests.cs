@@ -8,24 +8,13 @@ using UnityEngine;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using Xunit;
+using static Tests.Inspector;
 
 namespace Tests
 {
 	public class SaveLoadTests
 	{
 		const BindingFlags Fields = BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public;
-
-		static void Set( object target, string field, object value )
-		{
-			for ( var type = target.GetType(); type != null; type = type.BaseType ) {
-				var f = type.GetField( field, Fields | BindingFlags.DeclaredOnly );
-				if ( f != null ) {
-					f.SetValue( target, value );
-					return;
-				}
-			}
-			throw new System.MissingFieldException( target.GetType().Name, field );
-		}
 
 		// An object placed in the scene: its serialized fields are set before it wakes.
 		static GameObject Make( string name, params System.Type[] components )

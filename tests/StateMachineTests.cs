@@ -4,6 +4,7 @@ using GalteVel;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
+using static Tests.Inspector;
 
 namespace Tests
 {
@@ -11,24 +12,6 @@ namespace Tests
 	static class Blueprint
 	{
 		const BindingFlags Fields = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly;
-
-		public static void Set( object target, string field, object value )
-		{
-			for ( var type = target.GetType(); type != null; type = type.BaseType ) {
-				var info = type.GetField( field, Fields );
-				if ( info != null ) { info.SetValue( target, value ); return; }
-			}
-			throw new System.ArgumentException( field );
-		}
-
-		public static object Get( object target, string field )
-		{
-			for ( var type = target.GetType(); type != null; type = type.BaseType ) {
-				var info = type.GetField( field, Fields );
-				if ( info != null ) return info.GetValue( target );
-			}
-			throw new System.ArgumentException( field );
-		}
 
 		public static T Machine<T>() where T : StateMachine
 		{
@@ -156,7 +139,7 @@ namespace Tests
 			var owner = Blueprint.Owner( m );
 			var button = new GameObject( "Open" ).AddComponent<Button>();
 			var sender = button.gameObject.AddComponent<EventSender>();
-			Blueprint.Set( sender, "eventName", "Opened" );
+			Inspector.Set( sender, "eventName", "Opened" );
 			button.onClick.AddListener( sender.SendEvent );
 			EngineHost.Frames( 2 );
 
@@ -233,9 +216,9 @@ namespace Tests
 			var transition = (ConditionalTransition)node.NodeExitBehaviour.GetSatisfiedTransition();
 			System.Func<System.Type, Variable, Variable, bool> holds = ( type, x, y ) => {
 				var condition = (Condition)m.CreateStateMachineObject( type );
-				Blueprint.Set( condition, "variableA", x );
-				Blueprint.Set( condition, "variableB", y );
-				( (List<Condition>)Blueprint.Get( transition, "conditions" ) ).Add( condition );
+				Inspector.Set( condition, "variableA", x );
+				Inspector.Set( condition, "variableB", y );
+				( (List<Condition>)Inspector.Get( transition, "conditions" ) ).Add( condition );
 				return condition.IsSatisfied;
 			};
 

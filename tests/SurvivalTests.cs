@@ -3,6 +3,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 using static Tests.PlayerTests;
+using static Tests.Inspector;
 
 namespace Tests
 {

@@ -7,21 +7,12 @@ using UnityEngine;
 using Object = UnityEngine.Object;
 using UnityEngine.UI;
 using Xunit;
+using static Tests.Inspector;
 
 namespace Tests
 {
 	public class TradeTests
 	{
-		static T Get<T>( object target, string field )
-		{
-			for ( var type = target.GetType(); type != null; type = type.BaseType ) {
-				var f = type.GetField( field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly );
-				if ( f != null )
-					return (T)f.GetValue( target );
-			}
-			throw new System.ArgumentException( field );
-		}
-
 		// A new game. The engine's reset drops the earlier games' players and traders without disabling them, so
 		// the shop's static deal event is cleared of their handlers first.
 		static void NewGame()

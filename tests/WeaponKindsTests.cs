@@ -5,6 +5,7 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 using static Tests.WeaponTests;
+using static Tests.Inspector;
 
 namespace Tests
 {

@@ -5,30 +5,13 @@ using System.Reflection;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
+using static Tests.Inspector;
 
 namespace Tests
 {
 	public class WeaponTests
 	{
 		// Scene part ---------------------------------------------------------------------------------
-
-		internal static void Set( object target, string field, object value )
-		{
-			for ( var t = target.GetType(); t != null; t = t.BaseType ) {
-				var f = t.GetField( field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly );
-				if ( f != null ) { f.SetValue( target, value ); return; }
-			}
-			throw new System.MissingFieldException( field );
-		}
-
-		internal static T Get<T>( object target, string field )
-		{
-			for ( var t = target.GetType(); t != null; t = t.BaseType ) {
-				var f = t.GetField( field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly );
-				if ( f != null ) return (T)f.GetValue( target );
-			}
-			throw new System.MissingFieldException( field );
-		}
 
 		// A new game; the player's bullets hit every layer but Ignore Raycast (the level's HitMaker setting).
 		internal static void NewGame()

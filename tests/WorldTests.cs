@@ -10,6 +10,7 @@ using UnityEngine;
 using UnityEngine.Audio;
 using UnityEngine.UI;
 using Xunit;
+using static Tests.Inspector;
 
 namespace Tests
 {
@@ -17,18 +18,6 @@ namespace Tests
 	// player or the engine starts them.
 	public class WorldTests
 	{
-		static void Set( object o, string name, object value )
-		{
-			for ( var t = o.GetType(); t != null; t = t.BaseType ) {
-				var f = t.GetField( name, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly );
-				if ( f != null ) {
-					f.SetValue( o, f.FieldType.IsEnum ? System.Enum.ToObject( f.FieldType, value ) : value );
-					return;
-				}
-			}
-			throw new System.MissingFieldException( name );
-		}
-
 		static T Make<T>( string name, Transform parent = null, params System.Type[] before ) where T : Component
 		{
 			var go = new GameObject( name );
