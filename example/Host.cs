@@ -29,19 +29,34 @@ namespace Example
 
 			EngineHost.AssetsPath = AssetsPath;
 			EngineHost.Reset( Path.Combine( root, "persistent" ), dataPath );
-			// A fresh process: the game's static event hub keeps no listener of an earlier run's destroyed objects
-			// and no frozen input.
+			// A fresh process: no frozen input, and the game's static hubs forget the listeners of the last
+			// run's objects (destroyed by the reset, some of them before they could unsubscribe).
 			typeof( EventManager ).GetField( "isInputFreezed", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic ).SetValue( EventManager.Instance, false );
-			foreach ( var field in typeof( EventManager ).GetFields( System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic ) ) {
-				var handlers = field.GetValue( EventManager.Instance ) as System.Delegate;
-				if ( handlers != null )
-					foreach ( var handler in handlers.GetInvocationList() )
-						if ( handler.Target is Object && (Object)handler.Target == null )
-							field.SetValue( EventManager.Instance, System.Delegate.Remove( (System.Delegate)field.GetValue( EventManager.Instance ), handler ) );
-			}
+			DropDestroyedListeners( EventManager.Instance );
+			DropDestroyedListeners( SceneLoadManager.Instance );
+			DropDestroyedListeners( typeof( Inventory ) );
+			DropDestroyedListeners( typeof( Window ) );
 			EngineHost.SceneBuilder = Scenes.Build;
 			SceneManager.LoadScene( firstScene );
 			EngineHost.Frames( 2 );
+		}
+
+		// A Type as the hub: that class's static events.
+		static void DropDestroyedListeners( object hub )
+		{
+			var type = hub as System.Type;
+			if ( type != null )
+				hub = null;
+			foreach ( var field in ( type ?? hub.GetType() ).GetFields( ( type != null ? System.Reflection.BindingFlags.Static : System.Reflection.BindingFlags.Instance ) | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic ) ) {
+				var listeners = field.GetValue( hub ) as System.Delegate;
+				if ( listeners == null )
+					continue;
+				System.Delegate kept = null;
+				foreach ( var listener in listeners.GetInvocationList() )
+					if ( !( listener.Target is Object ) || (Object)listener.Target != null )
+						kept = System.Delegate.Combine( kept, listener );
+				field.SetValue( hub, kept );
+			}
 		}
 
 		// A click on the named button, as the UI's event system would deliver it.

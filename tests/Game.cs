@@ -14,31 +14,7 @@ namespace Tests
 		{
 			var root = Path.Combine( Path.GetTempPath(), "survival-tests", Guid.NewGuid().ToString( "N" ) );
 			Host.Start( root, firstScene );
-			DropDestroyedListeners( EventManager.Instance );
-			DropDestroyedListeners( SceneLoadManager.Instance );
-			DropDestroyedListeners( typeof( Inventory ) );
-			DropDestroyedListeners( typeof( Window ) );
 			return root;
-		}
-
-		// A fresh game is a fresh process: the game's static hubs forget the listeners of the last
-		// game's objects (destroyed by the reset, some of them before they could unsubscribe). A Type
-		// as the hub: that class's static events.
-		static void DropDestroyedListeners( object hub )
-		{
-			var type = hub as Type;
-			if ( type != null )
-				hub = null;
-			foreach ( var field in ( type ?? hub.GetType() ).GetFields( ( type != null ? System.Reflection.BindingFlags.Static : System.Reflection.BindingFlags.Instance ) | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic ) ) {
-				var listeners = field.GetValue( hub ) as Delegate;
-				if ( listeners == null )
-					continue;
-				Delegate kept = null;
-				foreach ( var listener in listeners.GetInvocationList() )
-					if ( !( listener.Target is UnityEngine.Object ) || (UnityEngine.Object)listener.Target != null )
-						kept = Delegate.Combine( kept, listener );
-				field.SetValue( hub, kept );
-			}
 		}
 
 		// From the main menu's New Game button to the booted level.

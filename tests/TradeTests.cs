@@ -13,14 +13,6 @@ namespace Tests
 {
 	public class TradeTests
 	{
-		// A new game. The engine's reset drops the earlier games' players and traders without disabling them, so
-		// the shop's static deal event is cleared of their handlers first.
-		static void NewGame()
-		{
-			typeof( Window ).GetField( "OnShopAction", BindingFlags.Static | BindingFlags.NonPublic ).SetValue( null, null );
-			Game.NewGame();
-		}
-
 		static Window Shop( string side )
 		{
 			return Get<Window>( UIManager.Instance, side );
@@ -44,7 +36,7 @@ namespace Tests
 
 		static NPC OpenShop( float playerMoney, float traderMoney = 500f )
 		{
-			NewGame();
+			Game.NewGame();
 			var npc = DialogueTests.Trader( null, traderMoney );
 			Player.Instance.Money = playerMoney;
 			npc.OnUse( Player.Instance );
@@ -75,7 +67,7 @@ namespace Tests
 			[Fact]
 		public void SellingIsPaidByTheTraderAndBeyondHisMoneyTheForceSellTakesAllHeHas()
 		{
-			NewGame();
+			Game.NewGame();
 			foreach ( var name in new[] { "food_bread", "drug_medkit" } )
 				Inventory.Instance.CreateIcon( SQLite.Instance.GetAllItems( true ).First( x => x.Name == name ) );
 			var npc = DialogueTests.Trader( null, 50f );
@@ -126,7 +118,7 @@ namespace Tests
 		[Fact]
 		public void TradingFromTheDialogueHidesItUntilTheShopCloses()
 		{
-			NewGame();
+			Game.NewGame();
 			var npc = DialogueTests.Trader();
 			npc.OnUse( Player.Instance );
 			EngineHost.Frames( 2 );
@@ -149,7 +141,7 @@ namespace Tests
 		[Fact]
 		public void MoneyMarkupDialogueAndRestockTimeAreSavedAndLoaded()
 		{
-			NewGame();
+			Game.NewGame();
 			var npc = DialogueTests.Trader( "Dialogues/TraderRegular" );
 			npc.OnUse( Player.Instance );
 			EngineHost.Frames( 2 );
