@@ -35,6 +35,6 @@ public class AddItemToInventory : Action, IOnEnterHandler
             return;
         }
 
-        Inventory.Instance.CreateIcon(itemWithPrefabName, true);
+        Inventory.Instance.CreateIcon(itemWithPrefabName.Copy(), true);
     }
 }

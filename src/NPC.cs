@@ -207,6 +207,10 @@ public class NPC : ItemHolder, IStateMachineOwner, InteractionObject, IInteracti
 	void UnsubscribeFromShop()
 	{
 		isTrading = false;
+		if (!runtimeDialogue)
+		{
+			EventManager.Instance.FreezeInput(false);
+		}
 		EventManager.Instance.OnCloseShop -= UnsubscribeFromShop;
 		Window.OnShopAction -= Window_OnShopAction;
 		AudioManager.Instance.PlaySound(m_closeSound);

@@ -27,7 +27,7 @@ public class SleepPanel : MonoBehaviour
     [SerializeField]
     private Text timeText;
 
-    private float timeToSleep = 1.0f;
+    private float timeToSleep = (float)TimeCounter.SecondsInHour;
 
     private bool stopSleep;
 

@@ -76,7 +76,7 @@ public class Watch : MonoBehaviour
         float mflag = sflag - flag;
         int mins = Mathf.FloorToInt(mflag * 60);
 
-        bool hasPM = (flag == 12 && mins > 0) || flag > 12;
+        bool hasPM = flag >= 12;
 
         if (flag > 12)
             flag -= 12;

@@ -132,24 +132,27 @@ namespace Tests
 			Game.NewGame();
 			var binoculars = UIManager.Instance.Binoculars;
 			var camera = Camera.main;
-			camera.fieldOfView = 30f;
 
 			Host.Click( "binocularsButton" );
 			EngineHost.Frames( 2 );
 			Assert.True( binoculars.isActive );
 			Assert.True( Player.Instance.FPPlayer.Binoculars.Active );
+			Assert.Equal( 30f, camera.fieldOfView );
 
 			for ( int i = 0; i < 10; i++ )
 				Host.Click( "zoomIn" );
-			Assert.Equal( 10f, camera.fieldOfView );
+			EngineHost.Frames( 10 );
+			Assert.Equal( 5f, camera.fieldOfView );
 			for ( int i = 0; i < 10; i++ )
 				Host.Click( "zoomOut" );
+			EngineHost.Frames( 10 );
 			Assert.Equal( 30f, camera.fieldOfView );
 
 			Host.Click( "binocularsButton" );
 			EngineHost.Frames( 2 );
 			Assert.False( binoculars.isActive );
 			Assert.False( Player.Instance.FPPlayer.Binoculars.Active );
+			Assert.Equal( 60f, camera.fieldOfView );
 		}
 
 		[Fact]
@@ -375,6 +378,27 @@ namespace Tests
 			Assert.False( Fire().activeSelf );
 			Click( "nextWeapon" );
 			Assert.False( holder.ChangeWeaponNow );
+			Assert.Same( first, holder.UsedWeapon );
+		}
+
+		[Fact]
+		public void TheNumberKeysWearTheWeaponOfTheirHandSlot()
+		{
+			WeaponTests.NewGame();
+			var first = WeaponTests.WearPistol();
+			var second = WeaponTests.WearPistol( false );
+			var holder = Player.Instance.GetComponentInChildren<PlayerWeapon>();
+
+			Input.HostKeyDown( KeyCode.Alpha2 );
+			EngineHost.Frame();
+			WeaponTests.Exit<PutAwayStateHandler>( first );
+			EngineHost.Frames( 2 );
+			Assert.Same( second, holder.UsedWeapon );
+
+			Input.HostKeyDown( KeyCode.Alpha1 );
+			EngineHost.Frame();
+			WeaponTests.Exit<PutAwayStateHandler>( second );
+			EngineHost.Frames( 2 );
 			Assert.Same( first, holder.UsedWeapon );
 		}
 	}

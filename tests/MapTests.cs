@@ -10,8 +10,8 @@ namespace Tests
 {
 	public class MapTests
 	{
-		const string VillagePath = "Assets/Scenes/" + Scenes.Location + ".unity";
-		const string Gate = Scenes.LocationEntry;
+		internal const string VillagePath = "Assets/Scenes/" + Scenes.Location + ".unity";
+		internal const string Gate = Scenes.LocationEntry;
 
 		// The global map's objects: the clock, an event system, the map character (agent, animator, night light)
 		// and the ground it walks on (layer 8).
@@ -31,7 +31,7 @@ namespace Tests
 			return character;
 		}
 
-		static GlobalMapEntryPoint EntryPoint( Vector3 position, bool openByDefault = true )
+		internal static GlobalMapEntryPoint EntryPoint( Vector3 position, bool openByDefault = true )
 		{
 			var entry = new GameObject( "Village Entry" );
 			entry.transform.position = position;

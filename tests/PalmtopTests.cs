@@ -187,16 +187,19 @@ namespace Tests
 			EngineHost.Frames( 3 );
 			Assert.Matches( "^09:3. AM$", watch.GetComponent<Text>().text );
 
-			clock.AddTimeAmount( 4 * 3600 );
+			clock.AddTimeAmount( ( 0.5 - clock.NormalizedTimeOfDay ) * TimeCounter.SecondsInDay + 1 );
+			EngineHost.Frame();
+			Assert.Equal( "12:00 PM", watch.GetComponent<Text>().text );
+			clock.AddTimeAmount( 3600 );
 			Localization.LocalizationManager.CurrentLanguage = SystemLanguage.Russian;
 			try {
 				EngineHost.Frame();
-				Assert.Matches( "^13:3.$", watch.GetComponent<Text>().text );
+				Assert.Equal( "13:00", watch.GetComponent<Text>().text );
 			} finally {
 				Localization.LocalizationManager.CurrentLanguage = SystemLanguage.English;
 			}
 			EngineHost.Frame();
-			Assert.Matches( "^01:3. PM$", watch.GetComponent<Text>().text );
+			Assert.Equal( "01:00 PM", watch.GetComponent<Text>().text );
 		}
 
 		static SleepPanel SleepPanel( out Slider slider )
@@ -244,6 +247,24 @@ namespace Tests
 			Assert.True( ended );
 			Assert.True( panel == null );
 			Assert.False( EventManager.Instance.IsInputFreezed );
+		}
+
+		[Fact]
+		public void TheUntouchedPanelSleepsTheHourItShows()
+		{
+			Game.NewGame();
+			var clock = UiScene.Clock();
+			Slider slider;
+			var panel = SleepPanel( out slider );
+			EngineHost.Frame();
+			Assert.StartsWith( "10:3", ( (Watch)UiScene.Get( panel, "targetTimeWatch" ) ).GetComponent<Text>().text );
+			var before = clock.HoursSinceStart;
+
+			Host.Click( "sleepButton" );
+			EngineHost.Frames( 100 );
+
+			Assert.InRange( clock.HoursSinceStart - before, 1.0, 1.5 );
+			Assert.True( panel == null );
 		}
 
 		[Fact]

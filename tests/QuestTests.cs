@@ -183,8 +183,10 @@ namespace Tests
 			Blueprint.Act<FindObjectWithQuestTag>( node, "tag", tag, "target", found );
 			Blueprint.Act<GetObjectsWithQuestTagCount>( node, "tag", tag, "target", count );
 			Blueprint.Act<AddItemToInventory>( node, "prefabName", bread );
+			Blueprint.Act<RemoveItemFromInventory>( node, "prefabName", bread );
+			Blueprint.Act<AddItemToInventory>( node, "prefabName", bread );
 			Blueprint.Act<ChangeMoney>( node, "action", ChangeMoney.MoneyActionType.RemoveMoney, "moneyAmount", ten );
-			Blueprint.Act<ChangeLocationState>( node, "locationID", "Village" );
+			Blueprint.Act<ChangeLocationState>( node, "locationID", MapTests.VillagePath + MapTests.Gate, "state", false );
 			var owner = Blueprint.Owner( m );
 
 			EngineHost.Frames( 2 );
@@ -194,9 +196,11 @@ namespace Tests
 			Assert.Equal( 2, Blueprint.In( clone, count ).IntegerValue );
 			Assert.Equal( 1, Bread );
 			Assert.Equal( money - 10f, Player.Instance.Money );
-			Assert.False( PlayerSaveManager.HasKey( GlobalMapLocation.Key + "Village" ) );
+			Assert.False( PlayerSaveManager.HasKey( MapTests.VillagePath + MapTests.Gate ) );
 			Save();
-			Assert.True( PlayerSaveManager.LoadSave<bool>( GlobalMapLocation.Key + "Village" ) );
+			var village = MapTests.EntryPoint( Vector3.zero );
+			EngineHost.Frames( 2 );
+			Assert.False( village.IsOpen );
 		}
 
 		[Fact]

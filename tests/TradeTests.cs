@@ -61,6 +61,7 @@ namespace Tests
 			UIManager.Instance.OnEqupmentExitClick();
 			EngineHost.Frames( 2 );
 			Assert.False( UIManager.Instance.ShopActive );
+			Assert.False( EventManager.Instance.IsInputFreezed );
 			Assert.Contains( Inventory.Instance.GetIcons(), x => x.Item.Name == "food_bread" );
 			Assert.Equal( new[] { "drug_medkit" }, npc.Items.Select( x => x.Name ) );
 		}

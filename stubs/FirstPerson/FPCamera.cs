@@ -12,6 +12,7 @@ public class FPCamera : FPStateComponent
     [NonSerialized] public Action BobStepCallback;
 
     float baseFieldOfView = -1f;
+    bool binocular;
     float stepDistance;
     Vector2 force2; // recoil/shake force, decays back to zero
 
@@ -90,10 +91,21 @@ public class FPCamera : FPStateComponent
         SnapZoom();
     }
 
+    // The "Binocular" state opens the view at the binoculars' start zoom and leaves the field of view to the game; its end gives the camera's own view back.
+    protected override void OnStatesChanged()
+    {
+        Camera cam = GetComponent<Camera>();
+        if (cam == null || binocular == StateEnabled("Binocular"))
+            return;
+        float own = TargetFieldOfView;
+        binocular = !binocular;
+        cam.fieldOfView = binocular ? 30f : own;
+    }
+
     void Update()
     {
         Camera cam = GetComponent<Camera>();
-        if (cam != null)
+        if (cam != null && !binocular)
             cam.fieldOfView = Mathf.MoveTowards(cam.fieldOfView, TargetFieldOfView, ZoomSpeed * BaseFieldOfView * Time.deltaTime);
 
         force2 = Vector2.Lerp(force2, Vector2.zero, Mathf.Clamp01(RecoilRecovery * Time.deltaTime));

@@ -35,6 +35,13 @@ public class FPInputMobile : FPStateComponent
 
     void Update()
     {
+        // The number keys 1 and 2 wear the weapon of the hand slot 0 or 1.
+        FPPlayerEventHandler player = GetComponentInParent<FPPlayerEventHandler>();
+        for (int slot = 0; slot < 2 && allowGameplayInput && player != null; slot++)
+        {
+            if (Input.GetKeyDown(KeyCode.Alpha1 + slot))
+                player.WearWeapon.TryStart(slot);
+        }
         if (!allowGameplayInput || InputMobile.LookAxisCallback == null)
             return;
         FPController controller = GetComponentInParent<FPController>();
