@@ -29,9 +29,10 @@ namespace Example
 
 			EngineHost.AssetsPath = AssetsPath;
 			EngineHost.Reset( Path.Combine( root, "persistent" ), dataPath );
-			// A fresh process: no frozen input, and the game's static hubs forget the listeners of the last
+			// A fresh process: no frozen input, no save read yet, and the game's static hubs forget the listeners of the last
 			// run's objects (destroyed by the reset, some of them before they could unsubscribe).
 			typeof( EventManager ).GetField( "isInputFreezed", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic ).SetValue( EventManager.Instance, false );
+			typeof( PlayerSaveManager ).GetField( "loadedPath", System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic ).SetValue( null, null );
 			DropDestroyedListeners( EventManager.Instance );
 			DropDestroyedListeners( SceneLoadManager.Instance );
 			DropDestroyedListeners( typeof( Inventory ) );

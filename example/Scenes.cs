@@ -62,10 +62,10 @@ namespace Example
 		// player with the first-person package's parts, then the HUD that binds the player.
 		static void BuildLevel()
 		{
-			// The application manager is the first level's and kept across loads (a later load holds no second one).
+			// The application manager is the first level's and kept across loads (a later load holds no second one),
+			// with the item database under it: the slot databases are prepared once, not again while a load goes on.
 			if ( UnityEngine.Object.FindObjectOfType<ApplicationManager>() == null )
-				Wiring.Create( "Application Manager", null, typeof( ApplicationManager ) );
-			Wiring.Create( "Item Database", null, typeof( ItemDatabase ) );
+				Wiring.Create( "Item Database", Wiring.Create( "Application Manager", null, typeof( ApplicationManager ) ).transform, typeof( ItemDatabase ) );
 			Wiring.Create( "Audio Manager", null, typeof( AudioManager ) );
 			Wiring.Create( "Time Counter", null, typeof( TimeCounter ) );
 			Wiring.Create( "Cheat Manager", null, typeof( CheatManager ) );

@@ -15,6 +15,9 @@ public class ItemDatabase : Singleton<ItemDatabase>
 
 	private static int saveCount = 3;
 
+	// Whether the bundle differs from data.db, decided in the slot-0 pass (which replaces data.db) for every slot.
+	private bool bundleChanged;
+
 	public string ConnectionString {
 		get {
 			string dbName = string.IsNullOrEmpty( ApplicationManager.SaveName )
@@ -113,7 +116,10 @@ public class ItemDatabase : Singleton<ItemDatabase>
 			if ( File.Exists( dataPath ) ) {
 				var dbhash = GetMD5( www.bytes );
 				var dataHash = GetMD5( dataPath );
-				if ( !dbhash.Equals( dataHash ) ) {
+				if ( index == 0 ) {
+					bundleChanged = !dbhash.Equals( dataHash );
+				}
+				if ( bundleChanged ) {
 					File.Delete( dataPath );
 					File.WriteAllBytes( dataPath, www.bytes );
 					if ( File.Exists( savePath ) ) {

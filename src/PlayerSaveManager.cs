@@ -1,4 +1,4 @@
-// Keeps the game's saves: the game's values, read from a slot's file (slot = ApplicationManager.SaveName) when the game first asks or on Reload, changed in memory by AddSave and written by WriteSave to the current slot's file, one file per slot under persistentDataPath/saves/, and slot-independent settings written at once to their own file. Each value is stored field by field with BinaryFormatter (Unity vectors through surrogates) as its own block, so a stored value is a snapshot.
+// Keeps the game's saves: the game's values, read from a slot's file (slot = ApplicationManager.SaveName) when the game first asks or on Reload, changed in memory by AddSave and written by WriteSave to the current slot's file, one file per slot in the game's save folder (ItemDatabase.saveFolder), and slot-independent settings written at once to their own file. Each value is stored field by field with BinaryFormatter (Unity vectors through surrogates) as its own block, so a stored value is a snapshot.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -8,7 +8,7 @@ using UnityEngine;
 
 public static class PlayerSaveManager
 {
-	private const string saveFolder = "saves";
+	private const string saveFolder = ItemDatabase.saveFolder;
 	private const string saveExtension = ".sav";
 	private const string settingsFileName = "settings.sav";
 

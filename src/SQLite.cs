@@ -608,7 +608,7 @@ public class SQLite
 			connection.Close();
 		}
 
-		return itemArray == null ? null : items;
+		return itemArray == null && !isBoxExists ? null : items;
 	}
 
 	public void ClearSavedData(string connectionString)

@@ -168,11 +168,11 @@ public class SceneLoadManager
         // 일정 시간 대기 (페이드 인이 제대로 적용되기 위함)
         yield return new WaitForSeconds(Time.unscaledDeltaTime);
 
+        ApplicationManager.CurrentSaveIndex = 0;
         yield return new ItemHolderSaveHandler().Save();
 
         yield return PickUpManager.Instance.RemovePickUpItems(loadedSceneName);
 
-        ApplicationManager.CurrentSaveIndex = 0;
         EventManager.Instance.SaveGame();
 
         Player.Instance.FPController.SetPosition(Player.Instance.transform.position + Vector3.up * 9999);

@@ -19,7 +19,7 @@ namespace Tests
 		}
 
 		// The player interacts with a world item of the catalogue; returns its inventory icon.
-		static IconItem PickUp( string name )
+		internal static IconItem PickUp( string name )
 		{
 			var pickUp = PickUpManager.Instance.GetPickUp( Catalogue( name ) );
 			pickUp.OnUse( Player.Instance );
@@ -408,6 +408,26 @@ namespace Tests
 			Assert.Equal( WearState.Player, Icon( "armor_helmet" ).Item.wearState );
 			Assert.Equal( "10", Get<Text>( Equpment.Instance, "armorText" ).text );
 			Assert.Equal( 1.5f, Inventory.Instance.Weight, 3 );
+		}
+
+		// Job 30: a loot box the player emptied stays empty after a save and a restart.
+		[Fact]
+		public void ALootBoxEmptiedAndSavedStaysEmptyAfterARestart()
+		{
+			Game.NewGame();
+			var key = ScriptableObject.CreateInstance<IDKeyPair>();
+			JsonUtility.FromJsonOverwrite( "{\"key\":\"Box\",\"id\":7}", key );
+			const string scrap = "{\"prefabName\":\"Assets/Resources/Items/PickUps/Scrap.prefab\"}";
+			LootBox( scrap, key ).OnUse( Player.Instance );
+			Get<Button>( DropBag.Instance, "takeAll" ).onClick.Invoke();
+			Get<Button>( Equpment.Instance, "exitButton" ).onClick.Invoke();
+			ApplicationManager.Instance.SaveGame();
+			EngineHost.Frames( 2 );
+
+			EventManager.Instance.RestartGame();
+			EngineHost.Frames( 30 );
+
+			Assert.Empty( LootBox( scrap, key ).Items );
 		}
 
 		static System.Collections.Generic.IList<BaseItem> LootBoxItemsAfterStart()

@@ -10,19 +10,23 @@ namespace Tests
 {
 	public class MenuTests
 	{
+		// New on the start screen of a game started again after a save: the saves are gone, the level starts afresh.
 		[Fact]
-		public void StartScreenNewGameDeletesTheAutosavesAndLoadsItsScene()
+		public void StartScreenNewGameDeletesTheSavesAndLoadsItsScene()
 		{
 			var root = Game.Start( Scenes.StartMenu );
-			var marker = Path.Combine( root, "persistent", "autosave", "old.db" );
-			Directory.CreateDirectory( Path.GetDirectoryName( marker ) );
-			File.WriteAllText( marker, "" );
-
 			Host.Click( "newGame" );
+			EngineHost.Frames( 30 );
+			Player.Instance.transform.position = new Vector3( 5f, 1f, 7f );
+			ApplicationManager.Instance.SaveGame();
 			EngineHost.Frames( 2 );
 
-			Assert.False( File.Exists( marker ) );
+			Host.Start( root, Scenes.StartMenu );
+			Host.Click( "newGame" );
+			EngineHost.Frames( 30 );
+
 			Assert.Equal( Scenes.Level, SceneManager.GetActiveScene().name );
+			Assert.Equal( new Vector3( 0f, 1f, 0f ), Player.Instance.transform.position );
 		}
 
 		[Fact]

@@ -179,7 +179,7 @@ namespace Tests
 			Assert.Equal( new[] { "autosave", "save_1", "save_2" }, window.GetComponentsInChildren<Text>().Select( t => t.text ) );
 		}
 
-		// Job 5 through the slot dialogue: loading slot 1 brings back its level and place, and listeners reload.
+		// Job 5 through the slot dialogue: loading slot 1 brings back its level, place and inventory (not the autosave's), and listeners reload.
 		[Fact]
 		public void LoadingASlotRestoresItsPlaceAndReloadsListeners()
 		{
@@ -187,7 +187,10 @@ namespace Tests
 			SaveDialogue dialogue;
 			List<Button> buttons;
 			MakeSlotWindow( out dialogue, out buttons );
+			ItemsTests.PickUp( "water_bottle" );
+			ApplicationManager.Instance.SaveGame();
 			EngineHost.Frames( 2 );
+			ItemsTests.PickUp( "food_bread" );
 			Player.Instance.transform.position = new Vector3( 5f, 1f, 7f );
 			buttons[1].onClick.Invoke();
 			DialogueButton( dialogue, "save" ).onClick.Invoke();
@@ -204,10 +207,26 @@ namespace Tests
 			Assert.False( SceneLoadManager.Instance.LevelLoading );
 			Assert.Equal( Scenes.Level, SceneManager.GetActiveScene().name );
 			Assert.Equal( new Vector3( 5f, 1f, 7f ), Player.Instance.transform.position );
+			Assert.Equal( new[] { "food_bread", "water_bottle" }, Inventory.Instance.Items.Select( i => i.Name ).OrderBy( n => n ) );
 			Assert.Single( Object.FindObjectsOfType<ApplicationManager>() );
 		}
 
-		// Job 11 from the main menu: loading slot 2 resumes the game at slot 2's place, not the autosave's.
+		// Exit to the main menu, then load the slot from the menu's slot window.
+		static void LoadFromTheMainMenu( int slot )
+		{
+			Host.Click( "exitGame" );
+			EngineHost.Frames( 5 );
+			SaveDialogue dialogue;
+			List<Button> buttons;
+			MakeSlotWindow( out dialogue, out buttons );
+			Set( dialogue, "isMainMenu", true );
+			EngineHost.Frames( 2 );
+			buttons[slot].onClick.Invoke();
+			DialogueButton( dialogue, "load" ).onClick.Invoke();
+			EngineHost.Frames( 60 );
+		}
+
+		// Job 11 from the main menu: loading slot 2 resumes the game at slot 2's place, not the autosave's, and leaves the autosave as it was.
 		[Fact]
 		public void LoadingASlotFromTheMainMenuResumesAtItsPlace()
 		{
@@ -220,21 +239,26 @@ namespace Tests
 			Player.Instance.transform.position = new Vector3( 50f, 1f, 70f );
 			ApplicationManager.Instance.SaveGame();
 			EngineHost.Frames( 2 );
-			Host.Click( "exitGame" );
-			EngineHost.Frames( 5 );
-			SaveDialogue dialogue;
-			List<Button> buttons;
-			MakeSlotWindow( out dialogue, out buttons );
-			Set( dialogue, "isMainMenu", true );
-			EngineHost.Frames( 2 );
 
-			buttons[2].onClick.Invoke();
-			DialogueButton( dialogue, "load" ).onClick.Invoke();
-			EngineHost.Frames( 60 );
+			LoadFromTheMainMenu( 2 );
 
 			Assert.Equal( Scenes.Level, SceneManager.GetActiveScene().name );
 			Assert.Equal( 2, ApplicationManager.CurrentSaveIndex );
 			Assert.Equal( new Vector3( 5f, 1f, 7f ), Player.Instance.transform.position );
+			ApplicationManager.CurrentSaveIndex = 0;
+			PlayerSaveManager.Reload();
+			Assert.Equal( new Vector3( 50f, 1f, 70f ), PlayerSaveManager.LoadSave<Transfer>( "playerLocation" ).Position );
+		}
+
+		// The player dies and presses Restart on the death screen.
+		static void DieAndRestart()
+		{
+			Player.Instance.GetComponent<FPPlayerDamageHandler>().SetCurrentHealth( 0f );
+			var popUp = Make( "Player Die", typeof( RectTransform ), typeof( PopUpPlayerDie ) ).GetComponent<PopUpPlayerDie>();
+			popUp.Open();
+			EngineHost.Frame();
+			((Button)typeof( PopUpPlayerDie ).GetField( "restart", Fields ).GetValue( popUp )).onClick.Invoke();
+			EngineHost.Frames( 30 );
 		}
 
 		// Job 5 from the death screen: restart brings the player back to the last save, reborn.
@@ -246,19 +270,15 @@ namespace Tests
 			ApplicationManager.Instance.SaveGame();
 			EngineHost.Frames( 2 );
 			Player.Instance.transform.position = new Vector3( 50f, 1f, 70f );
-			Player.Instance.GetComponent<FPPlayerDamageHandler>().SetCurrentHealth( 0f );
-			var popUp = Make( "Player Die", typeof( RectTransform ), typeof( PopUpPlayerDie ) ).GetComponent<PopUpPlayerDie>();
-			popUp.Open();
-			EngineHost.Frame();
 
-			((Button)typeof( PopUpPlayerDie ).GetField( "restart", Fields ).GetValue( popUp )).onClick.Invoke();
-			EngineHost.Frames( 30 );
+			DieAndRestart();
 
 			Assert.Equal( new Vector3( 5f, 1f, 7f ), Player.Instance.transform.position );
 			Assert.Equal( 100f, Player.Instance.GetComponent<FPPlayerDamageHandler>().CurrentHealth );
 		}
 
-		// Job 4: the teleport takes the player to the other level's tagged entry point, with its pick-ups and an autosave.
+		// Job 4 from slot 2 at 10 fps: the teleport takes the player to the other level's tagged entry point, with its pick-ups,
+		// and autosaves the place and the inventory; dying there restarts from that autosave.
 		[Fact]
 		public void TeleportTravelsToTheTaggedEntryPointAndAutosaves()
 		{
@@ -266,13 +286,11 @@ namespace Tests
 			ApplicationManager.CurrentSaveIndex = 2;
 			var teleport = Make( "Teleport", typeof( BoxCollider ), typeof( Teleport ) ).GetComponent<Teleport>();
 			Set( teleport, "transfer", new Transfer( new SceneReference( "Assets/Scenes/" + Scenes.Location + ".unity" ), Scenes.LocationEntry ) );
-			var box = MakeBox( 901 );
-			EngineHost.Frames( 3 );
-			box.AddItem( Catalogue( "water_bottle" ) );
+			ItemsTests.PickUp( "water_bottle" );
 
 			teleport.OnUse( Player.Instance );
 			teleport.OnUse( Player.Instance );
-			EngineHost.Frames( 40 );
+			EngineHost.Frames( 40, 0.1f );
 
 			Assert.Equal( Scenes.Location, SceneManager.GetActiveScene().name );
 			Assert.False( SceneLoadManager.Instance.LevelLoading );
@@ -280,11 +298,15 @@ namespace Tests
 			Assert.Equal( "food_bread", Assert.Single( Object.FindObjectsOfType<PickUpItem>() ).Item.Name );
 			Assert.Equal( "Game Saved", Toast );
 			Assert.Equal( 0, ApplicationManager.CurrentSaveIndex );
+			PlayerSaveManager.Reload();
 			var place = PlayerSaveManager.LoadSave<Transfer>( "playerLocation" );
 			Assert.Equal( Scenes.Location, place.Scene.SceneName );
 			Assert.Equal( Scenes.LocationEntryPosition, place.Position );
-			ApplicationManager.CurrentSaveIndex = 2;
-			Assert.Equal( new[] { "water_bottle" }, SQLite.Instance.GetItems( 901 ).Select( i => i.Name ) );
+
+			Player.Instance.transform.position = new Vector3( 50f, 1f, 70f );
+			DieAndRestart();
+			Assert.Equal( Scenes.LocationEntryPosition, Player.Instance.transform.position );
+			Assert.Equal( "water_bottle", Assert.Single( Inventory.Instance.Items ).Name );
 		}
 
 		// Job 77 into job 4: the global-map walker reaches an open entry point, Go in the transfer dialogue uses its teleport.
@@ -307,11 +329,12 @@ namespace Tests
 			Assert.Equal( Scenes.LocationEntryPosition, Player.Instance.transform.position );
 		}
 
-		// Job 6: the level is reloaded from its default transfer, its pick-ups recreated, listeners reloaded.
+		// Job 6 while playing slot 2: the level is reloaded from its default transfer, its pick-ups recreated from slot 2, listeners reloaded.
 		[Fact]
 		public void ReloadLevelRecreatesTheSceneAndItsPickUps()
 		{
 			Game.NewGame();
+			ApplicationManager.CurrentSaveIndex = 2;
 			var pick = PickUpManager.Instance.GetPickUp( Catalogue( "food_bread" ) );
 			ApplicationManager.Instance.SaveGame();
 			EngineHost.Frames( 2 );
@@ -408,11 +431,13 @@ namespace Tests
 			Assert.InRange( TimeCounter.Instance.HoursSinceStart, 19.5, 20.5 );
 		}
 
-		// The item database: a new bundle replaces data.db and updates the slot's catalogue rows, keeping its saved boxes.
+		// The item database at the next level boot: a new bundle replaces data.db and updates every slot's catalogue rows
+		// (slot 2 here), keeping its saved boxes.
 		[Fact]
 		public void ANewBundleUpdatesTheSlotCatalogueAndKeepsItsSaves()
 		{
 			var root = Game.NewGame();
+			ApplicationManager.CurrentSaveIndex = 2;
 			var box = MakeBox( 900 );
 			EngineHost.Frames( 3 );
 			box.AddItem( Catalogue( "drug_medkit" ) );
@@ -423,8 +448,7 @@ namespace Tests
 				.Replace( "'drug_medkit', 'drug_medkit_desc', 0.2, 80,", "'drug_medkit', 'drug_medkit_desc', 0.2, 95," ) );
 			DatabaseBundle.Build( sql, Path.Combine( root, "app", "assets", "Data.db" ) );
 
-			EventManager.Instance.RestartGame();
-			EngineHost.Frames( 20 );
+			LoadFromTheMainMenu( 2 );
 
 			Assert.True( ItemDatabase.Instance.Ready );
 			Assert.Equal( 95f, Catalogue( "drug_medkit" ).Price );
