@@ -14,7 +14,7 @@ public static class PlayerSaveManager
 
 	/// <summary>
 	/// What the last read slot file held, changed by AddSave. A change of the slot index alone reads
-	/// nothing (ItemDatabase steps the index through every slot while a level boots).
+	/// nothing (ItemDatabase steps the index through every slot while the first level boots).
 	/// </summary>
 	private static Dictionary<string, byte[]> data = new Dictionary<string, byte[]>();
 
