@@ -96,6 +96,9 @@ namespace Example
 			typeof( ItemHolder ).GetField( "id", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic ).SetValue( inventory.GetComponent<Inventory>(), inventoryId );
 			var notification = Wiring.Create( "Notification", hud.transform, typeof( RectTransform ), typeof( PopUpNotification ) );
 			JsonUtility.FromJsonOverwrite( "{\"notEnoughMoneyString\":{\"strings\":[{\"value\":\"Not enough money.\"}]}}", notification.GetComponent<PopUpNotification>() );
+			// The HUD's palmtop button, holding the palmtop prefab it instantiates.
+			typeof( PaltopButton ).GetField( "palmtopPrefab", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic )
+				.SetValue( Wiring.Create( "Palmtop Button", hud.transform, typeof( RectTransform ), typeof( Image ), typeof( PaltopButton ) ).GetComponent<PaltopButton>(), Resources.Load<GameObject>( "UI/Palmtop" ) );
 			var entry = new GameObject( "Entry Point" );
 			entry.tag = "EntryPoint";
 			var player = Player( new Vector3( 0f, 1f, 0f ) );

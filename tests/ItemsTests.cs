@@ -123,6 +123,48 @@ namespace Tests
 			Assert.Equal( 0.14f, Inventory.Instance.Weight, 3 );
 		}
 
+		// Each catalogue item, dropped from the inventory, lies in the world and comes back through the look button.
+		[Fact]
+		public void EveryCatalogueItemIsDroppedAndPickedUpAgainThroughTheLookButton()
+		{
+			Game.NewGame();
+			var look = Get<LookButton>( UI, "lookButton" );
+			Player.Instance.FPPlayer.Rotation.Set( new Vector2( 60f, 0f ) ); // looking down where items are dropped
+			foreach ( var item in SQLite.Instance.GetAllItems( true ) ) {
+				PickUpManager.Instance.GetPickUp( item ).OnUse( Player.Instance );
+				EngineHost.Frames( 2 );
+				if ( item.Count == 0 )
+					continue; // the melee weapon's no-rounds row: nothing to drop
+				UI.OnInventoryButtonClick();
+				var icon = Icon( item.Name );
+				icon.OnPointerClick( null );
+				Press( "Drop" );
+				if ( icon.Item.Count > 1 )
+					HowMany( icon.Item.Count );
+				UI.OnInventoryButtonClick();
+				var dropped = Object.FindObjectsOfType<PickUpItem>().Single();
+				dropped.GetComponentInChildren<ViewField>().SendMessage( "OnTriggerEnter", Player.Instance.GetComponent<Collider>() );
+				EngineHost.Frames( 3 );
+				Assert.Equal( dropped.GetName, look.GetComponentInChildren<Text>().text );
+
+				look.GetComponent<Button>().onClick.Invoke();
+				EngineHost.Frames( 2 );
+				Assert.Empty( Object.FindObjectsOfType<PickUpItem>() );
+				Assert.Contains( item.Name, Inventory.Instance.Items.Select( i => i.Name ) );
+			}
+		}
+
+		// Rounds of another calibre make a stack of their own.
+		[Fact]
+		public void PickedUpRoundsOfTwoCalibresMakeTwoStacks()
+		{
+			Game.NewGame();
+			PickUp( "ammo_9x18" );
+			PickUp( "ammo_12x70" );
+
+			Assert.Equal( new[] { "ammo_12x70 10", "ammo_9x18 24" }, Inventory.Instance.Items.Select( i => i.Name + " " + i.Count ).OrderBy( n => n ) );
+		}
+
 		[Fact]
 		public void UsingFoodRunsItsScriptAndFeedsTheHungerUntilTheStackIsGone()
 		{

@@ -167,10 +167,7 @@ namespace Tests
 			var panel = UiScene.Add<FastLocationButtonsPanel>( UIManager.Instance.transform, "Fast Travel", typeof( CanvasGroup ) );
 			var content = (RectTransform)UiScene.Get( panel, "contentPanel" );
 			content.gameObject.AddComponent<VerticalLayoutGroup>();
-			var button = UiScene.Prefab( "Location Button", typeof( RectTransform ), typeof( Button ), typeof( FastLocationButton ) );
-			UiScene.Set( button.GetComponent<FastLocationButton>(), "image", Wiring.Create( "Image", button.transform, typeof( RawImage ) ).GetComponent<RawImage>() );
-			Wiring.Create( "Label", button.transform, typeof( Text ), typeof( Localization.TextLocalizator ) );
-			UiScene.Set( panel, "buttonPrefab", button );
+			UiScene.Set( panel, "buttonPrefab", Resources.Load<GameObject>( "UI/FastLocationButton" ) );
 			var entry = EntryPoint( new Vector3( 0f, 1f, 30f ) );
 			EngineHost.Frames( 2 );
 			Assert.False( entry.IsVisible );

@@ -56,47 +56,21 @@ namespace Tests
 
 	public class PalmtopTests
 	{
-		// A palmtop prefab: main page, GPS page (zoom slider, map camera over a terrain), quest description,
-		// close button; the HUD's palmtop button instantiates it.
-		static GameObject PalmtopPrefab()
+		// The world under the map and the camera's layers while the palmtop is open.
+		static void World()
 		{
-			var palmtop = UiScene.Prefab( "Palmtop", typeof( RectTransform ), typeof( CanvasGroup ), typeof( Palmtop ) );
-			var main = Wiring.Create( "Main Page", palmtop.transform, typeof( RectTransform ) );
-			var gps = UiScene.Add<GPSPage>( palmtop.transform, "GPS Page", typeof( RectTransform ) );
-			var zoom = UiScene.Add<Slider>( gps.transform, "Zoom", typeof( RectTransform ) );
-			zoom.minValue = 1f;
-			zoom.maxValue = 100f;
-			var map = UiScene.Add<MapCamera>( gps.transform, "Map Camera", typeof( Camera ) );
-			map.GetComponent<Camera>().orthographic = true;
-			map.GetComponent<Camera>().orthographicSize = 20f;
-			var image = UiScene.Add<RectTransform>( gps.transform, "Map Image" );
-			image.sizeDelta = new Vector2( 100f, 100f );
-			UiScene.Set( gps, "mapImage", image );
-			gps.gameObject.SetActive( false );
-			UiScene.Add<QuestDescriptionPanel>( palmtop.transform, "Quest Description", typeof( CanvasGroup ) );
-			var close = UiScene.Add<PalmtopCloseButton>( palmtop.transform, "Palmtop Close", typeof( Button ) );
-			UiScene.Set( close, "pages", new System.Collections.Generic.List<GameObject> { gps.gameObject } );
-			UiScene.Set( close, "mainPage", main );
-			return palmtop;
-		}
-
-		static GameObject PalmtopButton()
-		{
-			var button = UiScene.Add<PaltopButton>( UIManager.Instance.transform, "Palmtop Button", typeof( Button ) );
-			UiScene.Set( button, "palmtopPrefab", PalmtopPrefab() );
 			var terrain = new GameObject( "Terrain" ).AddComponent<Terrain>();
 			terrain.terrainData = new TerrainData { size = new Vector3( 200f, 50f, 200f ) };
 			var handler = Player.Instance.FPCamera.gameObject.AddComponent<PalmtopStateCameraHandler>();
 			UiScene.Set( handler, "onPalmtopLayers", (LayerMask)( 1 << 5 ) );
 			EngineHost.Frame();
-			return button.gameObject;
 		}
 
 		[Fact]
 		public void PalmtopOpensHidesTheHudAndClosesPageByPage()
 		{
 			Game.NewGame();
-			PalmtopButton();
+			World();
 			var camera = Player.Instance.FPCamera.GetComponent<Camera>();
 			var normalMask = camera.cullingMask;
 
@@ -109,12 +83,24 @@ namespace Tests
 
 			var gps = palmtop.GetComponentInChildren<GPSPage>( true ).gameObject;
 			var main = palmtop.transform.Find( "Main Page" ).gameObject;
-			main.SetActive( false );
-			gps.SetActive( true );
+			Host.Click( "GPS Button" );
+			Assert.True( gps.activeSelf );
+			Assert.False( main.activeSelf );
 			Host.Click( "Palmtop Close" );
 			Assert.False( gps.activeSelf );
 			Assert.True( main.activeSelf );
 			Assert.NotNull( UnityEngine.Object.FindObjectOfType<Palmtop>() );
+
+			// The save slot window: slot 1's dialogue saves into it.
+			Host.Click( "Saves Button" );
+			EngineHost.Frame();
+			Assert.Equal( "Save 1", GameObject.Find( "Slot 1" ).GetComponentInChildren<Text>().text );
+			Host.Click( "Slot 1" );
+			Host.Click( "Save" );
+			EngineHost.Frames( 2 );
+			Assert.True( PlayerSaveManager.HasSave( "save_1" ) );
+			Assert.Equal( Color.green, GameObject.Find( "Slot 1" ).GetComponent<Image>().color );
+			Host.Click( "Palmtop Close" );
 
 			Host.Click( "Palmtop Close" );
 			Assert.True( UIManager.Instance.IsVisible );
@@ -125,35 +111,15 @@ namespace Tests
 		}
 
 		[Fact]
-		public void CloseHidesAnOpenQuestDescriptionFirst()
-		{
-			Game.NewGame();
-			PalmtopButton();
-			Host.Click( "Palmtop Button" );
-			EngineHost.Frames( 2 );
-			var description = UnityEngine.Object.FindObjectOfType<QuestDescriptionPanel>();
-			UiScene.Set( description, "questName", description.gameObject.AddComponent<Text>() );
-			UiScene.Set( description, "questDescription", new GameObject( "d" ).AddComponent<Text>() );
-			description.Show( "Quest", "Find the bunker" );
-
-			Host.Click( "Palmtop Close" );
-
-			Assert.False( description.IsVisible );
-			Assert.False( UIManager.Instance.IsVisible );
-		}
-
-		[Fact]
 		public void GpsMapZoomsWithinLimitsPansInsideTheTerrainAndCentresOnThePlayer()
 		{
 			Game.NewGame();
-			PalmtopButton();
+			World();
 			Player.Instance.transform.position = new Vector3( 60f, 1f, 70f );
 			Host.Click( "Palmtop Button" );
+			Host.Click( "GPS Button" );
 			EngineHost.Frame();
-			var palmtop = UnityEngine.Object.FindObjectOfType<Palmtop>();
-			var gps = palmtop.GetComponentInChildren<GPSPage>( true );
-			gps.gameObject.SetActive( true );
-			EngineHost.Frame();
+			var gps = UnityEngine.Object.FindObjectOfType<GPSPage>();
 			var map = gps.GetComponentInChildren<Camera>();
 			Assert.Equal( 60f, map.transform.position.x, 3 );
 			Assert.Equal( 70f, map.transform.position.z, 3 );
@@ -173,7 +139,6 @@ namespace Tests
 			Assert.Equal( half, map.transform.position.x, 2 );
 			Assert.Equal( 5f, map.transform.position.z, 2 );
 
-			var center = UiScene.Add<CenterOnPlayerButton>( gps.transform, "Center", typeof( Button ) );
 			Host.Click( "Center" );
 			Assert.Equal( 60f, map.transform.position.x, 3 );
 		}

@@ -129,37 +129,23 @@ namespace Tests
 		{
 			var holder = Level();
 			holder.StartQuest( Quest0 );
-			var description = new GameObject( "Description" ).AddComponent<CanvasGroup>().gameObject.AddComponent<QuestDescriptionPanel>();
-			Inspector.Set( description, "questName", new GameObject( "Name" ).AddComponent<Text>() );
-			Inspector.Set( description, "questDescription", new GameObject( "Text" ).AddComponent<Text>() );
-			Inspector.Set( description, "onShow", new UnityEvent() );
-			Inspector.Set( description, "onHide", new UnityEvent() );
-			var page = new GameObject( "Quests Page" ).AddComponent<QuestsPage>();
-			var item = new GameObject( "Quest Item" );
-			item.AddComponent<RectTransform>();
-			item.AddComponent<LayoutElement>().preferredHeight = 40f;
-			item.AddComponent<Button>();
-			Inspector.Set( item.AddComponent<QuestPalmtopItem>(), "questName", item.AddComponent<Text>() );
-			var log = new GameObject( "Active" );
-			log.transform.SetParent( page.transform, false );
-			log.AddComponent<RectTransform>();
-			log.AddComponent<VerticalLayoutGroup>().spacing = 5f;
-			log.SetActive( false );
-			var panel = log.AddComponent<QuestLogPanel>();
-			Inspector.Set( panel, "questItemPrefab", item );
-
-			log.SetActive( true );
+			Example.Host.Click( "Palmtop Button" );
+			Example.Host.Click( "Quests Button" );
 			EngineHost.Frame();
+			var log = GameObject.Find( "Active Quests" );
+			var page = Object.FindObjectOfType<QuestsPage>();
+			var description = Object.FindObjectOfType<QuestDescriptionPanel>();
 
 			Assert.Equal( 1, log.transform.childCount );
 			Assert.Equal( 40f, ( (RectTransform)log.transform ).rect.height );
 			var listed = log.transform.GetChild( 0 );
-			Assert.Equal( "Bread for the camp", listed.GetComponent<Text>().text );
+			Assert.Equal( "Bread for the camp", listed.GetComponentInChildren<Text>().text );
 			listed.GetComponent<Button>().onClick.Invoke();
 			Assert.True( description.IsVisible );
 			Assert.Equal( "Bring two loaves of bread to the camp.", ( (Text)Inspector.Get( description, "questDescription" ) ).text );
 			Assert.False( page.gameObject.activeSelf );
-			description.Hide();
+			Example.Host.Click( "Palmtop Close" );
+			Assert.False( description.IsVisible );
 			Assert.True( page.gameObject.activeSelf );
 		}
 

@@ -172,9 +172,7 @@ namespace Tests
 		{
 			Game.NewGame();
 			var items = SQLite.Instance.GetAllItems( true );
-			var d = items.Find( i => i.Name == "gadget_dosimeter" );
-			var detector = new SpecialItem( d.Table, d.Id, "gadget_detector", d.Description, d.Weight, d.Price, d.IconSize, d.IconPath, d.PickUpPath,
-				"Assets/Resources/Gadgets/Detector.prefab", "{\"features\":[{\"featureName\":\"radiation\",\"featureValue\":2.0}]}", d.WearType, WearState.None );
+			var detector = items.Find( i => i.Name == "gadget_detector" );
 			foreach ( var item in new[] { items.Find( i => i.Name == "armor_jacket" ), detector } ) {
 				PickUpManager.Instance.GetPickUp( item ).OnUse( P );
 				EngineHost.Frames( 2 );

@@ -418,23 +418,17 @@ namespace Tests
 
 		// A dropped launcher shows its rocket only while it is loaded.
 		[Theory]
-		[InlineData( 8, true )]
+		[InlineData( 1, true )]
 		[InlineData( 0, false )]
 		public void TheLauncherPickUpShowsItsRocketWhenLoaded( int rounds, bool shown )
 		{
 			Game.NewGame();
-			var weapon = (WeaponItem)SQLite.Instance.GetAllItems().Find( x => x is WeaponItem );
+			var weapon = (WeaponItem)SQLite.Instance.GetAllItems().Find( x => x.Name == "rpg" );
 			weapon.Ammo.Count = rounds;
-			var pickup = Make<PickUpItem>( "Launcher" );
-			var rocket = new GameObject( "Rocket" );
-			rocket.transform.SetParent( pickup.transform, false );
-			pickup.gameObject.SetActive( false );
-			Set( pickup.gameObject.AddComponent<RPGPickup>(), "rocket", rocket.transform );
-			pickup.gameObject.SetActive( true );
-			pickup.Initialize( weapon );
+			var pickup = PickUpManager.Instance.GetPickUp( weapon );
 			EngineHost.Frame();
 
-			Assert.Equal( shown, rocket.activeSelf );
+			Assert.Equal( shown, pickup.transform.Find( "Rocket" ).gameObject.activeSelf );
 		}
 
 		// The scene's helpers: a link opened after its delay, a screenshot of the asked size, movers turning

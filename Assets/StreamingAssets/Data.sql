@@ -239,8 +239,8 @@ INSERT INTO WeaponItem VALUES (4, 'bow', 'bow_desc', 1.5, 400, 4, 1, 'Assets/Res
 INSERT INTO AmmoItem VALUES (6, 'ammo_rocket', 'ammo_rocket_desc', 2.6, 300, 3, 1, 'Assets/Resources/Items/Icons/Rocket.prefab', 'Assets/Resources/Items/PickUps/Rocket.prefab', 1, 16, 0, 0);
 INSERT INTO WeaponItem VALUES (5, 'rpg', 'rpg_desc', 6.3, 3000, 5, 2, 'Assets/Resources/Items/Icons/RPG.prefab', 'Assets/Resources/Items/PickUps/RPG.prefab', 'Assets/Resources/Weapons/RPG.prefab', 6, 16, 1, 70, 0.5, 100, 0, 24, 0, 1, -1);
 -- A pump shotgun (caliber 12x70, nine pellets a shot): a box of 10 shells (AmmoItem row 7) and 6 loaded (row 8).
-INSERT INTO AmmoItem VALUES (7, 'ammo_12x70', 'ammo_12x70_desc', 0.01, 3, 1, 1, 'Assets/Resources/Items/Icons/Ammo9x18.prefab', 'Assets/Resources/Items/PickUps/Ammo9x18.prefab', 10, 13, 0, 0);
-INSERT INTO AmmoItem VALUES (8, 'ammo_12x70', 'ammo_12x70_desc', 0.01, 3, 1, 1, 'Assets/Resources/Items/Icons/Ammo9x18.prefab', 'Assets/Resources/Items/PickUps/Ammo9x18.prefab', 6, 13, 0, 0);
+INSERT INTO AmmoItem VALUES (7, 'ammo_12x70', 'ammo_12x70_desc', 0.01, 3, 1, 1, 'Assets/Resources/Items/Icons/Ammo12x70.prefab', 'Assets/Resources/Items/PickUps/Ammo12x70.prefab', 10, 13, 0, 0);
+INSERT INTO AmmoItem VALUES (8, 'ammo_12x70', 'ammo_12x70_desc', 0.01, 3, 1, 1, 'Assets/Resources/Items/Icons/Ammo12x70.prefab', 'Assets/Resources/Items/PickUps/Ammo12x70.prefab', 6, 13, 0, 0);
 INSERT INTO WeaponItem VALUES (6, 'shotgun', 'shotgun_desc', 3.2, 1200, 4, 2, 'Assets/Resources/Items/Icons/Shotgun.prefab', 'Assets/Resources/Items/PickUps/Shotgun.prefab', 'Assets/Resources/Weapons/Shotgun.prefab', 8, 13, 6, 90, 0.6, 90, 0, 24, 0, 1, -1);
 -- A revolver on pistol rounds, six in the cylinder (AmmoItem row 9).
 INSERT INTO AmmoItem VALUES (9, 'ammo_9x18', 'ammo_9x18_desc', 0.01, 2, 1, 1, 'Assets/Resources/Items/Icons/Ammo9x18.prefab', 'Assets/Resources/Items/PickUps/Ammo9x18.prefab', 6, 2, 0, 0);
@@ -249,13 +249,13 @@ INSERT INTO WeaponItem VALUES (7, 'revolver', 'revolver_desc', 1.0, 500, 4, 2, '
 INSERT INTO AmmoItem VALUES (10, 'ammo_5x45x39', 'ammo_5x45x39_desc', 0.01, 3, 1, 1, 'Assets/Resources/Items/Icons/Ammo5x45x39.prefab', 'Assets/Resources/Items/PickUps/Ammo5x45x39.prefab', 100, 6, 0, 0);
 INSERT INTO WeaponItem VALUES (8, 'minigun', 'minigun_desc', 14, 6000, 4, 2, 'Assets/Resources/Items/Icons/MiniGun.prefab', 'Assets/Resources/Items/PickUps/MiniGun.prefab', 'Assets/Resources/Weapons/MiniGun.prefab', 10, 6, 100, 70, 0.6, 10, 10, 24, 0, 1, -1);
 -- A sniper rifle (caliber 7.62x54) with 5 loaded rounds (AmmoItem row 11).
-INSERT INTO AmmoItem VALUES (11, 'ammo_7x62x54', 'ammo_7x62x54_desc', 0.02, 5, 1, 1, 'Assets/Resources/Items/Icons/Ammo9x18.prefab', 'Assets/Resources/Items/PickUps/Ammo9x18.prefab', 5, 8, 0, 0);
+INSERT INTO AmmoItem VALUES (11, 'ammo_7x62x54', 'ammo_7x62x54_desc', 0.02, 5, 1, 1, 'Assets/Resources/Items/Icons/Ammo7x62x54.prefab', 'Assets/Resources/Items/PickUps/Ammo7x62x54.prefab', 5, 8, 0, 0);
 INSERT INTO WeaponItem VALUES (9, 'sniper_rifle', 'sniper_rifle_desc', 4.3, 4000, 4, 2, 'Assets/Resources/Items/Icons/SniperRifle.prefab', 'Assets/Resources/Items/PickUps/SniperRifle.prefab', 'Assets/Resources/Weapons/SniperRifle.prefab', 11, 8, 5, 100, 0.6, 90, 0, 24, 0, 1, -1);
 -- A crossbow (caliber Arrows) with one bolt loaded (AmmoItem row 12).
 INSERT INTO AmmoItem VALUES (12, 'ammo_arrow', 'ammo_arrow_desc', 0.05, 5, 1, 1, 'Assets/Resources/Items/Icons/Arrow.prefab', 'Assets/Resources/Items/PickUps/Arrow.prefab', 1, 18, 0, 0);
 INSERT INTO WeaponItem VALUES (10, 'crossbow', 'crossbow_desc', 3, 900, 4, 2, 'Assets/Resources/Items/Icons/Crossbow.prefab', 'Assets/Resources/Items/PickUps/Crossbow.prefab', 'Assets/Resources/Weapons/Crossbow.prefab', 12, 18, 1, 90, 0.6, 80, 0, 24, 0, 1, -1);
 -- A light flamer (caliber Napalm) with a full tank of 100 (AmmoItem row 13).
-INSERT INTO AmmoItem VALUES (13, 'ammo_napalm', 'ammo_napalm_desc', 0.01, 1, 1, 1, 'Assets/Resources/Items/Icons/Ammo9x18.prefab', 'Assets/Resources/Items/PickUps/Ammo9x18.prefab', 100, 17, 0, 0);
+INSERT INTO AmmoItem VALUES (13, 'ammo_napalm', 'ammo_napalm_desc', 0.01, 1, 1, 1, 'Assets/Resources/Items/Icons/AmmoNapalm.prefab', 'Assets/Resources/Items/PickUps/AmmoNapalm.prefab', 100, 17, 0, 0);
 INSERT INTO WeaponItem VALUES (11, 'light_flamer', 'light_flamer_desc', 8, 2500, 4, 2, 'Assets/Resources/Items/Icons/LightFlamer.prefab', 'Assets/Resources/Items/PickUps/LightFlamer.prefab', 'Assets/Resources/Weapons/LightFlamer.prefab', 13, 17, 100, 100, 0.6, 5, 0, 24, 0, 1, -1);
 
 INSERT INTO FoodItem VALUES (1, 'food_bread', 'food_bread_desc', 0.3, 15, 1, 1, 'Assets/Resources/Items/Icons/Bread.prefab', 'Assets/Resources/Items/PickUps/Bread.prefab', 1, 'include:Bread', 300, 64, 0, -1);
@@ -278,6 +278,11 @@ INSERT INTO ArmorItem VALUES (2, 'armor_helmet', 'armor_helmet_desc', 1.2, 400, 
 INSERT INTO GarbageItem VALUES (1, 'garbage_scrap', 'garbage_scrap_desc', 0.5, 5, 1, 1, 'Assets/Resources/Items/Icons/Scrap.prefab', 'Assets/Resources/Items/PickUps/Scrap.prefab', 1, 0, 0);
 
 INSERT INTO SpecialItem VALUES (1, 'gadget_dosimeter', 'gadget_dosimeter_desc', 0.3, 250, 1, 1, 'Assets/Resources/Items/Icons/Dosimeter.prefab', 'Assets/Resources/Items/PickUps/Dosimeter.prefab', 1, 'Assets/Resources/Gadgets/Dosimeter.prefab', '{"features":[{"featureName":"radiation","featureValue":5.0}]}', 128, 0);
+-- Gadgets for the armour slot, each worn as its prefab: a zone detector showing radiation above 2, a flashlight charger, a dose reducer and a healer.
+INSERT INTO SpecialItem VALUES (2, 'gadget_detector', 'gadget_detector_desc', 0.4, 300, 1, 1, 'Assets/Resources/Items/Icons/Detector.prefab', 'Assets/Resources/Items/PickUps/Detector.prefab', 1, 'Assets/Resources/Gadgets/Detector.prefab', '{"features":[{"featureName":"radiation","featureValue":2.0}]}', 128, 0);
+INSERT INTO SpecialItem VALUES (3, 'gadget_charger', 'gadget_charger_desc', 0.3, 350, 1, 1, 'Assets/Resources/Items/Icons/Charger.prefab', 'Assets/Resources/Items/PickUps/Charger.prefab', 1, 'Assets/Resources/Gadgets/Charger.prefab', '{"features":[{"featureName":"battery","featureValue":2.0}]}', 128, 0);
+INSERT INTO SpecialItem VALUES (4, 'gadget_deradiator', 'gadget_deradiator_desc', 0.3, 600, 1, 1, 'Assets/Resources/Items/Icons/Deradiator.prefab', 'Assets/Resources/Items/PickUps/Deradiator.prefab', 1, 'Assets/Resources/Gadgets/Deradiator.prefab', '{"features":[{"featureName":"antiradin","featureValue":1.0}]}', 128, 0);
+INSERT INTO SpecialItem VALUES (5, 'gadget_healer', 'gadget_healer_desc', 0.3, 800, 1, 1, 'Assets/Resources/Items/Icons/Healer.prefab', 'Assets/Resources/Items/PickUps/Healer.prefab', 1, 'Assets/Resources/Gadgets/Healer.prefab', '{"features":[{"featureName":"heal","featureValue":1.0}]}', 128, 0);
 
 -- The trader's stock (NPC box 800): a loaf of bread and a medkit.
 INSERT INTO SceneData (BoxId, Item) VALUES (800, '[{"Id":1,"Table":"FoodItem"},{"Id":1,"Table":"DrugItem"}]');
