@@ -131,6 +131,15 @@ namespace Tests
 			var distance = Vector3.Distance( enemy.transform.position, rocket.transform.position );
 			Assert.Equal( 100f - 100f * ( 1f - distance / 5f ), Get<float>( enemy, "hp" ), 2 );
 			Assert.False( Get<Collider>( rocket, "trigger" ).enabled );
+
+			// A rocket from the inventory loads the launcher again.
+			InInventory( Item<AmmoItem>( 6 ) );
+			Player.Instance.FPPlayer.Attack.TryStop( true );
+			Assert.True( Player.Instance.FPPlayer.Reload.TryStart( true ) );
+			Enter<ReloadStateHandler>( rpg, "Reload" );
+			Exit<ReloadStateHandler>( rpg );
+			Assert.Equal( 1, rpg.WeaponItem.Ammo.Count );
+			Assert.DoesNotContain( Inventory.Instance.Items, i => i is AmmoItem );
 		}
 
 		[Fact]

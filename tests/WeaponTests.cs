@@ -71,6 +71,12 @@ namespace Tests
 			ScriptableObject.CreateInstance<T>().OnStateExit( animator, animator.GetCurrentAnimatorStateInfo( 0 ), 0 );
 		}
 
+		// How many of the weapon's sound sources play now.
+		static int Playing( Weapon weapon )
+		{
+			return weapon.GetComponentsInChildren<AudioSource>().Count( s => s.isPlaying );
+		}
+
 		internal static string AmmoText()
 		{
 			var ui = UIManager.Instance;
@@ -144,15 +150,22 @@ namespace Tests
 		{
 			NewGame();
 			var pistol = WearPistol();
+			var playing = Playing( pistol );
 			Player.Instance.FPPlayer.Attack.TryStart( true );
 			Enter<FireStateHandler>( pistol, "Fire" );
 			Player.Instance.FPPlayer.Attack.TryStop( true );
 			Exit<FireStateHandler>( pistol );
 			Assert.Equal( 7, pistol.WeaponItem.Ammo.Count );
+			Assert.Equal( playing + 1, Playing( pistol ) ); // the shot
 
 			Assert.True( Player.Instance.FPPlayer.Reload.TryStart( true ) );
 			Assert.True( pistol.GetComponent<Animator>().GetBool( "Reload" ) );
 			Enter<ReloadStateHandler>( pistol, "Reload" );
+			// the reload state's sound behaviour, as the weapon's animator holds it
+			var sound = ScriptableObject.CreateInstance<AnimatorIDSoundPlayer>();
+			JsonUtility.FromJsonOverwrite( "{\"id\":\"reload\",\"normalizedDelay\":0}", sound );
+			sound.OnStateUpdate( pistol.GetComponent<Animator>(), pistol.GetComponent<Animator>().GetCurrentAnimatorStateInfo( 0 ), 0 );
+			Assert.Equal( playing + 2, Playing( pistol ) );
 			Exit<ReloadStateHandler>( pistol );
 
 			Assert.Equal( 8, pistol.WeaponItem.Ammo.Count );
@@ -195,8 +208,10 @@ namespace Tests
 			}
 			Assert.Equal( 0, pistol.WeaponItem.Ammo.Count );
 			Assert.Equal( "Ammo\n0/24", AmmoText().Replace( "\r", "" ) );
+			var playing = Playing( pistol );
 
 			Assert.False( Player.Instance.FPPlayer.Attack.TryStart( true ) );
+			Assert.Equal( playing + 1, Playing( pistol ) ); // the empty click
 			Assert.False( animator.GetBool( "Fire" ) );
 			Assert.False( animator.GetBool( "Reload" ) );
 			EngineHost.Frames( 30 );
