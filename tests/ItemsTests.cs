@@ -294,6 +294,34 @@ namespace Tests
 			Assert.True( worn == null );
 		}
 
+		// Worn one after another in the jacket's slot, for a second each: a charger, a deradiator and a healer.
+		[Fact]
+		public void WornGadgetsChargeTheFlashlightLowerTheDoseAndHeal()
+		{
+			Game.NewGame();
+			var player = Player.Instance;
+			var flashLight = Object.FindObjectOfType<FlashLight>();
+			typeof( FlashLight ).GetProperty( "BatteryCharge" ).SetValue( flashLight, 20f );
+			player.RadiationHandler.Irradiate( 30f );
+			player.DamageHandler.Damage( new DamageInfo( 30f, null, DamageInfo.DamageType.Unknown ) );
+			var jacket = PickUp( "armor_jacket" );
+			UI.OnInventoryButtonClick();
+			jacket.OnPointerClick( null );
+			Press( "Wear" );
+			foreach ( var name in new[] { "gadget_charger", "gadget_deradiator", "gadget_healer" } ) {
+				var gadget = PickUp( name );
+				gadget.OnPointerClick( null );
+				Press( "Wear" );
+				EngineHost.Frames( 10, 0.1f );
+				gadget.OnPointerClick( null );
+				Press( "Take off" );
+			}
+
+			Assert.InRange( flashLight.BatteryCharge, 22f, 22.5f );
+			Assert.InRange( Get<float>( player.RadiationHandler, "accumulatedRadiation" ), 28.5f, 29.2f );
+			Assert.InRange( player.DamageHandler.CurrentHealth, 70.9f, 71.5f );
+		}
+
 		[Fact]
 		public void QuickSlotsUseTheirItemAndAntiradinLowersTheDose()
 		{
