@@ -1,7 +1,6 @@
 using GalteVel;
 using QuestSystem;
 using UnityEngine;
-using UnityEngine.Events;
 using UnityEngine.UI;
 using Xunit;
 
