@@ -68,9 +68,9 @@ namespace Example
 			Wiring.Create( "Item Database", null, typeof( ItemDatabase ) );
 			Wiring.Create( "Audio Manager", null, typeof( AudioManager ) );
 			Wiring.Create( "Time Counter", null, typeof( TimeCounter ) );
-			Wiring.Create( "Cheat Manager", null, typeof( CheatManager ) );
 			DialogueWindows();
 			Wiring.Create( "Recipes Holder", null, typeof( RecipesHolder ) );
+			Ground();
 			// The player, with the HUD under it, is kept across loads: a later load makes only the level's own objects.
 			if ( UnityEngine.Object.FindObjectOfType<Player>() != null ) {
 				Wiring.Create( "Script Executor", null, typeof( ScriptExecutor ) );
@@ -79,6 +79,8 @@ namespace Example
 				return;
 			}
 			var hud = Wiring.Create( "HUD", null, typeof( Canvas ) );
+			// The cheat console goes with the HUD, kept across loads with the player that listens to it.
+			Wiring.Create( "Cheat Manager", hud.transform, typeof( CheatManager ) );
 			HandFrames( Wiring.Create( "Equpment", hud.transform, typeof( RectTransform ), typeof( Equpment ) ).GetComponent<Equpment>() );
 			ItemFrames( UnityEngine.Object.FindObjectOfType<Equpment>() );
 			Wiring.Create( "Script Executor", null, typeof( ScriptExecutor ) );
@@ -110,8 +112,39 @@ namespace Example
 			// The shop's trader side is the window of type Buy.
 			var flags = System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic;
 			typeof( Window ).GetField( "type", flags ).SetValue( typeof( UIManager ).GetField( "buyWindow", flags ).GetValue( ui ), Window.Type.Buy );
+			// Where each shop list's items are: all the trader's, those picked to buy, all the player's, those picked to sell.
+			Action<string, string, WearState> shopList = ( side, list, wear ) =>
+				( (CellHolder)typeof( Window ).GetField( list, flags ).GetValue( typeof( UIManager ).GetField( side, flags ).GetValue( ui ) ) ).holderWear = wear;
+			shopList( "buyWindow", "allItems", WearState.AllBuyItems );
+			shopList( "buyWindow", "selectedItems", WearState.ItemsForBuy );
+			shopList( "sellWindow", "allItems", WearState.AllSaleItems );
+			shopList( "sellWindow", "selectedItems", WearState.ItemsForSale );
 			JsonUtility.FromJsonOverwrite( "{\"sellText\":{\"strings\":[{\"value\":\"The trader has only {0:0.00} RU. Sell for that?\"}]}}", (PopUpSell)typeof( UIManager ).GetField( "popUpSell", flags ).GetValue( ui ) );
 			hud.transform.SetParent( player.transform, false );
+			HudParts( ui );
+		}
+
+		// The ground the level stands on, its footstep surfaces (the ground's by id, a stone one by its texture).
+		static void Ground()
+		{
+			var ground = Wiring.Create( "Ground", null, typeof( BoxCollider ), typeof( SurfaceIdentifier ) );
+			ground.GetComponent<BoxCollider>().size = new Vector3( 1000f, 1f, 1000f );
+			ground.transform.position = new Vector3( 0f, -0.5f, 0f );
+			var steps = Wiring.Create( "Foot Steps", null, typeof( FootStepManager ) ).GetComponent<FootStepManager>();
+			foreach ( var surface in new[] { "grass", "stone" } )
+				steps.surfaceTypes.Add( new FootStepManager.SurfaceType { SurfaceName = surface, Sounds = { AudioClip.Create( surface, 44100, 1, 44100, false ) } } );
+			steps.surfaceTypes[1].Textures.Add( new Texture2D( 1, 1 ) { name = "stone" } );
+		}
+
+		// The look button off until something is in view, the look area, the run button's skins.
+		static void HudParts( UIManager ui )
+		{
+			const System.Reflection.BindingFlags flags = System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic;
+			( (LookButton)typeof( UIManager ).GetField( "lookButton", flags ).GetValue( ui ) ).GetComponent<Button>().interactable = false;
+			Wiring.Create( "Look Area", ui.transform, typeof( RectTransform ), typeof( RotationController ) ).GetComponent<RectTransform>().sizeDelta = new Vector2( 800f, 400f );
+			var run = typeof( UIManager ).GetField( "moveStateButton", flags ).GetValue( ui );
+			foreach ( var skin in new[] { "runSkin", "moveSkin" } )
+				run.GetType().GetField( skin ).SetValue( run, Sprite.Create( new Texture2D( 1, 1 ), new Rect( 0f, 0f, 1f, 1f ), Vector2.zero ) );
 		}
 
 		// The equipment window's head, body and legs frames, its armour slots (locked until an armour opens
@@ -202,9 +235,21 @@ namespace Example
 				.SetValue( player.GetComponentInChildren<RadiationHandler>(), new[] { Resources.Load<AudioClip>( "Sounds/radiation" ) } );
 			player.AddComponent<DialogueInfoHolder>();
 			player.AddComponent<HungryHandler>(); // runs its damage through the damage handler on its own object
+			player.AddComponent<QuestSystem.PlayerQuestsHolder>();
+			player.AddComponent<GamepadController>();
+			// The toxicity states (safe from a tenth, hurting 3 per second from a half) and the physical wounds that bleed.
+			var toxicity = player.GetComponentInChildren<ToxicityHandler>();
+			var states = (System.Collections.Generic.List<ToxicityHandler.State>)typeof( ToxicityHandler ).GetField( "states", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic ).GetValue( toxicity );
+			states.Add( JsonUtility.FromJson<ToxicityHandler.State>( "{\"isSafeState\":true,\"color\":{\"r\":1,\"g\":1,\"a\":1},\"minRatio\":0.1,\"onUpdateState\":{}}" ) );
+			states.Add( JsonUtility.FromJson<ToxicityHandler.State>( "{\"color\":{\"r\":1,\"a\":1},\"minRatio\":0.5,\"onUpdateState\":{}}" ) );
+			states[1].OnUpdateState.AddPersistentListener( toxicity.ApplyToxicDamage, 3f );
+			( (System.Collections.Generic.List<BleedingHandler.BleedingData>)typeof( BleedingHandler ).GetField( "data", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic )
+				.GetValue( player.GetComponentInChildren<BleedingHandler>() ) ).Add( new BleedingHandler.BleedingData { type = DamageInfo.DamageType.Physical, bleedingChanceOverDamage = AnimationCurve.Linear( 0, 1, 100, 1 ) } );
 			// The inspector's masks: interaction objects and drop obstacles on any layer but the player's.
 			JsonUtility.FromJsonOverwrite( "{\"itemMask\":{\"m_Mask\":" + ~( 1 << PlayerLayer | 1 << 2 ) + "},\"dropItemLayerMask\":{\"m_Mask\":"
 				+ ~( 1 << PlayerLayer | 1 << 2 ) + "}}", player.AddComponent<Player>() );
+			// Bullets hit every layer but the player's and Ignore Raycast.
+			JsonUtility.FromJsonOverwrite( "{\"hitLayers\":{\"m_Mask\":" + ~( 1 << PlayerLayer | 1 << 2 ) + "}}", player.GetComponent<HitMaker>() );
 			return player;
 		}
 	}

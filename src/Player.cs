@@ -1487,8 +1487,8 @@ public class Player : Singleton<Player> {
         if (look != null) {
 
             look.OnUse(this);
-        	FPPlayer.Interact.Stop();
 		}
+        FPPlayer.Interact.Stop();
     }
 
     public void FlashlightSwitch()

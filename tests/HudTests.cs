@@ -172,11 +172,7 @@ namespace Tests
 		public void ADragOnTheLookAreaTurnsIntoTheLookAxesUntilInputIsFrozen()
 		{
 			Game.NewGame();
-			Player.Instance.gameObject.AddComponent<GamepadController>();
-			var area = Wiring.Create( "Look Area", UIManager.Instance.transform, typeof( RectTransform ), typeof( RotationController ) ).GetComponent<RectTransform>();
-			area.sizeDelta = new Vector2( 800f, 400f );
-			var inside = (Vector2)area.position;
-			EngineHost.Frame();
+			var inside = (Vector2)Object.FindObjectOfType<RotationController>().transform.position;
 
 			Input.HostTouches( new Touch { fingerId = 3, phase = TouchPhase.Began, position = inside } );
 			EngineHost.Frame();

@@ -46,7 +46,7 @@ namespace Tests
 				.Where( t => t.enabled ).Select( t => t.text ).OrderBy( t => t ).ToArray();
 		}
 
-		static void Press( string action )
+		internal static void Press( string action )
 		{
 			Object.FindObjectsOfType<ActionButton>().First( b => b.GetComponentInChildren<Text>().enabled && b.GetComponentInChildren<Text>().text == action )
 				.GetComponent<Button>().onClick.Invoke();

@@ -208,6 +208,9 @@ namespace Tests
 		public void LookingAtASavePointNamesItAndTheLookButtonUsesIt()
 		{
 			Game.NewGame();
+			var look = Get<LookButton>( UIManager.Instance, "lookButton" );
+			Assert.False( look.GetComponent<Button>().IsInteractable() ); // nothing in view
+			look.GetComponent<Button>().onClick.Invoke(); // a press that uses nothing
 			var point = new GameObject( "Save Point" );
 			point.AddComponent<BoxCollider>().size = new Vector3( 1f, 2f, 1f );
 			point.transform.position = P.FPCamera.transform.position + P.FPCamera.transform.forward * 1.5f;
@@ -220,13 +223,12 @@ namespace Tests
 
 			view.SendMessage( "OnTriggerEnter", P.GetComponent<Collider>() );
 			EngineHost.Frames( 3 );
-			var look = Get<LookButton>( UIManager.Instance, "lookButton" );
 			var label = look.GetComponentInChildren<Text>();
 			Assert.True( label.enabled );
 			Assert.Equal( "Save point", label.text );
 			Assert.False( PlayerSaveManager.HasKey( "playerLocation" ) );
 
-			look.GetComponent<Button>().onClick.Invoke();
+			look.GetComponent<Button>().OnPointerClick( new PointerEventData( EventSystem.current ) );
 			EngineHost.Frames( 10 );
 			Assert.True( PlayerSaveManager.HasKey( "playerLocation" ) );
 
@@ -239,26 +241,18 @@ namespace Tests
 		public void FootstepsPlayTheClipOfTheSurfaceWalkedOn()
 		{
 			Game.NewGame();
-			var grass = AudioClip.Create( "grass", 441000, 1, 44100, false );
-			var stone = AudioClip.Create( "stone", 441000, 1, 44100, false );
-			var stoneTexture = new Texture2D( 1, 1 );
-			var manager = new GameObject( "Foot Steps" ).AddComponent<FootStepManager>();
-			manager.surfaceTypes.Add( new FootStepManager.SurfaceType { SurfaceName = "grass", Sounds = { grass } } );
-			manager.surfaceTypes.Add( new FootStepManager.SurfaceType { SurfaceName = "stone", Sounds = { stone }, Textures = { stoneTexture } } );
-			var floor = new GameObject( "Floor" );
-			floor.AddComponent<BoxCollider>().size = new Vector3( 100f, 1f, 100f );
-			floor.transform.position = new Vector3( 0f, -0.5f, 0f );
-			floor.AddComponent<SurfaceIdentifier>().Id = 0;
-
+			var surfaces = FootStepManager.Instance.surfaceTypes;
 			P.FPController.MoveDirection = Vector3.forward;
 			EngineHost.Frames( 30 );
-			Assert.Same( grass, P.GetComponent<AudioSource>().clip );
+			Assert.Same( surfaces[0].Sounds[0], P.GetComponent<AudioSource>().clip ); // the level's ground
 			Assert.True( P.GetComponent<AudioSource>().isPlaying );
 
-			Object.DestroyImmediate( floor.GetComponent<SurfaceIdentifier>() );
-			floor.AddComponent<MeshRenderer>().material = new Material( Shader.Find( "Standard" ) ) { mainTexture = stoneTexture };
+			// a stone floor, known by its texture
+			var floor = new GameObject( "Floor" );
+			floor.AddComponent<BoxCollider>().size = new Vector3( 100f, 1f, 100f );
+			floor.AddComponent<MeshRenderer>().material = new Material( Shader.Find( "Standard" ) ) { mainTexture = surfaces[1].Textures[0] };
 			EngineHost.Frames( 30 );
-			Assert.Same( stone, P.GetComponent<AudioSource>().clip );
+			Assert.Same( surfaces[1].Sounds[0], P.GetComponent<AudioSource>().clip );
 		}
 
 		[Fact]
@@ -274,6 +268,10 @@ namespace Tests
 			cheats.EnterCheat( "the_sun_gold lots" );
 			cheats.EnterCheat( "the_sun_gold" );
 			Assert.Equal( 5000f, P.Money );
+			EventManager.Instance.RestartGame(); // the cheats still heard after a restart
+			EngineHost.Frames( 60 );
+			Object.FindObjectOfType<CheatManager>().EnterCheat( "the_sun_gold 1234" );
+			Assert.Equal( 1234f, P.Money );
 		}
 
 		[Fact]

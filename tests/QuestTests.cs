@@ -14,16 +14,11 @@ namespace Tests
 			get { return Resources.Load<QuestStateMachine>( "Quests/Quest 0" ); }
 		}
 
-		// The level with the player's quest holder, updating quests every 0.1 s.
+		// The level's player holds the quests, updating them every 0.5 s.
 		static PlayerQuestsHolder Level()
 		{
 			Game.NewGame();
-			// the inventory's labels as its inspector holds them
-			JsonUtility.FromJsonOverwrite( "{\"bottomString\":{\"strings\":[{\"value\":\"{0}/{1}\"}]},\"moneyString\":{\"strings\":[{\"value\":\"{0}\"}]}}", Inventory.Instance );
-			var holder = new GameObject( "Quests" ).AddComponent<PlayerQuestsHolder>();
-			Inspector.Set( holder, "questUpdateDelay", 0.1f );
-			EngineHost.Frames( 2 );
-			return holder;
+			return Player.Instance.GetComponent<PlayerQuestsHolder>();
 		}
 
 		static void GiveBread( int count )
@@ -69,18 +64,18 @@ namespace Tests
 		public void TheOfferTickLayerStartsTheQuestOnceThePlayerHasBreadAndLocksItself()
 		{
 			var holder = Level();
-			EngineHost.Frames( 10 );
+			EngineHost.Frames( 50 );
 			Assert.Equal( 0, holder.ActiveQuestsCount );
 
 			GiveBread( 1 );
-			EngineHost.Frames( 10 );
+			EngineHost.Frames( 50 );
 
 			Assert.Equal( 1, holder.ActiveQuestsCount );
 			Assert.True( holder.HasActiveQuest( Quest0 ) );
 			Assert.Equal( "bring", Main( holder ).CurrentNode.name );
 			Save();
 			Assert.Contains( "Offer", PlayerSaveManager.LoadSave<string>( "Deactivated layers" ) );
-			EngineHost.Frames( 10 );
+			EngineHost.Frames( 50 );
 			Assert.Equal( 1, holder.ActiveQuestsCount );
 		}
 
@@ -90,7 +85,7 @@ namespace Tests
 			var holder = Level();
 			var money = Player.Instance.Money;
 			GiveBread( 3 );
-			EngineHost.Frames( 30 );
+			EngineHost.Frames( 150 );
 
 			Assert.Equal( 0, holder.ActiveQuestsCount );
 			Assert.Equal( 1, holder.CompletedQuestsCount );
@@ -105,17 +100,16 @@ namespace Tests
 			var holder = Level();
 			holder.StartQuest( Resources.Load<QuestStateMachine>( "Quests/Quest 1" ) );
 			GiveBread( 2 );
-			for ( int i = 0; i < 60 && ( Main( holder ) == null || Main( holder ).CurrentNode == null || Main( holder ).CurrentNode.name != "deliver" ); i++ )
+			for ( int i = 0; i < 300 && ( Main( holder ) == null || Main( holder ).CurrentNode == null || Main( holder ).CurrentNode.name != "deliver" ); i++ )
 				EngineHost.Frame();
 			Assert.Equal( "deliver", Main( holder ).CurrentNode.name );
-			Save();
-			Object.Destroy( holder.gameObject );
-			EngineHost.Frame();
-			var money = Player.Instance.Money;
 			GiveBread( 1 );
+			ApplicationManager.Instance.SaveGame(); // the inventory too
+			EngineHost.Frames( 5 );
+			var money = Player.Instance.Money;
 
-			holder = new GameObject( "Quests" ).AddComponent<PlayerQuestsHolder>();
-			EngineHost.Frames( 30 );
+			EventManager.Instance.RestartGame();
+			EngineHost.Frames( 150 );
 
 			Assert.Equal( 1, holder.CompletedQuestsCount );
 			Assert.Equal( money + 50f, Player.Instance.Money );

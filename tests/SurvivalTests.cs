@@ -84,12 +84,6 @@ namespace Tests
 		{
 			Game.NewGame();
 			var tox = P.ToxicityHandler;
-			var states = Get<List<ToxicityHandler.State>>( tox, "states" );
-			states.Add( JsonUtility.FromJson<ToxicityHandler.State>( "{\"isSafeState\":true,\"minRatio\":0.1}" ) );
-			var danger = JsonUtility.FromJson<ToxicityHandler.State>( "{\"minRatio\":0.5}" );
-			Set( danger, "onUpdateState", new UnityEngine.Events.UnityEvent() );
-			danger.OnUpdateState.AddListener( () => tox.ApplyToxicDamage( 3f ) );
-			states.Add( danger );
 			var zone = Zone<DamageZone>( "{\"damageType\":8,\"power\":20,\"injuryTime\":1,\"damage\":0}" );
 
 			zone.SendMessage( "OnTriggerEnter", Body );
@@ -115,16 +109,14 @@ namespace Tests
 		}
 
 		[Fact]
-		public void BulletsStartBleedingThatHurtsAboveItsThresholdDecaysAndIsSaved()
+		public void HitsStartBleedingThatHurtsAboveItsThresholdDecaysAndIsSaved()
 		{
 			Game.NewGame();
 			var bleeding = P.BleedingHandler;
-			Get<List<BleedingHandler.BleedingData>>( bleeding, "data" ).Add( new BleedingHandler.BleedingData { type = DamageInfo.DamageType.Bullet,
-				bleedingChanceOverDamage = AnimationCurve.Linear( 0, 1, 100, 1 ) } );
 
 			P.DamageHandler.Damage( new DamageInfo( 50f, null, DamageInfo.DamageType.Fall ) );
 			Assert.Equal( 0f, bleeding.BleedingLevel );
-			P.DamageHandler.Damage( new DamageInfo( 25f, null, DamageInfo.DamageType.Bullet ) );
+			P.DamageHandler.Damage( new DamageInfo( 25f, null, DamageInfo.DamageType.Physical ) );
 			Assert.Equal( 20f, bleeding.BleedingLevel );
 			Assert.False( bleeding.IsSafe );
 			Set( bleeding, "removeBleedingSpeed", 0f ); // held for the save round trip

@@ -51,7 +51,8 @@ namespace Tests
 			Assert.True( UIManager.Instance.ShopActive );
 			Assert.Equal( new[] { "drug_medkit", "food_bread" }, Icons( "buyWindow", "allItems" ).Select( x => x.Item.Name ).OrderBy( x => x ) );
 
-			UIManager.Instance.MoveForBuy( Icon( "buyWindow", "food_bread" ), 1 );
+			Icon( "buyWindow", "food_bread" ).OnPointerClick( null );
+			ItemsTests.Press( "Move" );
 			Deal( "buyWindow" );
 
 			Assert.Equal( 100f - 15f * 1.1f, Player.Instance.Money, 3 );
@@ -68,14 +69,21 @@ namespace Tests
 		public void SellingIsPaidByTheTraderAndBeyondHisMoneyTheForceSellTakesAllHeHas()
 		{
 			Game.NewGame();
-			foreach ( var name in new[] { "food_bread", "drug_medkit" } )
+			foreach ( var name in new[] { "food_bread", "drug_medkit", "armor_jacket" } )
 				Inventory.Instance.CreateIcon( SQLite.Instance.GetAllItems( true ).First( x => x.Name == name ) );
+			var jacket = Object.FindObjectsOfType<IconItem>().First( x => x.Item.Name == "armor_jacket" );
+			jacket.OnPointerClick( null );
+			ItemsTests.Press( "Wear" );
 			var npc = DialogueTests.Trader( null, 50f );
 			Player.Instance.Money = 0f;
 			npc.OnUse( Player.Instance );
 			EngineHost.Frames( 1 );
 
-			UIManager.Instance.MoveForSell( Icon( "sellWindow", "food_bread" ), 1 );
+			jacket.OnPointerClick( null ); // taken off into the sale list
+			ItemsTests.Press( "Take off" );
+			Assert.Equal( WearState.AllSaleItems, jacket.Item.wearState );
+			Icon( "sellWindow", "food_bread" ).OnPointerClick( null );
+			ItemsTests.Press( "Move" );
 			Deal( "sellWindow" );
 			Assert.Equal( 15f, Player.Instance.Money );
 			Assert.Equal( 35f, npc.Money );

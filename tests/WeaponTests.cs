@@ -13,11 +13,9 @@ namespace Tests
 	{
 		// Scene part ---------------------------------------------------------------------------------
 
-		// A new game; the player's bullets hit every layer but Ignore Raycast (the level's HitMaker setting).
 		internal static void NewGame()
 		{
 			Game.NewGame();
-			Set( Player.Instance.HitMaker, "hitLayers", (LayerMask)~( 1 << 2 ) );
 			var weightLabel = Get<Localization.LocalizedStringBundle>( Inventory.Instance, "bottomString" );
 			if ( weightLabel.StringsCount == 0 )
 				Get<System.Collections.Generic.List<Localization.LocalizedString>>( weightLabel, "strings" ).Add( new Localization.LocalizedString( "{0:0.0}/{1}", SystemLanguage.English ) );
