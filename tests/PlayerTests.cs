@@ -268,7 +268,9 @@ namespace Tests
 			cheats.EnterCheat( "the_sun_gold lots" );
 			cheats.EnterCheat( "the_sun_gold" );
 			Assert.Equal( 5000f, P.Money );
-			EventManager.Instance.RestartGame(); // the cheats still heard after a restart
+			ApplicationManager.Instance.SaveGame(); // the cheats still heard after a restart from the save
+			EngineHost.Frames( 10 );
+			EventManager.Instance.RestartGame();
 			EngineHost.Frames( 60 );
 			Object.FindObjectOfType<CheatManager>().EnterCheat( "the_sun_gold 1234" );
 			Assert.Equal( 1234f, P.Money );
