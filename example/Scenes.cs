@@ -40,7 +40,35 @@ namespace Example
 			var controller = menu.GetComponent<MainMenuController>();
 			MenuButton( menu, NewGameButton, controller.OnNewGameClick );
 			MenuButton( menu, ResumeButton, controller.OnResumeGameClick );
+			SlotWindow( menu );
 			Wiring.WireScene();
+		}
+
+		// The main menu's save slot window: a button per slot, and the slot dialogue whose Load resumes through the menu.
+		static void SlotWindow( GameObject menu )
+		{
+			const System.Reflection.BindingFlags flags = System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic;
+			var window = Wiring.Create( "Save Load Window", menu.transform, typeof( RectTransform ), typeof( SaveLoadWindow ) );
+			var slots = window.GetComponent<SaveLoadWindow>();
+			var buttons = new System.Collections.Generic.List<Button>();
+			for ( var i = 0; i < 4; i++ )
+				buttons.Add( SlotButton( "Slot " + i, window.transform ) );
+			var dialogue = Wiring.Create( "Save Dialogue", window.transform, typeof( RectTransform ), typeof( SaveDialogue ) );
+			foreach ( var name in new[] { "Save", "Load", "Cancel" } )
+				typeof( SaveDialogue ).GetField( name.ToLower(), flags ).SetValue( dialogue.GetComponent<SaveDialogue>(), SlotButton( name, dialogue.transform ) );
+			JsonUtility.FromJsonOverwrite( "{\"isMainMenu\":true}", dialogue.GetComponent<SaveDialogue>() );
+			dialogue.SetActive( false );
+			typeof( SaveLoadWindow ).GetField( "dialogue", flags ).SetValue( slots, dialogue.GetComponent<SaveDialogue>() );
+			typeof( SaveLoadWindow ).GetField( "saveButtons", flags ).SetValue( slots, buttons );
+			JsonUtility.FromJsonOverwrite( "{\"autosave\":{\"strings\":[{\"value\":\"Autosave\"}]},\"save\":{\"strings\":[{\"value\":\"Save\"}]}}", slots );
+		}
+
+		static Button SlotButton( string name, Transform parent )
+		{
+			var button = Wiring.Create( name, parent, typeof( RectTransform ), typeof( Image ), typeof( Button ) ).GetComponent<Button>();
+			button.targetGraphic = button.GetComponent<Image>();
+			Wiring.Create( "Label", button.transform, typeof( RectTransform ), typeof( Text ) );
+			return button;
 		}
 
 		// The other menu variant: StartScreen wires its own buttons (newGame, resumeGame) to load the scene it names.
@@ -228,6 +256,8 @@ namespace Example
 			camera.transform.SetParent( player.transform, false );
 			camera.AddComponent<Camera>();
 			camera.AddComponent<FPCamera>();
+			// While the palmtop is open the camera draws the UI layer only.
+			JsonUtility.FromJsonOverwrite( "{\"onPalmtopLayers\":{\"m_Mask\":32}}", camera.AddComponent<PalmtopStateCameraHandler>() );
 			foreach ( var handler in new[] { typeof( RadiationHandler ), typeof( ToxicityHandler ), typeof( BleedingHandler ) } ) {
 				var child = new GameObject( handler.Name );
 				child.transform.SetParent( player.transform, false );

@@ -56,13 +56,11 @@ namespace Tests
 
 	public class PalmtopTests
 	{
-		// The world under the map and the camera's layers while the palmtop is open.
+		// The world under the map.
 		static void World()
 		{
 			var terrain = new GameObject( "Terrain" ).AddComponent<Terrain>();
 			terrain.terrainData = new TerrainData { size = new Vector3( 200f, 50f, 200f ) };
-			var handler = Player.Instance.FPCamera.gameObject.AddComponent<PalmtopStateCameraHandler>();
-			UiScene.Set( handler, "onPalmtopLayers", (LayerMask)( 1 << 5 ) );
 			EngineHost.Frame();
 		}
 
@@ -90,17 +88,6 @@ namespace Tests
 			Assert.False( gps.activeSelf );
 			Assert.True( main.activeSelf );
 			Assert.NotNull( UnityEngine.Object.FindObjectOfType<Palmtop>() );
-
-			// The save slot window: slot 1's dialogue saves into it.
-			Host.Click( "Saves Button" );
-			EngineHost.Frame();
-			Assert.Equal( "Save 1", GameObject.Find( "Slot 1" ).GetComponentInChildren<Text>().text );
-			Host.Click( "Slot 1" );
-			Host.Click( "Save" );
-			EngineHost.Frames( 2 );
-			Assert.True( PlayerSaveManager.HasSave( "save_1" ) );
-			Assert.Equal( Color.green, GameObject.Find( "Slot 1" ).GetComponent<Image>().color );
-			Host.Click( "Palmtop Close" );
 
 			Host.Click( "Palmtop Close" );
 			Assert.True( UIManager.Instance.IsVisible );

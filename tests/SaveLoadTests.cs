@@ -63,29 +63,21 @@ namespace Tests
 			get { return Object.FindObjectOfType<FadeText>().text; }
 		}
 
-		// The slot window as the palmtop holds it: buttons 0..3 with a label, and the slot dialogue.
-		static SaveLoadWindow MakeSlotWindow( out SaveDialogue dialogue, out List<Button> buttons )
+		// The save slot window, opened from the HUD's palmtop (in the main menu it stands open).
+		static List<Button> Slots( bool inGame = true )
 		{
-			var window = Wiring.Create( "Save Load Window", null, typeof( RectTransform ) );
-			buttons = new List<Button>();
-			for ( int i = 0; i < 4; i++ )
-				buttons.Add( MakeButton( "Slot " + i, window.transform ) );
-			var dialogueObject = Wiring.Create( "Save Dialogue", window.transform, typeof( RectTransform ) );
-			dialogue = dialogueObject.AddComponent<SaveDialogue>();
-			foreach ( var name in new[] { "save", "load", "cancel" } )
-				Set( dialogue, name, MakeButton( name, dialogueObject.transform ) );
-			dialogueObject.SetActive( false );
-			var slots = window.AddComponent<SaveLoadWindow>();
-			Set( slots, "dialogue", dialogue );
-			Set( slots, "saveButtons", buttons );
-			Set( slots, "autosave", Text( "Autosave" ) );
-			Set( slots, "save", Text( "Save" ) );
-			return slots;
+			if ( inGame ) {
+				Host.Click( "Palmtop Button" );
+				EngineHost.Frames( 2 );
+				Host.Click( "Saves Button" );
+			}
+			EngineHost.Frame();
+			return Enumerable.Range( 0, 4 ).Select( i => GameObject.Find( "Slot " + i ).GetComponent<Button>() ).ToList();
 		}
 
-		static Button DialogueButton( SaveDialogue dialogue, string name )
+		static Button DialogueButton( string name )
 		{
-			return (Button)typeof( SaveDialogue ).GetField( name, Fields ).GetValue( dialogue );
+			return GameObject.Find( name ).GetComponent<Button>();
 		}
 
 		// Job 10/84: the save point saves boxes, pick-ups, the player's place and every listener's data.
@@ -139,21 +131,19 @@ namespace Tests
 		public void SlotWindowSavesIntoTheChosenSlot()
 		{
 			Game.NewGame();
-			SaveDialogue dialogue;
-			List<Button> buttons;
-			MakeSlotWindow( out dialogue, out buttons );
-			EngineHost.Frames( 2 );
+			var buttons = Slots();
+			var dialogue = Object.FindObjectOfType<Palmtop>().GetComponentInChildren<SaveDialogue>( true );
 			Assert.Equal( new[] { "Autosave", "Save 1", "Save 2", "Save 3" }, buttons.Select( b => b.GetComponentInChildren<Text>().text ) );
 			Assert.All( buttons, b => Assert.Equal( Color.red, b.image.color ) );
 
 			buttons[0].onClick.Invoke();
 			Assert.True( dialogue.gameObject.activeSelf );
-			Assert.False( DialogueButton( dialogue, "save" ).interactable );
-			Assert.False( DialogueButton( dialogue, "load" ).interactable );
+			Assert.False( DialogueButton( "Save" ).interactable );
+			Assert.False( DialogueButton( "Load" ).interactable );
 
 			buttons[1].onClick.Invoke();
-			Assert.True( DialogueButton( dialogue, "save" ).interactable );
-			DialogueButton( dialogue, "save" ).onClick.Invoke();
+			Assert.True( DialogueButton( "Save" ).interactable );
+			DialogueButton( "Save" ).onClick.Invoke();
 			EngineHost.Frames( 2 );
 
 			Assert.False( dialogue.gameObject.activeSelf );
@@ -163,7 +153,7 @@ namespace Tests
 			Assert.Equal( PlayerSaveManager.GetSaveDateTime( "save_1" ).ToString(), buttons[1].GetComponentInChildren<Text>().text );
 			Assert.Equal( Color.red, buttons[2].image.color );
 			buttons[1].onClick.Invoke();
-			Assert.True( DialogueButton( dialogue, "load" ).interactable );
+			Assert.True( DialogueButton( "Load" ).interactable );
 		}
 
 		// LoadWindow names its buttons after the slots.
@@ -184,23 +174,21 @@ namespace Tests
 		public void LoadingASlotRestoresItsPlaceAndReloadsListeners()
 		{
 			Game.NewGame();
-			SaveDialogue dialogue;
-			List<Button> buttons;
-			MakeSlotWindow( out dialogue, out buttons );
 			ItemsTests.PickUp( "water_bottle" );
 			ApplicationManager.Instance.SaveGame();
 			EngineHost.Frames( 2 );
 			ItemsTests.PickUp( "food_bread" );
 			Player.Instance.transform.position = new Vector3( 5f, 1f, 7f );
+			var buttons = Slots();
 			buttons[1].onClick.Invoke();
-			DialogueButton( dialogue, "save" ).onClick.Invoke();
+			DialogueButton( "Save" ).onClick.Invoke();
 			EngineHost.Frames( 2 );
 			Player.Instance.transform.position = new Vector3( 50f, 1f, 70f );
 			var reloaded = 0;
 			EventManager.Instance.OnLevelReloadEnd += () => reloaded++;
 
 			buttons[1].onClick.Invoke();
-			DialogueButton( dialogue, "load" ).onClick.Invoke();
+			DialogueButton( "Load" ).onClick.Invoke();
 			EngineHost.Frames( 30 );
 
 			Assert.Equal( 1, reloaded );
@@ -216,13 +204,8 @@ namespace Tests
 		{
 			Host.Click( "exitGame" );
 			EngineHost.Frames( 5 );
-			SaveDialogue dialogue;
-			List<Button> buttons;
-			MakeSlotWindow( out dialogue, out buttons );
-			Set( dialogue, "isMainMenu", true );
-			EngineHost.Frames( 2 );
-			buttons[slot].onClick.Invoke();
-			DialogueButton( dialogue, "load" ).onClick.Invoke();
+			Slots( false )[slot].onClick.Invoke();
+			DialogueButton( "Load" ).onClick.Invoke();
 			EngineHost.Frames( 60 );
 		}
 
@@ -253,10 +236,9 @@ namespace Tests
 		// The player dies and presses Restart on the death screen.
 		static void DieAndRestart()
 		{
-			Player.Instance.GetComponent<FPPlayerDamageHandler>().SetCurrentHealth( 0f );
-			var popUp = Make( "Player Die", typeof( RectTransform ), typeof( PopUpPlayerDie ) ).GetComponent<PopUpPlayerDie>();
-			popUp.Open();
+			Player.Instance.GetComponent<FPPlayerDamageHandler>().Damage( new DamageInfo( 1000f, null, DamageInfo.DamageType.Fall ) );
 			EngineHost.Frame();
+			var popUp = Object.FindObjectOfType<PopUpPlayerDie>();
 			((Button)typeof( PopUpPlayerDie ).GetField( "restart", Fields ).GetValue( popUp )).onClick.Invoke();
 			EngineHost.Frames( 30 );
 		}
