@@ -53,12 +53,12 @@ namespace Example
 			var buttons = new System.Collections.Generic.List<Button>();
 			for ( var i = 0; i < 4; i++ )
 				buttons.Add( SlotButton( "Slot " + i, window.transform ) );
-			var dialogue = Wiring.Create( "Save Dialogue", window.transform, typeof( RectTransform ), typeof( SaveDialogue ) );
+			var dialogue = Wiring.Create( "Save Dialogue", window.transform, typeof( RectTransform ), typeof( SaveDialogue ) ).GetComponent<SaveDialogue>();
 			foreach ( var name in new[] { "Save", "Load", "Cancel" } )
-				typeof( SaveDialogue ).GetField( name.ToLower(), flags ).SetValue( dialogue.GetComponent<SaveDialogue>(), SlotButton( name, dialogue.transform ) );
-			JsonUtility.FromJsonOverwrite( "{\"isMainMenu\":true}", dialogue.GetComponent<SaveDialogue>() );
-			dialogue.SetActive( false );
-			typeof( SaveLoadWindow ).GetField( "dialogue", flags ).SetValue( slots, dialogue.GetComponent<SaveDialogue>() );
+				typeof( SaveDialogue ).GetField( name.ToLower(), flags ).SetValue( dialogue, SlotButton( name, dialogue.transform ) );
+			JsonUtility.FromJsonOverwrite( "{\"isMainMenu\":true}", dialogue );
+			dialogue.gameObject.SetActive( false );
+			typeof( SaveLoadWindow ).GetField( "dialogue", flags ).SetValue( slots, dialogue );
 			typeof( SaveLoadWindow ).GetField( "saveButtons", flags ).SetValue( slots, buttons );
 			JsonUtility.FromJsonOverwrite( "{\"autosave\":{\"strings\":[{\"value\":\"Autosave\"}]},\"save\":{\"strings\":[{\"value\":\"Save\"}]}}", slots );
 		}

@@ -114,9 +114,9 @@ public class ItemDatabase : Singleton<ItemDatabase>
 
 		if ( string.IsNullOrEmpty( www.error ) ) {
 			if ( File.Exists( dataPath ) ) {
-				var dbhash = GetMD5( www.bytes );
-				var dataHash = GetMD5( dataPath );
 				if ( index == 0 ) {
+					var dbhash = GetMD5( www.bytes );
+					var dataHash = GetMD5( dataPath );
 					bundleChanged = !dbhash.Equals( dataHash );
 				}
 				if ( bundleChanged ) {

@@ -36,10 +36,10 @@ public class FPInputMobile : FPStateComponent
     void Update()
     {
         // The number keys 1 and 2 wear the weapon of the hand slot 0 or 1.
-        FPPlayerEventHandler player = GetComponentInParent<FPPlayerEventHandler>();
-        for (int slot = 0; slot < 2 && allowGameplayInput && player != null; slot++)
+        for (int slot = 0; slot < 2 && allowGameplayInput; slot++)
         {
-            if (Input.GetKeyDown(KeyCode.Alpha1 + slot))
+            FPPlayerEventHandler player = Input.GetKeyDown(KeyCode.Alpha1 + slot) ? GetComponentInParent<FPPlayerEventHandler>() : null;
+            if (player != null)
                 player.WearWeapon.TryStart(slot);
         }
         if (!allowGameplayInput || InputMobile.LookAxisCallback == null)
