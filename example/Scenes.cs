@@ -98,6 +98,7 @@ namespace Example
 			Wiring.Create( "Time Counter", null, typeof( TimeCounter ) );
 			DialogueWindows();
 			Wiring.Create( "Recipes Holder", null, typeof( RecipesHolder ) );
+			Wiring.Create( "Key Holder", null, typeof( KeyHolder ) ); // every SaveKey of the level registers here
 			Ground();
 			// The player, with the HUD under it, is kept across loads: a later load makes only the level's own objects.
 			if ( UnityEngine.Object.FindObjectOfType<Player>() != null ) {
@@ -118,6 +119,7 @@ namespace Example
 			var dropBag = Wiring.Create( "Drop Bag", hud.transform, typeof( RectTransform ), typeof( DropBag ) );
 			dropBag.GetComponent<CanvasGroup>().alpha = 0f;
 			JsonUtility.FromJsonOverwrite( "{\"weightString\":{\"strings\":[{\"value\":\"{0:0.00}\"}]}}", dropBag.GetComponent<DropBag>() );
+			CraftPanel( hud );
 			var inventory = Wiring.Create( "Inventory", hud.transform, typeof( RectTransform ), typeof( Inventory ) );
 			JsonUtility.FromJsonOverwrite( "{\"bottomString\":{\"strings\":[{\"value\":\"{0:0.0}/{1}\"}]}}", inventory.GetComponent<Inventory>() );
 			// The inventory's id asset, as its inspector holds it: its items are saved and reloaded under it.
@@ -153,6 +155,26 @@ namespace Example
 			JsonUtility.FromJsonOverwrite( "{\"sellText\":{\"strings\":[{\"value\":\"The trader has only {0:0.00} RU. Sell for that?\"}]}}", (PopUpSell)typeof( UIManager ).GetField( "popUpSell", flags ).GetValue( ui ) );
 			hud.transform.SetParent( player.transform, false );
 			HudParts( ui );
+		}
+
+		// The workbench's craft panel: its titles, the craft item icon prefab its two rows are made of, and the
+		// warning shown for an empty bag, hidden until then and closed by its OK button.
+		static void CraftPanel( GameObject hud )
+		{
+			var panel = Wiring.Create( "Craft Panel", hud.transform, typeof( RectTransform ), typeof( CanvasGroup ), typeof( CraftPanel ) ).GetComponent<CraftPanel>();
+			var warning = Wiring.Create( "No Items", panel.transform, typeof( RectTransform ), typeof( CanvasGroup ), typeof( Panel ) );
+			var group = warning.GetComponent<CanvasGroup>();
+			group.alpha = 0f;
+			group.interactable = group.blocksRaycasts = false;
+			var ok = Wiring.Create( "No Items OK", warning.transform, typeof( RectTransform ), typeof( Image ), typeof( Button ) );
+			ok.GetComponent<Button>().onClick.AddPersistentListener( warning.GetComponent<Panel>().Hide );
+			const System.Reflection.BindingFlags flags = System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic;
+			typeof( CraftPanel ).GetField( "noItemsPanel", flags ).SetValue( panel, warning.GetComponent<Panel>() );
+			foreach ( var prefab in new[] { "possibleItemPrefab", "craftedItemPrefab" } )
+				typeof( CraftPanel ).GetField( prefab, flags ).SetValue( panel, Resources.Load<GameObject>( "UI/CraftItemIcon" ) );
+			Func<string, string> text = value => "{\"strings\":[{\"value\":\"" + value + "\"}]}";
+			JsonUtility.FromJsonOverwrite( "{\"assembleTitle\":" + text( "Assembly" ) + ",\"disassembleTitle\":" + text( "Disassembly" ) + ",\"trashTitle\":" + text( "Trash" )
+				+ ",\"probabilityText\":" + text( "{0}%" ) + "}", panel );
 		}
 
 		// The ground the level stands on, its footstep surfaces (the ground's by id, a stone one by its texture).

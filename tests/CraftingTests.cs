@@ -20,26 +20,6 @@ namespace Tests
 			return Wiring.Create( name, parent, components );
 		}
 
-		// The HUD's craft panel: its preview and result rows are made from a craft item icon prefab.
-		static CraftPanel MakeCraftPanel()
-		{
-			var go = Make( "Craft Panel", null, typeof( RectTransform ), typeof( CanvasGroup ), typeof( CraftPanel ) );
-			var icon = Make( "Craft Item", null, typeof( RectTransform ), typeof( CraftItemIcon ) );
-			var c = icon.GetComponent<CraftItemIcon>();
-			Set( c, "icon", Make( "Icon", icon.transform, typeof( RectTransform ), typeof( Image ) ).GetComponent<Image>() );
-			Set( c, "countText", Make( "Count", icon.transform, typeof( RectTransform ), typeof( Text ) ).GetComponent<Text>() );
-			Set( c, "probabilityText", Make( "Probability", icon.transform, typeof( RectTransform ), typeof( Text ) ).GetComponent<Text>() );
-			var panel = go.GetComponent<CraftPanel>();
-			Set( panel, "possibleItemPrefab", icon );
-			Set( panel, "craftedItemPrefab", icon );
-			Set( panel, "noItemsPanel", Make( "No Items", go.transform, typeof( RectTransform ), typeof( CanvasGroup ), typeof( Panel ) ).GetComponent<Panel>() );
-			Set( Get( panel, "probabilityText" ), "strings", new List<Localization.LocalizedString> { new Localization.LocalizedString( "{0}%", SystemLanguage.English ) } );
-			foreach ( var title in new[] { "assembleTitle", "disassembleTitle", "trashTitle" } )
-				Set( Get( panel, title ), "strings", new List<Localization.LocalizedString> { new Localization.LocalizedString( title, SystemLanguage.English ) } );
-			Wiring.Wire( go );
-			return panel;
-		}
-
 		static Workbench MakeWorkbench( params BaseItem[] items )
 		{
 			var bench = Make( "Workbench", null, typeof( BoxCollider ), typeof( Workbench ) ).GetComponent<Workbench>();
@@ -77,7 +57,7 @@ namespace Tests
 		static CraftPanel Craft( string button, params (string name, int count)[] items )
 		{
 			Game.NewGame();
-			var panel = MakeCraftPanel();
+			var panel = Object.FindObjectOfType<CraftPanel>();
 			var bench = MakeWorkbench( items.Select( i => Item( i.name, i.count ) ).ToArray() );
 			bench.OnUse( Player.Instance );
 			EngineHost.Frame();
@@ -101,7 +81,7 @@ namespace Tests
 			Assert.Equal( 1, results[0].Count );
 			var preview = ( (RectTransform)Get( panel, "possibleCraftsPanel" ) ).GetComponentsInChildren<CraftItemIcon>();
 			Assert.Equal( new[] { "75%", "25%" }, preview.Select( i => i.ProbabilityText.text ) );
-			Assert.Equal( "assembleTitle", ( (Text)Get( panel, "title" ) ).text );
+			Assert.Equal( "Assembly", ( (Text)Get( panel, "title" ) ).text );
 
 			EngineHost.Frames( 100 );
 			Assert.Equal( 1f, Time.timeScale );
@@ -120,7 +100,7 @@ namespace Tests
 
 			var counts = Counts( BagIcons().Select( i => i.Item ) );
 			Assert.Equal( new Dictionary<string, int> { { Scrap, 3 }, { Bandage, 2 } }, counts );
-			Assert.Equal( "disassembleTitle", ( (Text)Get( panel, "title" ) ).text );
+			Assert.Equal( "Disassembly", ( (Text)Get( panel, "title" ) ).text );
 		}
 
 		// Counts must sum exactly (3 bandages are not the recipe's 2) and the type must fit (the jacket's recipe
@@ -135,14 +115,14 @@ namespace Tests
 			var item = Assert.Single( BagIcons() ).Item;
 			Assert.Equal( Scrap, item.Name );
 			Assert.Equal( count, item.Count );
-			Assert.Equal( "trashTitle", ( (Text)Get( panel, "title" ) ).text );
+			Assert.Equal( "Trash", ( (Text)Get( panel, "title" ) ).text );
 		}
 
 		[Fact]
 		public void AnEmptyBagShowsTheWarningAndCraftsNothing()
 		{
 			Game.NewGame();
-			var panel = MakeCraftPanel();
+			var panel = Object.FindObjectOfType<CraftPanel>();
 			MakeWorkbench().OnUse( Player.Instance );
 			Host.Click( "craftButton" );
 			EngineHost.Frames( 5 );
@@ -150,6 +130,9 @@ namespace Tests
 			Assert.Equal( 1f, ( (Panel)Get( panel, "noItemsPanel" ) ).Group.alpha );
 			Assert.Equal( 0f, panel.GetComponent<CanvasGroup>().alpha );
 			Assert.Empty( BagIcons() );
+			Host.Click( "No Items OK" );
+			Assert.Equal( 0f, ( (Panel)Get( panel, "noItemsPanel" ) ).Group.alpha );
+			Assert.Equal( 1f, Time.timeScale );
 		}
 
 		// The recipe book: an interactable note opens recipes, they are saved under "Recipes", come back
@@ -175,8 +158,9 @@ namespace Tests
 
 			var holder = Object.FindObjectOfType<RecipesHolder>();
 			Assert.Equal( 2, holder.RecipesCount );
-			var list = MakeRecipesPanel();
-			list.gameObject.SetActive( true );
+			Host.Click( "Palmtop Button" );
+			Host.Click( "Recipes Button" );
+			var list = Object.FindObjectOfType<RecipesPanel>();
 			var rows = list.GetComponentsInChildren<RecipeItem>();
 			Assert.Equal( new[] { "Medkit", "Jacket parts" }, rows.Select( r => ( (Text)Get( r, "recipeItemText" ) ).text ) );
 			Assert.Equal( new[] { "75%", "25%" }, Percentages( rows[0], "recipeResultsPanel" ) );
@@ -189,23 +173,6 @@ namespace Tests
 			return ( (RectTransform)Get( row, panel ) ).GetComponentsInChildren<RecipeItemIcon>()
 				.Where( i => ( (RectTransform)Get( i, "probabilityPanel" ) ).gameObject.activeSelf )
 				.Select( i => ( (Text)Get( i, "probabilityText" ) ).text );
-		}
-
-		// The palmtop's recipe list with its row and icon prefabs, inactive until the palmtop shows it.
-		static RecipesPanel MakeRecipesPanel()
-		{
-			var icon = Make( "Recipe Icon", null, typeof( RectTransform ), typeof( RecipeItemIcon ) );
-			var row = Make( "Recipe Row", null, typeof( RectTransform ), typeof( RecipeItem ) );
-			Set( row.GetComponent<RecipeItem>(), "iconPrefab", icon );
-			foreach ( var panel in new[] { "recipeIngredientsPanel", "recipeResultsPanel" } )
-				Set( row.GetComponent<RecipeItem>(), panel, Make( panel, row.transform, typeof( RectTransform ), typeof( HorizontalLayoutGroup ) ).GetComponent<RectTransform>() );
-			Wiring.Wire( icon );
-			Wiring.Wire( row );
-			var list = Make( "Recipes Panel", null, typeof( RectTransform ) );
-			list.SetActive( false );
-			list.AddComponent<RecipesPanel>();
-			Set( list.GetComponent<RecipesPanel>(), "recipeItemPrefab", row );
-			return list.GetComponent<RecipesPanel>();
 		}
 	}
 }

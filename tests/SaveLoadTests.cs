@@ -335,7 +335,6 @@ namespace Tests
 		// The objects a level holds with per-object saves: a crate keeping its place and states, a box counting its opens.
 		static GameObject MakeSavedObjects( List<string> loaded )
 		{
-			Make( "Key Holder", typeof( KeyHolder ) );
 			var crate = Make( "Crate", typeof( SaveKey ), typeof( PositionSaver ), typeof( StateSaver ) );
 			var events = new List<StateSaverLoadingEvent>();
 			foreach ( var state in new[] { "open", "lit" } ) {
