@@ -133,6 +133,7 @@ namespace Tests
 			foreach ( var item in SQLite.Instance.GetAllItems( true ) ) {
 				PickUpManager.Instance.GetPickUp( item ).OnUse( Player.Instance );
 				EngineHost.Frames( 2 );
+				Assert.NotEqual( item.Description, Localization.LocalizationManager.GetLocalized( item.Description, SystemLanguage.Unknown ) );
 				if ( item.Count == 0 )
 					continue; // the melee weapon's no-rounds row: nothing to drop
 				UI.OnInventoryButtonClick();
@@ -146,6 +147,7 @@ namespace Tests
 				dropped.GetComponentInChildren<ViewField>().SendMessage( "OnTriggerEnter", Player.Instance.GetComponent<Collider>() );
 				EngineHost.Frames( 3 );
 				Assert.Equal( dropped.GetName, look.GetComponentInChildren<Text>().text );
+				Assert.NotEqual( item.Name, dropped.GetName ); // the English name, not the catalogue key
 
 				look.GetComponent<Button>().onClick.Invoke();
 				EngineHost.Frames( 2 );
@@ -362,6 +364,22 @@ namespace Tests
 			var lines = Get<System.Collections.Generic.List<ItemPropertiesLine>>( window, "lineHolder" )
 				.Select( l => Get<Text>( l, "text" ).text + "=" + Get<Text>( l, "count" ).text );
 			Assert.Equal( new[] { "heal=50", "radiation=10", "time=2" }, lines );
+		}
+
+		// A weapon whose model holds its own lines shows those, not the firearm's with a calibre.
+		[Fact]
+		public void TheBatsPropertiesShowItsOwnLines()
+		{
+			Game.NewGame();
+			var bat = PickUp( "melee_bat" );
+			UI.OnInventoryButtonClick();
+			bat.OnPointerClick( null );
+
+			var window = Get<ItemProperties>( UI, "propretiesWindow" );
+			Assert.Equal( "Bat", Get<Text>( window, "itemName" ).text );
+			var lines = Get<System.Collections.Generic.List<ItemPropertiesLine>>( window, "lineHolder" )
+				.Select( l => Get<Text>( l, "text" ).text + "=" + Get<Text>( l, "count" ).text );
+			Assert.Equal( new[] { "damage=30", "comfort=0.9" }, lines ); // no calibre line
 		}
 
 		[Fact]

@@ -130,39 +130,58 @@ namespace Tests
 			Assert.Equal( 60f, map.transform.position.x, 3 );
 		}
 
+		// A bed placed before the player, named as its inspector would name it, holding the shipped panel;
+		// the look button uses it and gives the panel it opened, if any.
+		static SleepPanel UseBed()
+		{
+			var player = Player.Instance;
+			if ( GameObject.Find( "Bed" ) == null ) {
+				var bed = new GameObject( "Bed" );
+				bed.AddComponent<BoxCollider>().size = new Vector3( 1f, 1f, 2f );
+				bed.transform.position = player.FPCamera.transform.position + player.FPCamera.transform.forward * 1.5f;
+				JsonUtility.FromJsonOverwrite( "{\"m_name\":{\"strings\":[{\"value\":\"Bed\"}]}}", bed.AddComponent<Bed>() );
+				UiScene.Set( bed.GetComponent<Bed>(), "sleepPanelPrefab", Resources.Load<GameObject>( "UI/SleepPanel" ) );
+				var field = new GameObject( "View Field" );
+				field.transform.SetParent( bed.transform, false );
+				field.AddComponent<SphereCollider>().radius = 3f;
+				var view = field.AddComponent<ViewField>();
+				EngineHost.Frames( 2 );
+				view.SendMessage( "OnTriggerEnter", player.GetComponent<Collider>() );
+				EngineHost.Frames( 3 );
+			}
+			var look = (LookButton)UiScene.Get( UIManager.Instance, "lookButton" );
+			Assert.Equal( "Bed", look.GetComponentInChildren<Text>().text );
+			look.GetComponent<Button>().OnPointerClick( new PointerEventData( EventSystem.current ) );
+			EngineHost.Frame();
+			var panel = UnityEngine.Object.FindObjectOfType<SleepPanel>();
+			Assert.True( panel == null || panel.transform.parent == UIManager.Instance.transform );
+			return panel;
+		}
+
+		// The sleep panel's watch shows the hour the sleep would end at: 12 hours in English, 24 in Russian.
 		[Fact]
 		public void WatchShowsTheGameClockIn12Or24Hours()
 		{
 			Game.NewGame();
-			var clock = UiScene.Clock();
-			var watch = UiScene.Add<Watch>( UIManager.Instance.transform, "Watch", typeof( Text ) );
-			EngineHost.Frames( 3 );
-			Assert.Matches( "^09:3. AM$", watch.GetComponent<Text>().text );
-
-			clock.AddTimeAmount( ( 0.5 - clock.NormalizedTimeOfDay ) * TimeCounter.SecondsInDay + 1 );
+			var panel = UseBed();
+			var watch = (Watch)UiScene.Get( panel, "targetTimeWatch" );
+			var slider = (Slider)UiScene.Get( panel, "timeSlider" );
 			EngineHost.Frame();
-			Assert.Equal( "12:00 PM", watch.GetComponent<Text>().text );
-			clock.AddTimeAmount( 3600 );
+			Assert.Matches( "^10:3. AM$", watch.GetComponent<Text>().text );
+
+			slider.value = 3f;
+			EngineHost.Frame();
+			Assert.Matches( "^12:3. PM$", watch.GetComponent<Text>().text );
 			Localization.LocalizationManager.CurrentLanguage = SystemLanguage.Russian;
 			try {
+				slider.value = 4f;
 				EngineHost.Frame();
-				Assert.Equal( "13:00", watch.GetComponent<Text>().text );
+				Assert.Matches( "^13:3.$", watch.GetComponent<Text>().text );
 			} finally {
 				Localization.LocalizationManager.CurrentLanguage = SystemLanguage.English;
 			}
 			EngineHost.Frame();
-			Assert.Equal( "01:00 PM", watch.GetComponent<Text>().text );
-		}
-
-		static SleepPanel SleepPanel( out Slider slider )
-		{
-			var panel = UiScene.Add<SleepPanel>( UIManager.Instance.transform, "Sleep Panel", typeof( RectTransform ) );
-			UiScene.Set( panel, "hourText", UiScene.Text( "{0} h" ) );
-			slider = (Slider)UiScene.Get( panel, "timeSlider" );
-			slider.maxValue = 24f;
-			UiScene.Set( UiScene.Get( panel, "targetTimeWatch" ), "manualUpdate", true );
-			EngineHost.Frame();
-			return panel;
+			Assert.Matches( "^01:3. PM$", watch.GetComponent<Text>().text );
 		}
 
 		[Fact]
@@ -174,8 +193,12 @@ namespace Tests
 			bool started = false, ended = false;
 			EventManager.Instance.OnSleepStart += () => started = true;
 			EventManager.Instance.OnSleepEnd += () => ended = true;
-			Slider slider;
-			var panel = SleepPanel( out slider );
+			Player.Instance.DamageHandler.Damage( new DamageInfo( 25f, null, DamageInfo.DamageType.Physical ) );
+			Assert.True( UseBed() == null ); // bleeding: no sleep
+			Assert.False( EventManager.Instance.IsInputFreezed );
+			Player.Instance.BleedingHandler.RemoveBleeding( 20f );
+			var panel = UseBed();
+			var slider = (Slider)UiScene.Get( panel, "timeSlider" );
 			Assert.True( EventManager.Instance.IsInputFreezed );
 			Assert.Equal( "1 h", ( (Text)UiScene.Get( panel, "timeText" ) ).text );
 
@@ -186,7 +209,7 @@ namespace Tests
 			Assert.StartsWith( "05:3", watch.GetComponent<Text>().text );
 
 			var before = clock.HoursSinceStart;
-			Host.Click( "sleepButton" );
+			Host.Click( "Sleep" );
 			Assert.True( started );
 			Assert.False( ( (Button)UiScene.Get( panel, "sleepButton" ) ).interactable );
 			EngineHost.Frames( 10 );
@@ -206,13 +229,12 @@ namespace Tests
 		{
 			Game.NewGame();
 			var clock = UiScene.Clock();
-			Slider slider;
-			var panel = SleepPanel( out slider );
+			var panel = UseBed();
 			EngineHost.Frame();
 			Assert.StartsWith( "10:3", ( (Watch)UiScene.Get( panel, "targetTimeWatch" ) ).GetComponent<Text>().text );
 			var before = clock.HoursSinceStart;
 
-			Host.Click( "sleepButton" );
+			Host.Click( "Sleep" );
 			EngineHost.Frames( 100 );
 
 			Assert.InRange( clock.HoursSinceStart - before, 1.0, 1.5 );
@@ -224,11 +246,10 @@ namespace Tests
 		{
 			Game.NewGame();
 			var clock = UiScene.Clock();
-			Slider slider;
-			var panel = SleepPanel( out slider );
+			var panel = UseBed();
 			var before = clock.HoursSinceStart;
 
-			Host.Click( "cancelButton" );
+			Host.Click( "Cancel" );
 			EngineHost.Frames( 2 );
 
 			Assert.True( panel == null );
