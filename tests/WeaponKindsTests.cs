@@ -262,34 +262,15 @@ namespace Tests
 			Assert.Equal( 100f - 90f * 0.3f, Get<float>( aside, "hp" ), 2 );
 		}
 
-		// A prefab stand-in kept in the scene (inactive unless the game's code instantiates it as it is).
-		static GameObject Template( string name, bool active, params System.Type[] components )
-		{
-			var go = new GameObject( name, components );
-			go.transform.position = Vector3.down * 100f;
-			go.SetActive( active );
-			return go;
-		}
-
+		// The pistol holds its shot effects (tracers, plasma trail, spent shells); the enemy's impact effect is the scene's.
 		[Fact]
 		public void AShotLeavesItsImpactTracerPlasmaTrailAndASpentShell()
 		{
 			NewGame();
 			var pistol = WearPistol();
 			var enemy = CombatTests.Enemy( new Vector3( 0f, 1f, 6f ), 100f );
-			Set( enemy.gameObject.AddComponent<SFX.SFXHitManager>(), "impactEffect", Template( "Impact", true ) );
-			var shell = Get<AmmoShell>( pistol, "ammoShell" );
-			Set( shell, "prefab", Template( "Shell", true, typeof( Rigidbody ) ) );
-			Set( shell, "ejectSpawnPoint", pistol.transform.Find( "ShootingPlace" ) );
-			var effects = new GameObject( "Shot Effects" );
-			effects.SetActive( false );
-			effects.transform.SetParent( Player.Instance.transform, false );
-			var creator = effects.AddComponent<SFX.TracerCreator>();
-			Set( creator, "tracerPrefab", Template( "Tracer", false, typeof( SFX.Tracer ) ) );
-			var listener = effects.AddComponent<SFX.HitMakerListener>();
-			listener.OnShootEvent.AddListener( creator.CreateTracer );
-			Set( effects.AddComponent<PlasmaTrail>(), "effect", Template( "Plasma", false ) );
-			effects.SetActive( true );
+			Set( enemy.gameObject.AddComponent<SFX.SFXHitManager>(), "impactEffect", Resources.Load<GameObject>( "Effects/Impact" ) );
+			var creator = pistol.GetComponentInChildren<SFX.TracerCreator>();
 			EngineHost.Frames( 1 );
 
 			Fire( pistol );

@@ -137,22 +137,11 @@ namespace Tests
 			Assert.Same( world, image.material );
 		}
 
-		// The mine mini-game as its prefab holds it: a timer, a progress bar, a knob on a pad and the arrow.
-		static MiniGameController MineGame( float time, Vector2 knobOffset, List<string> outcomes )
+		// The mine: a world object starting the shipped mini-game, its outcomes heard by the scene.
+		static MiniGameController Mine( List<string> outcomes )
 		{
-			var prefab = Make<MineMiniGame>( "Mine Game" );
-			var timer = Make<Slider>( "Timer", prefab.transform );
-			timer.maxValue = time;
-			timer.value = time;
-			var pad = Make<RectTransform>( "Pad", prefab.transform );
-			var knob = Make<RectTransform>( "Knob", pad );
-			knob.anchoredPosition = knobOffset;
-			Set( prefab, "timeSlider", timer );
-			Set( prefab, "progressSlider", Make<Slider>( "Progress", prefab.transform ) );
-			Set( prefab, "knob", knob );
-			Set( prefab, "arrow", Make<RectTransform>( "Arrow", prefab.transform ) );
 			var controller = Make<MiniGameController>( "Mine" );
-			Set( controller, "miniGamePrefab", prefab.gameObject );
+			Set( controller, "miniGamePrefab", Resources.Load<GameObject>( "UI/MineMiniGame" ) );
 			foreach ( var outcome in new[] { "onSuccess", "onFailure", "onCancel" } ) {
 				var e = new UnityEngine.Events.UnityEvent();
 				e.AddListener( () => outcomes.Add( outcome ) );
@@ -161,16 +150,23 @@ namespace Tests
 			return controller;
 		}
 
-		static void PlayMine( float time, Vector2 knob, string outcome, int frames )
+		// Failure: the timer runs out. Success: the knob dragged off the pad and held there fills the progress
+		// while the arrow spins by. Cancel: the controller ends it. Each gives the HUD and the input back.
+		[Theory]
+		[InlineData( 0f, "onFailure", 1000 )]
+		[InlineData( 50f, "onSuccess", 900 )]
+		[InlineData( 50f, "onCancel", 2 )]
+		public void TheMineMiniGameEndsInSuccessFailureOrCancel( float knob, string outcome, int frames )
 		{
 			Game.NewGame();
 			var outcomes = new List<string>();
-			var controller = MineGame( time, knob, outcomes );
+			var controller = Mine( outcomes );
 			controller.StartGame();
 			var game = Object.FindObjectsOfType<MineMiniGame>().Single( g => g.name.EndsWith( "(Clone)" ) );
 			EngineHost.Frame();
 			Assert.True( EventManager.Instance.IsInputFreezed );
 			Assert.False( UIManager.Instance.IsVisible );
+			( (RectTransform)game.transform.Find( "Pad/Knob" ) ).anchoredPosition = new Vector2( 0f, knob );
 			if ( outcome == "onCancel" )
 				controller.CancelGame();
 			EngineHost.Frames( frames );
@@ -179,17 +175,6 @@ namespace Tests
 			Assert.True( game == null );
 			Assert.False( EventManager.Instance.IsInputFreezed );
 			Assert.True( UIManager.Instance.IsVisible );
-		}
-
-		// Failure: the timer runs out. Success: the knob held off the pad fills the progress while the
-		// arrow spins by. Cancel: the controller ends it. Each gives the HUD and the input back.
-		[Theory]
-		[InlineData( 1f, 0f, "onFailure", 120 )]
-		[InlineData( 100f, 50f, "onSuccess", 400 )]
-		[InlineData( 100f, 50f, "onCancel", 2 )]
-		public void TheMineMiniGameEndsInSuccessFailureOrCancel( float time, float knob, string outcome, int frames )
-		{
-			PlayMine( time, new Vector2( 0f, knob ), outcome, frames );
 		}
 
 		[Fact]
