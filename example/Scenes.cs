@@ -157,6 +157,12 @@ namespace Example
 			HudParts( ui );
 		}
 
+		// A localized string bundle as its inspector holds it, with the English text alone, in JSON.
+		static string LocalizedText( string value )
+		{
+			return "{\"strings\":[{\"value\":\"" + value + "\"}]}";
+		}
+
 		// The workbench's craft panel: its titles, the craft item icon prefab its two rows are made of, and the
 		// warning shown for an empty bag, hidden until then and closed by its OK button.
 		static void CraftPanel( GameObject hud )
@@ -172,9 +178,8 @@ namespace Example
 			typeof( CraftPanel ).GetField( "noItemsPanel", flags ).SetValue( panel, warning.GetComponent<Panel>() );
 			foreach ( var prefab in new[] { "possibleItemPrefab", "craftedItemPrefab" } )
 				typeof( CraftPanel ).GetField( prefab, flags ).SetValue( panel, Resources.Load<GameObject>( "UI/CraftItemIcon" ) );
-			Func<string, string> text = value => "{\"strings\":[{\"value\":\"" + value + "\"}]}";
-			JsonUtility.FromJsonOverwrite( "{\"assembleTitle\":" + text( "Assembly" ) + ",\"disassembleTitle\":" + text( "Disassembly" ) + ",\"trashTitle\":" + text( "Trash" )
-				+ ",\"probabilityText\":" + text( "{0}%" ) + "}", panel );
+			JsonUtility.FromJsonOverwrite( "{\"assembleTitle\":" + LocalizedText( "Assembly" ) + ",\"disassembleTitle\":" + LocalizedText( "Disassembly" ) + ",\"trashTitle\":" + LocalizedText( "Trash" )
+				+ ",\"probabilityText\":" + LocalizedText( "{0}%" ) + "}", panel );
 		}
 
 		// The ground the level stands on, its footstep surfaces (the ground's by id, a stone one by its texture).
@@ -231,12 +236,11 @@ namespace Example
 			( (CellHolder)typeof( Inventory ).GetField( "cellHolder", flags ).GetValue( inventory ) ).holderWear = WearState.Inventory;
 			( (CellHolder)typeof( DropBag ).GetField( "cellHolder", flags ).GetValue( UnityEngine.Object.FindObjectOfType<DropBag>() ) ).holderWear = WearState.Bag;
 			typeof( Equpment ).GetField( "holderWear", flags ).SetValue( UnityEngine.Object.FindObjectOfType<Equpment>(), WearState.Player );
-			Func<string, string> text = value => "{\"strings\":[{\"value\":\"" + value + "\"}]}";
 			var labels = new[] { "Wear", "Unload", "Drop", "", "Use", "", "Use", "Take off", "Move", "To the bag" };
-			JsonUtility.FromJsonOverwrite( "{\"buttonDescription\":[" + string.Join( ",", Array.ConvertAll( labels, l => "{\"name\":" + text( l ) + "}" ) ) + "]}",
+			JsonUtility.FromJsonOverwrite( "{\"buttonDescription\":[" + string.Join( ",", Array.ConvertAll( labels, l => "{\"name\":" + LocalizedText( l ) + "}" ) ) + "]}",
 				(ActionPopUp)typeof( UIManager ).GetField( "popUp", flags ).GetValue( ui ) );
-			JsonUtility.FromJsonOverwrite( "{\"weightString\":" + text( "{0:0.##} kg" ) + ",\"moneyString\":" + text( "{0} RU" ) + ",\"questItemString\":" + text( "Quest item" )
-				+ ",\"lineDescription\":{\"description\":[" + string.Join( ",", Array.ConvertAll( ItemProperties.Description.Id.Names, n => "{\"text\":" + text( n ) + "}" ) ) + "]}}",
+			JsonUtility.FromJsonOverwrite( "{\"weightString\":" + LocalizedText( "{0:0.##} kg" ) + ",\"moneyString\":" + LocalizedText( "{0} RU" ) + ",\"questItemString\":" + LocalizedText( "Quest item" )
+				+ ",\"lineDescription\":{\"description\":[" + string.Join( ",", Array.ConvertAll( ItemProperties.Description.Id.Names, n => "{\"text\":" + LocalizedText( n ) + "}" ) ) + "]}}",
 				(ItemProperties)typeof( UIManager ).GetField( "propretiesWindow", flags ).GetValue( ui ) );
 		}
 

@@ -347,6 +347,13 @@ namespace Tests
 			Assert.True( Equpment.Instance.CanPutOnQuickSelect );
 		}
 
+		// The properties window's lines, each as its name=value.
+		static System.Collections.Generic.IEnumerable<string> PropertyLines( ItemProperties window )
+		{
+			return Get<System.Collections.Generic.List<ItemPropertiesLine>>( window, "lineHolder" )
+				.Select( l => Get<Text>( l, "text" ).text + "=" + Get<Text>( l, "count" ).text );
+		}
+
 		[Fact]
 		public void ThePropertiesWindowListsTheItemsStats()
 		{
@@ -361,9 +368,7 @@ namespace Tests
 			Assert.Equal( "Heals wounds, lowers radiation and toxins.", Get<Text>( window, "description" ).text );
 			Assert.Equal( "0.2 kg", Get<Text>( window, "weight" ).text );
 			Assert.Equal( "80 RU", Get<Text>( window, "price" ).text );
-			var lines = Get<System.Collections.Generic.List<ItemPropertiesLine>>( window, "lineHolder" )
-				.Select( l => Get<Text>( l, "text" ).text + "=" + Get<Text>( l, "count" ).text );
-			Assert.Equal( new[] { "heal=50", "radiation=10", "time=2" }, lines );
+			Assert.Equal( new[] { "heal=50", "radiation=10", "time=2" }, PropertyLines( window ) );
 		}
 
 		// A weapon whose model holds its own lines shows those, not the firearm's with a calibre.
@@ -377,9 +382,7 @@ namespace Tests
 
 			var window = Get<ItemProperties>( UI, "propretiesWindow" );
 			Assert.Equal( "Bat", Get<Text>( window, "itemName" ).text );
-			var lines = Get<System.Collections.Generic.List<ItemPropertiesLine>>( window, "lineHolder" )
-				.Select( l => Get<Text>( l, "text" ).text + "=" + Get<Text>( l, "count" ).text );
-			Assert.Equal( new[] { "damage=30", "comfort=0.9" }, lines ); // no calibre line
+			Assert.Equal( new[] { "damage=30", "comfort=0.9" }, PropertyLines( window ) ); // no calibre line
 		}
 
 		[Fact]
