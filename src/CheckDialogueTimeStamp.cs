@@ -56,7 +56,7 @@ public class CheckDialogueTimeStamp : Condition
             bool emptyString = string.IsNullOrEmpty(npc);
             bool emptyDialogue = dialogue == null;
 
-            if (emptyString || emptyDialogue)
+            if (emptyString || emptyDialogue || !Holder)
             {
                 return false;
             }

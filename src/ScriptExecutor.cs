@@ -1,6 +1,7 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using Newtonsoft.Json;
 using UnityEngine;
@@ -242,7 +243,7 @@ public class ScriptExecutor : MonoBehaviour
 
 		public void Reset()
 		{
-			timeToFinish = string.IsNullOrEmpty(time) ? 0 : float.Parse(time);
+			timeToFinish = string.IsNullOrEmpty(time) ? 0 : float.Parse(time, CultureInfo.InvariantCulture);
 		}
 
 		public bool IsFinished
@@ -328,11 +329,7 @@ public class ScriptExecutor : MonoBehaviour
                 else if(parsingStage == ParsingStage.Time)
                 {
                     builder.Append(currentCharacter);
-                    
-                    if(i == line.Length-1)
-                    {
-                        time = builder.ToString();
-                    }
+                    time = builder.ToString();
                 }
             }
             
@@ -547,7 +544,7 @@ public class ScriptExecutor : MonoBehaviour
 
 		for (int i = 0; i < lines.Length; i++)
 		{
-			if (string.IsNullOrEmpty(lines[i]))
+			if (string.IsNullOrEmpty(lines[i].Trim()))
             {
                 continue;
 			}
@@ -568,49 +565,49 @@ public class ScriptExecutor : MonoBehaviour
 	#region commands implementation
 	public void AddCalories(string value, string updateTime)
 	{
-		float amount = float.Parse(value);
+		float amount = float.Parse(value, CultureInfo.InvariantCulture);
 
-		float updateTimeNumber = float.Parse(updateTime);
+		float updateTimeNumber = float.Parse(updateTime, CultureInfo.InvariantCulture);
 		Singleton<Player>.Instance.HungryHandler.HungryLevel.Eat(amount / updateTimeNumber * TimeCounter.Instance.RealTimeDeltaTime);
 	}
 
 	public void ConsumeCalories(string value, string updateTime)
 	{
-		float amount = float.Parse(value);
+		float amount = float.Parse(value, CultureInfo.InvariantCulture);
 		
-		float updateTimeNumber = float.Parse(updateTime);
+		float updateTimeNumber = float.Parse(updateTime, CultureInfo.InvariantCulture);
 		Singleton<Player>.Instance.HungryHandler.HungryLevel.Burn(amount / updateTimeNumber * TimeCounter.Instance.RealTimeDeltaTime);
 	}
 
 	public void Gidrate(string value, string updateTime)
 	{
-		float amount = float.Parse(value);
+		float amount = float.Parse(value, CultureInfo.InvariantCulture);
 		
-		float updateTimeNumber = float.Parse(updateTime);
+		float updateTimeNumber = float.Parse(updateTime, CultureInfo.InvariantCulture);
 		Singleton<Player>.Instance.HungryHandler.ThirstyLevel.Eat(amount / updateTimeNumber * TimeCounter.Instance.RealTimeDeltaTime);
 	}
 
 	public void Degidrate(string value, string updateTime)
 	{
-		float amount = float.Parse(value);
+		float amount = float.Parse(value, CultureInfo.InvariantCulture);
 		
-		float updateTimeNumber = float.Parse(updateTime);
+		float updateTimeNumber = float.Parse(updateTime, CultureInfo.InvariantCulture);
 		Singleton<Player>.Instance.HungryHandler.ThirstyLevel.Burn(amount / updateTimeNumber * TimeCounter.Instance.RealTimeDeltaTime);
 	}
 
 	public void Heal(string amount, string updateTime)
 	{
-		float amountValue = float.Parse(amount);
+		float amountValue = float.Parse(amount, CultureInfo.InvariantCulture);
 
-		float updateTimeNumber = float.Parse(updateTime);
+		float updateTimeNumber = float.Parse(updateTime, CultureInfo.InvariantCulture);
 		Singleton<Player>.Instance.DamageHandler.Heal(amountValue / updateTimeNumber * TimeCounter.Instance.RealTimeDeltaTime);
 	}
 
 	public void ApplyDamage(string amount, string damageType, string updateTime)
 	{
-		float amountValue = float.Parse(amount);
+		float amountValue = float.Parse(amount, CultureInfo.InvariantCulture);
 
-		float updateTimeNumber = float.Parse(updateTime);
+		float updateTimeNumber = float.Parse(updateTime, CultureInfo.InvariantCulture);
 		var type = (DamageInfo.DamageType)Enum.Parse(typeof(DamageInfo.DamageType), damageType);
 
 		damage.Damage = amountValue / updateTimeNumber * TimeCounter.Instance.RealTimeDeltaTime;
@@ -621,71 +618,71 @@ public class ScriptExecutor : MonoBehaviour
 
 	public void Irradiate(string amount, string updateTime)
 	{
-		float amountValue = float.Parse(amount);
+		float amountValue = float.Parse(amount, CultureInfo.InvariantCulture);
 
-		float updateTimeNumber = float.Parse(updateTime);
+		float updateTimeNumber = float.Parse(updateTime, CultureInfo.InvariantCulture);
 		Singleton<Player>.Instance.RadiationHandler.Irradiate(amountValue / updateTimeNumber * TimeCounter.Instance.RealTimeDeltaTime);
 	}
 
 	public void Deradiate(string amount, string updateTime)
 	{
-		float amountValue = float.Parse(amount);
+		float amountValue = float.Parse(amount, CultureInfo.InvariantCulture);
 
-		float updateTimeNumber = float.Parse(updateTime);
+		float updateTimeNumber = float.Parse(updateTime, CultureInfo.InvariantCulture);
 		Singleton<Player>.Instance.RadiationHandler.Deradiate(amountValue / updateTimeNumber * TimeCounter.Instance.RealTimeDeltaTime);
 	}
 
 	public void Detoxicate(string amount, string updateTime)
 	{
-		float amountValue = float.Parse(amount);
+		float amountValue = float.Parse(amount, CultureInfo.InvariantCulture);
 
-		float updateTimeNumber = float.Parse(updateTime);
+		float updateTimeNumber = float.Parse(updateTime, CultureInfo.InvariantCulture);
 		Singleton<Player>.Instance.ToxicityHandler.Detoxicate(amountValue / updateTimeNumber * TimeCounter.Instance.RealTimeDeltaTime);
 	}
 
 	public void Toxicate(string amount, string updateTime)
 	{
-		float amountValue = float.Parse(amount);
+		float amountValue = float.Parse(amount, CultureInfo.InvariantCulture);
 
-		float updateTimeNumber = float.Parse(updateTime);
+		float updateTimeNumber = float.Parse(updateTime, CultureInfo.InvariantCulture);
 		Singleton<Player>.Instance.ToxicityHandler.AddToxicity(amountValue / updateTimeNumber * TimeCounter.Instance.RealTimeDeltaTime);
 	}
 
 	public void AddBleeding(string amount, string updateTime)
 	{
-		float amountValue = float.Parse(amount);
+		float amountValue = float.Parse(amount, CultureInfo.InvariantCulture);
 
-		float updateTimeNumber = float.Parse(updateTime);
+		float updateTimeNumber = float.Parse(updateTime, CultureInfo.InvariantCulture);
 		Singleton<Player>.Instance.BleedingHandler.AddBleeding(amountValue / updateTimeNumber * TimeCounter.Instance.RealTimeDeltaTime);
 	}
 
 	public void RemoveBleeding(string amount, string updateTime)
 	{
-		float amountValue = float.Parse(amount);
+		float amountValue = float.Parse(amount, CultureInfo.InvariantCulture);
 
-		float updateTimeNumber = float.Parse(updateTime);
+		float updateTimeNumber = float.Parse(updateTime, CultureInfo.InvariantCulture);
 		Singleton<Player>.Instance.BleedingHandler.RemoveBleeding(amountValue / updateTimeNumber * TimeCounter.Instance.RealTimeDeltaTime);
 	}
 
 	public void AddEnergy(string amount, string updateTime)
 	{
-		float amountValue = float.Parse(amount);
+		float amountValue = float.Parse(amount, CultureInfo.InvariantCulture);
 
-		float updateTimeNumber = float.Parse(updateTime);
+		float updateTimeNumber = float.Parse(updateTime, CultureInfo.InvariantCulture);
 		Singleton<Player>.Instance.EnergyHandler.Energy += amountValue / updateTimeNumber * TimeCounter.Instance.RealTimeDeltaTime;
 	}
 
 	public void ReduceEnergy(string amount, string updateTime)
 	{
-		float amountValue = float.Parse(amount);
+		float amountValue = float.Parse(amount, CultureInfo.InvariantCulture);
 
-		float updateTimeNumber = float.Parse(updateTime);
+		float updateTimeNumber = float.Parse(updateTime, CultureInfo.InvariantCulture);
 		Singleton<Player>.Instance.EnergyHandler.Energy -= amountValue / updateTimeNumber * TimeCounter.Instance.RealTimeDeltaTime;
 	}
 
 	public void SetEnergyComsumingScaler(string ratio, string updateTime)
 	{
-		float ratioValue = float.Parse(ratio);
+		float ratioValue = float.Parse(ratio, CultureInfo.InvariantCulture);
 		
 		Singleton<Player>.Instance.EnergyHandler.ConsumingRatio = ratioValue;
 	}

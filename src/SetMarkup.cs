@@ -39,7 +39,7 @@ public class SetMarkup : GalteVel.Action, IOnEnterHandler
         {
             var changer = new MarkupChanger();
             changer.markup = markup.FloatValue;
-            changer.charactedId = charactedId.Value;
+            changer.charactedId = srcId;
             EventManager.Instance.OnSaveGame += changer.Save;
             EventManager.Instance.OnLevelReloadStart += changer.Unsubscribe;
         }
@@ -57,6 +57,7 @@ public class SetMarkup : GalteVel.Action, IOnEnterHandler
         public void Unsubscribe()
         {
             EventManager.Instance.OnSaveGame -= Save;
+            EventManager.Instance.OnLevelReloadStart -= Unsubscribe;
         }
 
         public void Save()
@@ -64,6 +65,7 @@ public class SetMarkup : GalteVel.Action, IOnEnterHandler
             Debug.Log("Markup change saved for " + charactedId + ". New markup is " + markup);
             PlayerSaveManager.AddSave(charactedId + " markup", markup);
             EventManager.Instance.OnSaveGame -= Save;
+            EventManager.Instance.OnLevelReloadStart -= Unsubscribe;
         }
     }
 }

@@ -75,7 +75,7 @@ namespace Tests
 			return v;
 		}
 
-		static string Logged( System.Action run )
+		internal static string Logged( System.Action run )
 		{
 			var log = new StringWriter();
 			var console = Console.Out;
@@ -291,6 +291,12 @@ namespace Tests
 			var info = Player.Instance.GetComponent<DialogueInfoHolder>().Info;
 			Assert.Equal( 1, info.GetDialoguesCount( "trader", "Dialogue 0" ) );
 			Assert.NotEmpty( info.GetDialoguesInfoForNPC( "trader" ).GetInfo( "Dialogue 0", false ).DialogueTimeStamps );
+			// The reloaded level's manager takes over the window kept across the load, and the next talk shows in it.
+			Assert.Single( UnityEngine.Object.FindObjectsOfType<MainDialogueWindow>() );
+			Trader().OnUse( Player.Instance );
+			EngineHost.Frames( 2 );
+			Assert.True( Window().IsVisible );
+			Assert.Equal( new[] { "Trader: Hello, stalker. Looking to trade?" }, Lines( "Content" ) );
 		}
 
 		[Fact]
@@ -330,6 +336,27 @@ namespace Tests
 			Assert.Equal( 1.5f, PlayerSaveManager.LoadSave<float>( "smith markup" ) );
 			Assert.Equal( "Dialogue 1", DialogueSaveData.Deserialize( PlayerSaveManager.LoadSave<string>( "smith" ) ).DialogueID );
 			Assert.True( PlayerSaveManager.LoadSave<bool>( GlobalMapLocation.Key + "camp" ) );
+		}
+
+		[Fact]
+		public void ChangesOfATalkWhoseNpcIsAwayAreSavedUnderThatNpcsId()
+		{
+			Game.NewGame();
+			var npc = Trader();
+			npc.OnUse( Player.Instance );
+			EngineHost.Frames( 2 );
+			var talk = npc.RuntimeStateMachine;
+			var actions = talk.CreateStateMachineObject<NodeActionsBehaviour>();
+			Node<SetMarkup>( actions, "markup", Var<FloatVariable>( talk, "floatValue", 1.5f ) );
+			Node<ChangeDialogue>( actions, "dialogue", Resources.Load<DialogueStateMachine>( "Dialogues/TraderRegular" ) );
+			npc.gameObject.SetActive( false );
+
+			actions.OnEnter( null );
+			ApplicationManager.Instance.SaveGame();
+			EngineHost.Frames( 10 );
+
+			Assert.Equal( 1.5f, PlayerSaveManager.LoadSave<float>( "trader markup" ) );
+			Assert.Equal( "Dialogue 1", DialogueSaveData.Deserialize( PlayerSaveManager.LoadSave<string>( "trader" ) ).DialogueID );
 		}
 	}
 }

@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using GalteVel;
 using QuestSystem;
 using UnityEngine;
@@ -76,6 +77,29 @@ namespace Tests
 			Assert.Contains( "Offer", PlayerSaveManager.LoadSave<string>( "Deactivated layers" ) );
 			EngineHost.Frames( 50 );
 			Assert.Equal( 1, holder.ActiveQuestsCount );
+		}
+
+		[Fact]
+		public void ATickLayerLockedAndSavedStaysLockedAfterALoadWhileItsQuestsOtherTickLayerRuns()
+		{
+			var quest = Blueprint.Machine<QuestStateMachine>();
+			Inspector.Set( quest, "questId", "Watch" );
+			var once = Blueprint.Node( Blueprint.Layer<TickLayer>( quest, "Once" ) );
+			Blueprint.Act<LogAction>( once, "valueToPrint", Blueprint.Var<StringVariable>( quest, "value", "once ticked" ) );
+			Blueprint.Act<DisableTickLayer>( once );
+			Blueprint.Node( Blueprint.Layer<TickLayer>( quest, "Always" ) );
+			var available = typeof( QuestHolderSerializedData ).GetField( "availableQuests", System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic );
+			var shipped = QuestHolderSerializedData.AvailableQuests;
+			available.SetValue( null, new List<QuestStateMachine>( shipped ) { quest }.ToArray() );
+			try {
+				Assert.Contains( "[Log] once ticked", DialogueTests.Logged( () => { Level(); EngineHost.Frames( 10 ); } ) );
+				ApplicationManager.Instance.SaveGame();
+				EngineHost.Frames( 5 );
+
+				Assert.DoesNotContain( "once ticked", DialogueTests.Logged( () => { EventManager.Instance.RestartGame(); EngineHost.Frames( 150 ); } ) );
+			} finally {
+				available.SetValue( null, shipped );
+			}
 		}
 
 		[Fact]

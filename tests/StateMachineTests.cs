@@ -117,6 +117,28 @@ namespace Tests
 			Assert.False( lamp.transform.GetChild( 0 ).gameObject.activeSelf );
 		}
 
+		// A node whose class holds a serialized field named like one of its base class.
+		class LogAgain : LogAction
+		{
+			[SerializeField]
+			private Variable valueToPrint = null;
+		}
+
+		[Fact]
+		public void AnOwnerClonesANodeWhoseClassAndBaseHoldFieldsNamedAlike()
+		{
+			Game.Start();
+			var m = Blueprint.Machine<StateMachine>();
+			var layer = Blueprint.Layer<ActionsLayer>( m, "Main" );
+			var node = Blueprint.Node( layer );
+			Blueprint.Act<LogAgain>( node, "valueToPrint", Blueprint.Var<StringVariable>( m, "value", "again" ) );
+			var owner = Blueprint.Owner( m );
+
+			EngineHost.Frames( 2 );
+
+			Assert.Equal( node.ID, ( (ActionsLayer)Blueprint.In( owner.RuntimeStateMachine, layer ) ).CurrentNode.ID );
+		}
+
 		[Fact]
 		public void EventSenderRunsTheChainOfTheEventLayerNamedLikeItsEventOnce()
 		{

@@ -159,6 +159,28 @@ namespace Tests
 			Assert.InRange( hungry.ThirstyLevel.hungry, 600f, 605f );
 		}
 
+		// An item script as the level's executor runs it for a used item, written with a fractional time and a line break before a semicolon.
+		[Fact]
+		public void ItemScriptsReadFractionalTimesInACommaLocaleAndSkipTheSpacesBeforeTheirSemicolons()
+		{
+			Game.NewGame();
+			var executor = Object.FindObjectOfType<ScriptExecutor>();
+			var hungry = P.HungryHandler.HungryLevel;
+			hungry.hungry = 500f;
+			var culture = System.Globalization.CultureInfo.CurrentCulture;
+			System.Globalization.CultureInfo.CurrentCulture = new System.Globalization.CultureInfo( "ru-RU" );
+			try {
+				var log = DialogueTests.Logged( () => {
+					Get<List<ScriptExecutor.Script>>( executor, "scripts" ).Add( executor.CompileScript( "{calories=100:food;time=0.5:time;}\nAddCalories(calories):time\n;", "Snack" ).Clone() );
+					EngineHost.Frames( 4, 0.25f );
+				} );
+				Assert.DoesNotContain( "[Error]", log );
+				Assert.InRange( hungry.hungry, 400f, 402f ); // 100 calories over half a second, +1 a second from the clock
+			} finally {
+				System.Globalization.CultureInfo.CurrentCulture = culture;
+			}
+		}
+
 		[Fact]
 		public void AWornDetectorShowsTheLevelOfTheZonesItSensesAboveItsThreshold()
 		{

@@ -154,7 +154,7 @@ namespace GalraVio
             DialogueWindow window = null;
             if (Owner is DialogueStateMachine && (windowType == null || windowType.Descriptor == null))
                 window = (Owner as DialogueStateMachine).SelectedWindow;
-            else
+            else if (windowType != null && windowType.Descriptor != null)
                 window = DialogueWindowsManager.Instance.GetDialogueWindow(windowType.Descriptor.Type);
 
             if (window == null)
@@ -204,7 +204,7 @@ namespace GalraVio
             DialogueWindow window = null;
             if (Owner is DialogueStateMachine && (windowType == null || windowType.Descriptor == null))
                 window = (Owner as DialogueStateMachine).SelectedWindow;
-            else
+            else if (windowType != null && windowType.Descriptor != null)
                 window = DialogueWindowsManager.Instance.GetDialogueWindow(windowType.Descriptor.Type);
 
             if (window == null)
@@ -266,11 +266,11 @@ namespace GalraVio
                     else
                         Debug.LogError("No matching display method for statement variant of type " + authorStatement.GetType().Name + Statement.GetType().Name + " in window of type" + window.GetType().Name);
                 }
+            }
 
-                if (!found)
-                {
-                    Debug.LogError("Not found matching method for dialogue statement");
-                }
+            if (!found)
+            {
+                Debug.LogError("Not found matching method for dialogue statement");
             }
         }
 

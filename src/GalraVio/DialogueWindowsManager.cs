@@ -54,6 +54,14 @@ namespace GalraVio
                 return;
             }
 
+            // A destroyed manager compares as null; the windows it created are kept across loads, so they are taken over.
+            if ((object)instance != null && instance.dialogueWindows.Exists(x => x != null))
+            {
+                dialogueWindows = instance.dialogueWindows;
+                instance = this;
+                return;
+            }
+
             for (int i = 0; i < windowsToCreate.Count; ++i)
             {
                 GameObject window = windowsToCreate[i];

@@ -66,6 +66,7 @@ namespace GalraVio
             base.OnEnable();
 
             Clear(variantPanel);
+            variantsCount = 0;
         }
 
         #endregion
@@ -152,6 +153,7 @@ namespace GalraVio
             base.Clear();
 
             Clear(variantPanel);
+            variantsCount = 0;
         }
 
         public override void OnDialogueFinish()

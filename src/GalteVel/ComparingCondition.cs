@@ -32,7 +32,7 @@ namespace GalteVel
 		{
 			if (variableA == null || variableB == null)
 			{
-				return variableA == variableB ? ComparingResult.Satisfied : ComparingResult.NotSatisfied;
+				return variableA == variableB && attributeType == typeof(EqualMethodAttribute) ? ComparingResult.Satisfied : ComparingResult.NotSatisfied;
 			}
 			Result.BoolValue = false;
 			attributes[0] = attributeType;
@@ -53,7 +53,7 @@ namespace GalteVel
 			if (!isCompatible)
 			{
 				Debug.LogError("Can't compare " + variableA + " " + variableB + " in node " + Parent.Exit.Parent.Parent);
-				return ComparingResult.NotSatisfied;
+				return ComparingResult.NotSupported;
 			}
 			return Result.BoolValue ? ComparingResult.Satisfied : ComparingResult.NotSatisfied;
 		}

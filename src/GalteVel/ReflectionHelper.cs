@@ -61,7 +61,10 @@ namespace GalteVel
                         continue;
                     }
                 }
-                fieldsByName.Add(info.Name, info);
+                if (existedField == null)
+                {
+                    fieldsByName.Add(info.Name, info);
+                }
                 fields.Add(info);
             }
         }
@@ -456,7 +459,7 @@ namespace GalteVel
                 return null;
             }
 
-            return types[0];
+            return types.Find(x => !x.IsInterface && !x.IsAbstract);
         }
 
         public static Type GetTypeImplementingInterface(string type)

@@ -56,8 +56,9 @@ namespace GalteVel
                     runtimeStateMachine = stateMachineBlueprint.Clone(gameObject); 
                 }
             }
-            catch (System.Exception)
+            catch (System.Exception e)
             {
+                Debug.LogException(e);
                 runtimeStateMachine = null;
             }
         }

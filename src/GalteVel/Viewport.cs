@@ -96,7 +96,7 @@ namespace GalteVel
 			float halfFieldWidth = Field.size.x * 0.5f;
 			if (size.x <= halfFieldWidth)
 			{
-				center.x = Mathf.Clamp (center.x, -halfFieldWidth + size.x, halfFieldWidth - size.x);
+				center.x = Mathf.Clamp (center.x, field.center.x - halfFieldWidth + size.x, field.center.x + halfFieldWidth - size.x);
 			}
 			else
 			{
@@ -105,7 +105,7 @@ namespace GalteVel
 			float halfFieldHeight = Field.size.y * 0.5f;
 			if (size.y <= halfFieldHeight)
 			{
-				center.y = Mathf.Clamp (center.y, -halfFieldHeight + size.y, halfFieldHeight - size.y);
+				center.y = Mathf.Clamp (center.y, field.center.y - halfFieldHeight + size.y, field.center.y + halfFieldHeight - size.y);
 			}
 			else
 			{

@@ -339,7 +339,7 @@ namespace GalteVelReflectionUtility
                 int index = currentDescriptor.BaseTypesInfo.GetIndex(descriptor);
                 if (derivedTypeDescriptors.Count <= index)
                 {
-                    for (int j = derivedTypeDescriptors.Count; j <= index + 1; j++)
+                    for (int j = derivedTypeDescriptors.Count; j <= index; j++)
                     {
                         derivedTypeDescriptors.Add(new List<TypeDescriptor>());
                     }
@@ -499,7 +499,7 @@ namespace GalteVelReflectionUtility
 
         public override int GetHashCode()
         {
-            return info.GetHashCode();
+            return info.DeclaringType.GetHashCode() ^ info.Name.GetHashCode();
         }
     }
 }

@@ -65,7 +65,7 @@ namespace GalteVelReflectionUtility
                 return;
             }
 
-            genericParameters = type.IsGenericParameter ? type.GetGenericParameterConstraints() : new Type[0];
+            genericParameters = type.IsGenericType ? type.GetGenericArguments() : new Type[0];
             var types = type.IsGenericParameter ? type.GetGenericParameterConstraints() : new Type[0];
             genericParameterConstants = new TypeDescriptor[types.Length];
             for (int i = 0; i < types.Length; i++)

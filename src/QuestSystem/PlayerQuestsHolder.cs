@@ -126,6 +126,8 @@ namespace QuestSystem
 						tempSet.Add (clone);
 					}
 
+					RemoveLockedTickLayers ();
+
 					tickStateMachines = tempSet;
 				}
 

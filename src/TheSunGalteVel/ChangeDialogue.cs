@@ -38,7 +38,7 @@ namespace TheSunGalteVel
                 var saver = new DialogueChanger();
 
                 saver.dialogue = this.dialogue;
-                saver.charactedId = charactedId.Value;
+                saver.charactedId = id;
 
                 EventManager.Instance.OnSaveGame += saver.Save;
                 EventManager.Instance.OnLevelReloadStart += saver.Unsubscribe;
@@ -56,6 +56,7 @@ namespace TheSunGalteVel
             public void Unsubscribe()
             {
                 EventManager.Instance.OnSaveGame -= Save;
+                EventManager.Instance.OnLevelReloadStart -= Unsubscribe;
             }
 
             public void Save()
@@ -66,6 +67,7 @@ namespace TheSunGalteVel
 
                 PlayerSaveManager.AddSave(charactedId, data.Serialize());
                 EventManager.Instance.OnSaveGame -= Save;
+                EventManager.Instance.OnLevelReloadStart -= Unsubscribe;
             }
 
         }
