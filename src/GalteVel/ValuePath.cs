@@ -171,8 +171,11 @@ namespace GalteVel
                 }
                 else if (c == '[')
                 {
-                    Token token = (Token)input.Substring(startToken, i - startToken);
-                    tokens.Add(token);
+                    if (i == 0 || input[i - 1] != ']')
+                    {
+                        Token token = (Token)input.Substring(startToken, i - startToken);
+                        tokens.Add(token);
+                    }
 
                     int end = i + 1;
                     for (; end < input.Length; end++)
@@ -188,7 +191,7 @@ namespace GalteVel
                     Token indexToken = (Token)input.Substring(i + 1, end - i - 2);
 
                     tokens.Add(indexToken);
-                    i = end + 1;
+                    i = end < input.Length && input[end] == '[' ? end - 1 : end + 1;
                     startToken = i;
                 }
             }

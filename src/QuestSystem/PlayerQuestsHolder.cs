@@ -76,7 +76,7 @@ namespace QuestSystem
 		/// <summary>
 		/// Built lazily: it gathers the unlocked tick layers of every available quest and collects
 		/// their owners into a set, so each owner is cloned once. It then replaces the list with
-		/// the tick layers of those clones. After the build, tickStateMachines holds only clones,
+		/// the unlocked tick layers of those clones. After the build, tickStateMachines holds only clones,
 		/// and ClearTickLayers nulls both fields to force a rebuild.
 		/// </summary>
 		private List<TickLayer> TickLayers {
