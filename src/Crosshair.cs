@@ -216,6 +216,7 @@ public class Crosshair : MonoBehaviour
         else
         {
             state = STATE.None;
+            m_image.color = defaultColor;
             UpdateView(lastSetup);
         }
     }

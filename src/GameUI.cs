@@ -105,7 +105,7 @@ public class GameUI : MonoBehaviour {
 	{
 		SerializableRectTransform[] serializableRect = PlayerSaveManager.GetSettings<SerializableRectTransform[]>(saveName);
 		if(serializableRect != null)
-		       for(int i = 0; i < gameButton.Length; i++)
+		       for(int i = 0; i < gameButton.Length && i < serializableRect.Length; i++)
 		{
 			serializableRect[i].SetupRectTransform(ref gameButton[i]);
 		}

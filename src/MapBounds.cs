@@ -29,7 +29,14 @@ public class MapBounds : MonoBehaviour
             for(int i = 0; i < meshRenderers.Length; i++)
             {
                 if (meshRenderers[i].gameObject.isStatic)
-                    currentMapBounds.Encapsulate(meshRenderers[i].bounds);
+                {
+                    // The first static renderer starts the bounds, so the origin is not taken in.
+                    if (calculated)
+                        currentMapBounds.Encapsulate(meshRenderers[i].bounds);
+                    else
+                        currentMapBounds = meshRenderers[i].bounds;
+                    calculated = true;
+                }
             }
             calculated = true;
             return currentMapBounds;

@@ -5,7 +5,7 @@ public static class MathfHelper {
 	public static void Round(ref float f, int digit) {
 		var pow = Mathf.Pow(10f, (float)digit);
 		f = f * pow;
-		f = (int)f;
+		f = Mathf.Round(f);
 		f = f / pow;
 	}
 }

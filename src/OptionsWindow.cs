@@ -60,8 +60,10 @@ public class OptionsWindow : BaseUIWindow {
         UpdateZoomSensivity(Singleton<Player>.Instance.ZoomSensivity);
 		UpdateGyroscopeSensivity(Singleton<Player>.Instance.GyroscopeSensivity);
 
-		if(isActive)
-			SetActive(false);
+		if(isActive) {
+			OnBecomeInvisible.Invoke();
+			base.SetActive(false);
+		}
 	}
 
 	void UpdateGyroscopeSensivity(float value) {

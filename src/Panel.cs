@@ -1,6 +1,6 @@
 /*
  * Shows or hides a panel through its CanvasGroup and freezes game time while the panel is visible.
- * Showing saves the current Time.timeScale and sets it to zero. Hiding restores the saved value.
+ * Showing a hidden panel saves the current Time.timeScale; showing sets it to zero. Hiding restores the saved value.
  * Each change then fires the matching event.
  */
 using UnityEngine;
@@ -47,6 +47,7 @@ public class Panel : MonoBehaviour
 
     public void ChangeVisibilityState(bool state)
     {
+        bool wasShown = Group.alpha == 1;
         Group.alpha = state ? 1 : 0;
         Group.interactable = state;
         Group.blocksRaycasts = state;
@@ -58,8 +59,9 @@ public class Panel : MonoBehaviour
         }
         else
         {
-            // If the panel is already shown, this saves 0, and the next Hide restores 0.
-            openTimescale = Time.timeScale;
+            // An already shown panel keeps the time scale saved when it was first shown.
+            if (!wasShown)
+                openTimescale = Time.timeScale;
             Time.timeScale = 0;
             onShow.Invoke();
         }

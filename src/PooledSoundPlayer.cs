@@ -110,7 +110,7 @@ public class PooledSoundPlayer: MonoBehaviour, ISoundPlayer
 
     void Update()
     {
-        for (int i = 0; i < usedAudioSources.Count; ++i)
+        for (int i = usedAudioSources.Count - 1; i >= 0; --i)
         {
             AudioSource source = usedAudioSources[i];
 

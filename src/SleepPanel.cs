@@ -123,9 +123,9 @@ public class SleepPanel : MonoBehaviour
         }
 
         TimeCounter.Instance.TimeScale = startTimeScale;
-        sleepCoroutine = null;
 
         yield return new WaitForSeconds(1.0f);
+        sleepCoroutine = null;
 
         Hide();
         SetUIState(false);

@@ -60,6 +60,7 @@ public class SoundPlayer : MonoBehaviour
     public void Play()
     {
         StopAllCoroutines();
+        switchCoroutine = null;
 
         StartCoroutine(WaitForEnd());
         if(Source.clip == null)

@@ -75,6 +75,7 @@ public class TerrainManager : MonoBehaviour {
 		else
 		{
 			Debug.LogError("Source terrain data is null!");
+			return;
 		}
 
 		if(DirectionController != null)

@@ -27,7 +27,7 @@ public class ParameterCurve
     {
         list.Sort((x, y) =>
         {
-            return (int)Mathf.Sign((float)(x.Time - y.Time));
+            return x.Time.CompareTo(y.Time);
         });
     }
 

@@ -124,6 +124,8 @@ public class UIManager : Singleton<UIManager>
         EventManager.Instance.OnEnterToGlobalMap += OnEnterGlobalMap;
         EventManager.Instance.OnExitFromGlobalMap += OnExitGlobalMap;
         EventManager.Instance.OnSetLoadingScreen += OnSetLoadingScreen;
+        SceneLoadManager.Instance.OnLevelLoading += lvlSplashScreen.SetActive;
+        SceneLoadManager.Instance.OnUpdateLoadingProgress += lvlSplashScreen.UpdateProgressBar;
     }
 
     void OnSetLoadingScreen( Texture2D texture )
@@ -138,9 +140,6 @@ public class UIManager : Singleton<UIManager>
 
         if ( !Application.isEditor )
             SimulateTouchWithMouse = false;
-
-        SceneLoadManager.Instance.OnLevelLoading += lvlSplashScreen.SetActive;
-        SceneLoadManager.Instance.OnUpdateLoadingProgress += lvlSplashScreen.UpdateProgressBar;
 
         damageView.Init( m_player.FPPlayer );
         sniperView.Init( m_player.FPCamera );

@@ -80,6 +80,8 @@ public class Watch : MonoBehaviour
 
         if (flag > 12)
             flag -= 12;
+        else if (flag == 0)
+            flag = 12;
 
         string hrs = flag.ToString();
         if (flag < 10)

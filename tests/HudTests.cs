@@ -79,6 +79,26 @@ namespace Tests
 			Assert.False( help.enabled );
 		}
 
+		// A level holding its options window shown: Start hides it and the player's stored settings stay.
+		[Fact]
+		public void OptionsShownInTheLevelAreHiddenAtStartKeepingTheStoredSettings()
+		{
+			Game.Start();
+			PlayerSaveManager.UpdateSettings( "sensivity", Vector2.one * 8f );
+			EngineHost.SceneBuilder = name => {
+				Scenes.Build( name );
+				var shown = Object.FindObjectOfType<OptionsWindow>();
+				if ( shown != null )
+					shown.GetComponent<CanvasGroup>().alpha = 1f;
+			};
+			Host.Click( Scenes.NewGameButton );
+			EngineHost.Frames( 60 );
+
+			Assert.False( ( (OptionsWindow)Hud( "options" ) ).isActive );
+			Assert.Equal( 8f, Player.Instance.MouseLookSensivity );
+			Assert.Equal( Vector2.one * 8f, PlayerSaveManager.GetSettings<Vector2>( "sensivity" ) );
+		}
+
 		[Fact]
 		public void OptionsStayShutWhileInputIsFrozenAndExitFromPauseRestoresTime()
 		{
@@ -116,14 +136,17 @@ namespace Tests
 
 			var other = Wiring.Create( "HUD 2", null, typeof( RectTransform ) );
 			var copy = Wiring.Create( "Fire", other.transform, typeof( RectTransform ) ).GetComponent<RectTransform>();
+			var added = Wiring.Create( "Jump", other.transform, typeof( RectTransform ) ).GetComponent<RectTransform>();
 			other.SetActive( false );
 			var restored = other.AddComponent<GameUI>();
 			Wiring.Wire( other );
-			UiScene.Set( restored, "gameButton", new[] { copy } );
+			UiScene.Set( restored, "gameButton", new[] { copy, added } ); // a button more than was saved
 			other.SetActive( true );
 			EngineHost.Frame();
 
 			Assert.Equal( new Vector3( 120f, -40f, 0f ), copy.localPosition );
+			Assert.Equal( Vector3.zero, added.localPosition );
+			Assert.False( restored.saveButtons.gameObject.activeSelf );
 		}
 
 		[Fact]
@@ -239,6 +262,10 @@ namespace Tests
 			panel.Hide();
 			Assert.Equal( 1f, Time.timeScale );
 			Assert.Equal( 0f, panel.Group.alpha );
+			panel.Show();
+			panel.Show(); // shown twice, hidden once: time runs again
+			panel.Hide();
+			Assert.Equal( 1f, Time.timeScale );
 
 			var animator = Player.Instance.gameObject.AddComponent<Animator>();
 			var state = ScriptableObject.CreateInstance<ChangeTopPanelState>();

@@ -182,6 +182,9 @@ namespace Tests
 			}
 			EngineHost.Frame();
 			Assert.Matches( "^01:3. PM$", watch.GetComponent<Text>().text );
+			slider.value = 15f; // half past midnight
+			EngineHost.Frame();
+			Assert.Matches( "^12:3. AM$", watch.GetComponent<Text>().text );
 		}
 
 		[Fact]
@@ -254,6 +257,27 @@ namespace Tests
 
 			Assert.True( panel == null );
 			Assert.True( clock.HoursSinceStart - before < 0.1 );
+			Assert.False( EventManager.Instance.IsInputFreezed );
+		}
+
+		// Cancel in the second after waking: the panel still closes itself and the sleep's end is sent.
+		[Fact]
+		public void CancelAfterWakingStillEndsTheSleep()
+		{
+			Game.NewGame();
+			var clock = UiScene.Clock();
+			bool ended = false;
+			EventManager.Instance.OnSleepEnd += () => ended = true;
+			var panel = UseBed();
+			Host.Click( "Sleep" );
+			EngineHost.Frames( 10 );
+			Assert.Equal( 1f, clock.TimeScale );
+
+			Host.Click( "Cancel" );
+			EngineHost.Frames( 40 );
+
+			Assert.True( ended );
+			Assert.True( panel == null );
 			Assert.False( EventManager.Instance.IsInputFreezed );
 		}
 	}

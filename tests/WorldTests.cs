@@ -171,7 +171,7 @@ namespace Tests
 				controller.CancelGame();
 			EngineHost.Frames( frames );
 
-			Assert.Equal( outcome == "onCancel" ? new string[0] : new[] { outcome }, outcomes );
+			Assert.Equal( new[] { outcome }, outcomes );
 			Assert.True( game == null );
 			Assert.False( EventManager.Instance.IsInputFreezed );
 			Assert.True( UIManager.Instance.IsVisible );

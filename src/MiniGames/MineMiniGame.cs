@@ -59,6 +59,7 @@ namespace MiniGames
 
 		public void CancelGame()
 		{
+			OnCancel.Invoke();
 			EndMiniGame();
 		}
 
