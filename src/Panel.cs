@@ -12,7 +12,7 @@ public class Panel : MonoBehaviour
     [SerializeField] private UnityEvent onHide;
 
     /// <summary>
-    /// Time scale that Hide restores; seeded in Start and overwritten on every Show.
+    /// Time scale that Hide restores; seeded in Start and overwritten on every Show of a hidden panel.
     /// </summary>
     float openTimescale;
 
