@@ -408,8 +408,6 @@ public class CellHolder : MonoBehaviour
                         index = new ItemSize(i, j);
                         return true;
                     }
-                    else
-                        j += size.column;
                 }
             }
         }

@@ -127,6 +127,7 @@ public class CoroutineController {
 
 	public bool Sleep() {
 		if (Status == STATUS.Running) {
+			m_timer = null;
 			Status = STATUS.Sleep;
 			return true;
 		}
@@ -164,6 +165,9 @@ public class CoroutineController {
                             m_timer.Count();
                             yield return new WaitForFixedUpdate();
                         }
+                    }
+                    if (m_timer.AlarmOn) {
+                        Status = STATUS.Running;
                     }
                 } else {
                     yield return null;

@@ -302,7 +302,8 @@ public class Inventory : ItemHolder {
 	}
 
 	public void DropItem(IconItem icon, int count, bool fullyRemove = false) {
-		m_holder.Remove(icon.Item);
+		if (!(icon.Item is StackableItem) || icon.Item.Count == count)
+			m_holder.Remove(icon.Item);
 		StackableItem stackableItem = icon.Item as StackableItem;
 		if (stackableItem != null) {
 			if (stackableItem.Count == count) {

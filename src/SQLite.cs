@@ -159,6 +159,7 @@ public class SQLite
 				{
 					for (int i = 0; i < pickUp.Count; i++)
 					{
+						command.Parameters.Clear();
 						int itemId = -1;
 						string itemType = pickUp[i].Item.GetType().Name;
 						WeaponItem weapon = pickUp[i].Item as WeaponItem;
@@ -404,6 +405,7 @@ public class SQLite
 						{
 							if (box[i].Id == null) continue;
 							int id = box[i].Id.Id;
+							command.Parameters.Clear();
 
 							command.CommandText = string.Format("SELECT Item FROM SceneData WHERE SceneData.BoxId = {0}", id);
 							string getItemJsonResult = Convert.ToString(command.ExecuteScalar());
@@ -508,6 +510,7 @@ public class SQLite
 					catch (SqliteException e)
 					{
 						UnityEngine.Debug.LogError(e);
+						return;
 					}
 					finally
 					{
@@ -1313,7 +1316,7 @@ public class SQLite
 				                            sqReader.GetString(23),
 				                            sqReader.GetFloat(24),
 				                            sqReader.GetFloat(25),
-							            new ItemSize(sqReader.GetInt32(26), sqReader.GetInt32(27)),
+							            new ItemSize(sqReader.GetInt32(27), sqReader.GetInt32(26)),
 				                            sqReader.GetString(28),
 				                            sqReader.GetString(29),
 				                            sqReader.GetInt32(30),

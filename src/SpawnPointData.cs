@@ -38,10 +38,10 @@ public class SpawnPointData : ScriptableObject
             SpawnPointBranch branch = obj as SpawnPointBranch;
             if (branch != null)
             {
-                return from.Equals(branch) &&
-                    to.Equals(branch) &&
-                    from.playerPosition.Equals(to.playerPosition) &&
-                    from.playerRotation.Equals(to.playerRotation);
+                return from.Equals(branch.from) &&
+                    to.Equals(branch.to) &&
+                    from.playerPosition.Equals(branch.from.playerPosition) &&
+                    from.playerRotation.Equals(branch.from.playerRotation);
             }
 
             return false;

@@ -118,6 +118,7 @@ namespace Tests
 			HowMany( 10 );
 
 			Assert.Equal( 14, ammo.Item.Count );
+			Assert.Equal( 14, Inventory.Instance.Items.Single().Count ); // the rest stays in the saved inventory
 			var dropped = Object.FindObjectsOfType<PickUpItem>().Single();
 			Assert.Equal( 10, dropped.Item.Count );
 			Assert.Equal( 0.14f, Inventory.Instance.Weight, 3 );
@@ -213,6 +214,22 @@ namespace Tests
 			PickUp( "armor_jacket" );
 			Assert.True( Player.Instance.FPController.StateEnabled( "Stuck" ) );
 			Assert.True( Get<Text>( UI, "overload" ).enabled );
+		}
+
+		// A free cell too narrow for a jacket (the bread's, dropped, beside the bottle) doesn't hide the free columns after it.
+		[Fact]
+		public void AnIconTakesTheFirstFreeColumnsPastACellTooNarrowForIt()
+		{
+			Game.NewGame();
+			var grid = Grid( Inventory.Instance );
+			var bread = PickUp( "food_bread" );
+			PickUp( "water_bottle" );
+			UI.OnInventoryButtonClick();
+			bread.OnPointerClick( null );
+			Press( "Drop" );
+
+			PickUp( "armor_jacket" );
+			Assert.Equal( new ItemSize( 0, 2 ), grid.icons.Last().position );
 		}
 
 		static Box LootBox( string items, IDKeyPair key = null )
@@ -457,6 +474,11 @@ namespace Tests
 			Assert.Equal( 8, Icon( "ammo_9x18" ).Item.Count );
 			pistol.OnPointerClick( null );
 			Assert.Equal( new[] { "Drop", "Wear" }, Actions() );
+
+			// The RPG's rocket comes out with the catalogue rocket's 3x1 icon.
+			PickUp( "rpg" ).OnPointerClick( null );
+			Press( "Unload" );
+			Assert.Equal( Catalogue( "ammo_rocket" ).IconSize, Icon( "ammo_rocket" ).Item.IconSize );
 		}
 
 		[Fact]
