@@ -254,7 +254,7 @@ public class ActionPopUp : MonoBehaviour
                 {
                     backpackButton.SetupButton(buttonDescription[0], InventoryWear);
                 }
-                if (!curIcon.Item.IsQuestItem)
+                if (!curIcon.Item.IsQuestItem && !Singleton<DropBag>.Instance.isActive)
                 {
                     throwButton.SetupButton(buttonDescription[2], InventoryDrop);
                 }

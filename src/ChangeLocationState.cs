@@ -17,12 +17,14 @@ public class ChangeLocationState : Action, IOnEnterHandler
         public void Unsubscribe()
         {
             EventManager.Instance.OnSaveGame -= Save;
+            EventManager.Instance.OnLevelReloadStart -= Unsubscribe;
         }
 
         public void Save()
         {
             PlayerSaveManager.AddSave(GlobalMapLocation.Key + id, state);
             EventManager.Instance.OnSaveGame -= Save;
+            EventManager.Instance.OnLevelReloadStart -= Unsubscribe;
         }
     }
 

@@ -186,7 +186,7 @@ public class Equpment : Singleton<Equpment>
 
 	public void SetActive(bool enable)
 	{
-		if(!canBeOpened)
+		if(enable && !canBeOpened)
 			return;
 
 		view.alpha = enable ? 1 : 0;

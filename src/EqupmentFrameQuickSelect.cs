@@ -90,6 +90,7 @@ public class EqupmentFrameQuickSelect : EqupmentFrame {
 				counter[i].SetText(str_count);
 		} else {
 			SetActive(false);
+			((StackableItem)IconItem.Item).OnUpdateCount -= UpdateFrame;
 			IconItem = null;
 			Full = false;
 			if (OnEmpty != null)

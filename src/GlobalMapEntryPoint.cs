@@ -104,12 +104,14 @@ public class GlobalMapEntryPoint : MonoBehaviour {
         public void Unsubscribe()
         {
             EventManager.Instance.OnSaveGame -= Save;
+            EventManager.Instance.OnLevelReloadStart -= Unsubscribe;
         }
 
         public void Save() 
         {
             PlayerSaveManager.AddSave(id, state);
             EventManager.Instance.OnSaveGame -= Save;
+            EventManager.Instance.OnLevelReloadStart -= Unsubscribe;
         }
     }
 

@@ -47,8 +47,6 @@ public class InteractionSaver : InteractionListener, IInteractionStartListener
 
 	IEnumerator Start ()
 	{
-		EventManager.Instance.OnSaveGame += Save;
-
 		yield return StartCoroutine (WaitForDatabaseIsReady ());
 
 		Load ();

@@ -78,7 +78,6 @@ public class Inventory : ItemHolder {
 		instance = this;
 		view = GetComponent<CanvasGroup>();
 		cellHolder.OnUpdateWeight = UpdateWeight;
-		Singleton<Equpment>.Instance.OnDropItem += OnEqupment_DropItem;
 	}
 
 	protected override IEnumerator Start() {
@@ -114,6 +113,7 @@ public class Inventory : ItemHolder {
 		EventManager.Instance.OnAmmoChanged += OnAmmoAmountChanged;
 		EventManager.Instance.OnInventoryAccessStateChanged += OnInventoryAccessStateChanged;
 
+		Singleton<Equpment>.Instance.OnDropItem += OnEqupment_DropItem;
 		Singleton<Equpment>.Instance.OnWearItem += RemoveIcon;
 	}
 
@@ -229,7 +229,7 @@ public class Inventory : ItemHolder {
 	}
 
 	public void SetActive(bool enable) {
-		if (!canBeOpened) 
+		if (enable && !canBeOpened) 
 		{
 			return;
 		}

@@ -152,6 +152,7 @@ public class ItemDatabase : Singleton<ItemDatabase>
 		} else {
 			Debug.LogError( www.error );
 		}
+		www.Dispose();
 
 		yield return new WaitForEndOfFrame();
 	}

@@ -292,7 +292,7 @@ public class ItemProperties : BaseUIWindow {
 				if(descIndex == -1)
 				{
 					Debug.LogError("No feature with name " + feature.featureName);
-					return;
+					continue;
 				}
 				MakeLine().Setup(lineDescription.Get(descIndex), feature.featureValue.ToString());
 			}

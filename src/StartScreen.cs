@@ -49,15 +49,16 @@ public class StartScreen : MonoBehaviour
     public void OnNewGameClick()
     {
         string folder = Application.persistentDataPath + Path.AltDirectorySeparatorChar + saveFolder + Path.AltDirectorySeparatorChar;
-        ClearDirectory(folder);
-        LoadScene();
+        if (ClearDirectory(folder))
+            LoadScene();
     }
 
     /// <summary>
     /// Remove all files in path directory.
     /// </summary>
     /// <param name="path">Path to directory.</param>
-    private void ClearDirectory(string path)
+    /// <returns>False if the directory could not be removed.</returns>
+    private bool ClearDirectory(string path)
     {
         try
         {
@@ -72,7 +73,9 @@ public class StartScreen : MonoBehaviour
         catch (Exception e)
         {
             Debug.LogError(e);
+            return false;
         }
+        return true;
     }
 
     /// <summary>

@@ -92,11 +92,13 @@ public class Workbench : Box
 
         if(itemsCount == 0)
         {
-            craftPanel.ShowWarning();
+            if (craftPanel)
+                craftPanel.ShowWarning();
             return;
         }
 
-        holder.DestroyItems();
+        if (craftPanel)
+            holder.DestroyItems();
 
         if (craftPanel)
         {
