@@ -44,7 +44,7 @@ public class ArmorSlotsManager : MonoBehaviour
         }
     }
 
-    void OnEnable()
+    void Awake()
     {
         SetUnlockedCount(0);
 
@@ -55,7 +55,7 @@ public class ArmorSlotsManager : MonoBehaviour
 
     }
 
-    void OnDisable()
+    void OnDestroy()
     {
         Singleton<Equpment>.Instance.OnCreateItem -= OnItemWearedHandler;
         Singleton<Equpment>.Instance.OnWearItem -= OnItemWearedHandler;
@@ -67,7 +67,7 @@ public class ArmorSlotsManager : MonoBehaviour
     {
         ArmorItem armorItem = item.Item as ArmorItem;
 
-        if(armorItem == null)
+        if(armorItem == null || armorItem.Features == null)
         {
             return;
         }
@@ -87,7 +87,7 @@ public class ArmorSlotsManager : MonoBehaviour
     {
         ArmorItem armorItem = item.Item as ArmorItem;
 
-        if (armorItem == null)
+        if (armorItem == null || armorItem.Features == null)
         {
             return;
         }

@@ -10,7 +10,7 @@ public class BulletTracer : MonoBehaviour
     [SerializeField] private float rayLifetime = 8.0f;
     [SerializeField] private Color rayColor = Color.red;
 
-    private void Start()
+    private void OnEnable()
     {
         GetComponent<HitMaker>().OnMakeShoot += ShowBullet;
     }

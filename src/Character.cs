@@ -79,7 +79,7 @@ public class Character : MonoBehaviour
         
         viewAngle.x += mouseX * sensitivity;
         viewAngle.y -= mouseY * sensitivity;
-        viewAngle.y = Mathf.Clamp(viewAngle.y, -120.0f, 120.0f);
+        viewAngle.y = Mathf.Clamp(viewAngle.y, -90.0f, 90.0f);
 		
         transform.rotation = Quaternion.AngleAxis(viewAngle.x, Vector3.up);
 		

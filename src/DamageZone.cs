@@ -125,6 +125,7 @@ public class DamageZone : MonoBehaviour
                     if (playerList[i].FPPlayer.Dead.Active)
                     {
                         playerList.RemoveAt(i);
+                        i--;
                     }
                     else
                     {

@@ -142,6 +142,8 @@ public class HungryHandler : MonoBehaviour
         {
             DamageData = redStateDamage;
             hightlight.color = thirdColor;
+            m_damageHandler.StopCoroutine(damageRoutine);
+            m_damageHandler.StartCoroutine(damageRoutine);
         }
 
  
@@ -162,6 +164,8 @@ public class HungryHandler : MonoBehaviour
         {
             DamageData = yellowStateDamage;
             hightlight.color = secondColor;
+            m_damageHandler.StopCoroutine(damageRoutine);
+            m_damageHandler.StartCoroutine(damageRoutine);
         }
 
 

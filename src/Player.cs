@@ -554,7 +554,7 @@ public class Player : Singleton<Player> {
             weaponHolder.CreateWeapon(icon);
         } else {
 
-            if ((icon.Item.WearType & (WearTypes.Head | WearTypes.Body | WearTypes.Legs)) != 0) {
+            if ((icon.Item.WearType & (WearTypes.Head | WearTypes.Body | WearTypes.Legs | WearTypes.ArmorSlot)) != 0) {
 
                 equipment.Add(icon.Item);
                 UpdateEqupmentArmor();
@@ -575,7 +575,7 @@ public class Player : Singleton<Player> {
             weaponHolder.EquipWeapon(icon);
         } else {
 
-            if ((icon.Item.WearType & (WearTypes.Head | WearTypes.Body | WearTypes.Legs)) != 0) {
+            if ((icon.Item.WearType & (WearTypes.Head | WearTypes.Body | WearTypes.Legs | WearTypes.ArmorSlot)) != 0) {
 
                 equipment.Add(icon.Item);
                 UpdateEqupmentArmor();

@@ -178,7 +178,7 @@ public class PlayerEyes
 					}
 				}
 			}
-			else if (selectedItem != null)
+			else if (selectedItem != null || lookItem != null)
 			{
 				lookItem = null;
 				selectedItem = null;

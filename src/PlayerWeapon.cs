@@ -58,6 +58,7 @@ public class PlayerWeapon : MonoBehaviour
 
     public void CreateWeaponIndex()
     {
+        weaponIndex.SelectedWeaponChanged -= InvokeSelectedWeaponChanged;
         if (PlayerSaveManager.HasKey(activeWeapon))
         {
             weaponIndex = new WeaponIndex(2, PlayerSaveManager.LoadSave<int>(activeWeapon));
@@ -65,6 +66,10 @@ public class PlayerWeapon : MonoBehaviour
         else
         {
             weaponIndex = new WeaponIndex(2);
+        }
+        if (isActiveAndEnabled)
+        {
+            weaponIndex.SelectedWeaponChanged += InvokeSelectedWeaponChanged;
         }
     }
 
@@ -183,9 +188,9 @@ public class PlayerWeapon : MonoBehaviour
 
     private IEnumerator PutAwayWeapon(Weapon weapon, IconItem icon)
     {
-        StartCoroutine(weapon.PutAway());
         weapon.OnRemove();
         weaponIndex.RemoveWeapon();
+        yield return StartCoroutine(weapon.PutAway());
         Destroy(weapon.gameObject);
         Singleton<UIManager>.Instance.HideWeaponSkin();
         Singleton<UIManager>.Instance.HideAmmoCount();
@@ -443,19 +448,26 @@ public class PlayerWeapon : MonoBehaviour
 
         public Weapon RemoveWeapon(BaseItem item)
         {
+            int index = Array.FindIndex(playerWeapon, weapon => weapon != null && object.ReferenceEquals(weapon.WeaponItem, item));
+            if (index < 0)
+            {
+                return null;
+            }
+
+            Weapon weaponToRemove = playerWeapon[index];
+            playerWeapon[index] = null;
             if (weaponCount > 0)
             {
                 weaponCount --;
             }
 
-            return Array.Find(playerWeapon, weapon => weapon != null && object.ReferenceEquals(weapon.WeaponItem, item));
+            return weaponToRemove;
         }
 
         public void SetIndex(int index)
         {
             if (index < 0 || index >= playerWeapon.Length)
             {
-                playerWeapon[selectedWeapon] = null;
                 selectedWeapon = -1;
             }
             else

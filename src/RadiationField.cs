@@ -78,6 +78,7 @@ public class RadiationField : MonoBehaviour {
                 if(playerList[i].FPPlayer.Dead.Active)
                 {
                     playerList.RemoveAt(i);
+                    i--;
                     continue;
                 }
 

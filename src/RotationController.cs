@@ -81,9 +81,9 @@ public class RotationController : MonoBehaviour
             }
             else
             {
-                // Only the tracked finger's end releases tracking, and lastDelta is cleared so the
+                // Only the tracked finger's end or cancel releases tracking, and lastDelta is cleared so the
                 // view stops at once instead of repeating the last drag.
-                if (fingerID == touch.fingerId && touch.phase == TouchPhase.Ended)
+                if (fingerID == touch.fingerId && (touch.phase == TouchPhase.Ended || touch.phase == TouchPhase.Canceled))
                 {
                     fingerID = -1;
                     lastDelta = Vector3.zero;

@@ -149,8 +149,8 @@ public class Shotgun: Firearm, IReloadableWeapon, IZoomableWeapon, IReloadBullet
 
     public override void Reload()
     {
-        // Does nothing without spare ammo, so the reload animation never starts for zero rounds.
-        if (holder.PlayerAmmo.Count > 0)
+        // Does nothing without spare ammo or with a full magazine, so the reload animation never starts for zero rounds.
+        if (ReloadCheck())
         {
             m_animator.SetInteger(WeaponAnimationParameters.AmmoToReloadHash, holder.ReloadPossibility);
             m_animator.SetBool(WeaponAnimationParameters.ReloadTrigger, true);

@@ -296,6 +296,48 @@ namespace Tests
 			Assert.True( worn == null );
 		}
 
+		// A plate with no features worn in the jacket's armour slot adds its protection.
+		[Fact]
+		public void APlateWornInTheJacketsArmourSlotAddsItsProtection()
+		{
+			Game.NewGame();
+			var jacket = PickUp( "armor_jacket" );
+			Inventory.Instance.CreateIcon( new ArmorItem( "ArmorItem", 3, "armor_plate", "armor_plate_desc", 1f, 100f, new ItemSize( 1, 1 ),
+				"Assets/Resources/Items/Icons/Dosimeter.prefab", "Assets/Resources/Items/PickUps/Dosimeter.prefab", 5, WearTypes.ArmorSlot, WearState.None ) );
+			UI.OnInventoryButtonClick();
+			jacket.OnPointerClick( null );
+			Press( "Wear" );
+
+			Icon( "armor_plate" ).OnPointerClick( null );
+			Press( "Wear" );
+			Assert.Equal( WearState.Player, Icon( "armor_plate" ).Item.wearState );
+			Assert.Equal( "25", Get<Text>( Equpment.Instance, "armorText" ).text );
+		}
+
+		// The armour slots the jacket opens follow it while their panel is hidden and shown again.
+		[Fact]
+		public void TheJacketsArmourSlotsStayRightWhenTheirPanelIsShownAgain()
+		{
+			Game.NewGame();
+			var jacket = PickUp( "armor_jacket" );
+			var slots = Get<RectTransform>( Equpment.Instance, "armorItemsHolder" ).gameObject;
+			System.Func<int> open = () => slots.GetComponentsInChildren<EqupmentFrame>().Count( f => f.enabled );
+			UI.OnInventoryButtonClick();
+			jacket.OnPointerClick( null );
+			Press( "Wear" );
+			slots.SetActive( false );
+			slots.SetActive( true );
+			Assert.Equal( 1, open() );
+
+			slots.SetActive( false );
+			jacket.OnPointerClick( null );
+			Press( "Take off" );
+			slots.SetActive( true );
+			jacket.OnPointerClick( null );
+			Press( "Wear" );
+			Assert.Equal( 1, open() );
+		}
+
 		// Worn one after another in the jacket's slot, for a second each: a charger, a deradiator and a healer.
 		[Fact]
 		public void WornGadgetsChargeTheFlashlightLowerTheDoseAndHeal()

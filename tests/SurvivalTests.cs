@@ -79,6 +79,21 @@ namespace Tests
 			Assert.Equal( hp, P.DamageHandler.CurrentHealth );
 		}
 
+		// A restart while in a field ends the field's clips; the reloaded level starts them anew on entry.
+		[Fact]
+		public void ARestartInARadiationFieldStopsItsClips()
+		{
+			Game.NewGame();
+			var zone = Zone<DamageZone>( "{\"damageType\":7,\"power\":10,\"injuryTime\":1,\"damage\":0}" );
+			zone.SendMessage( "OnTriggerEnter", Body );
+			var clips = P.RadiationHandler.GetComponent<AudioSource>();
+			Assert.True( clips.isPlaying );
+
+			Restart();
+			EngineHost.Frames( 15 );
+			Assert.False( clips.isPlaying );
+		}
+
 		[Fact]
 		public void AChemicalZoneAddsToxicityWhoseStateHurtsEveryFrameAndIsSaved()
 		{
@@ -157,6 +172,23 @@ namespace Tests
 			Assert.Equal( 1000f, hungry.ThirstyLevel.hungry );
 			Restart();
 			Assert.InRange( hungry.ThirstyLevel.hungry, 600f, 605f );
+		}
+
+		// From yellow to red the hunger hurts at the red state's pace.
+		[Fact]
+		public void HungerTurningRedHurtsAtTheRedPace()
+		{
+			Game.NewGame();
+			var hunger = P.HungryHandler.HungryLevel;
+			Set( hunger, "redStateDamage", new ColorTransition.DamageData { damage = 1f, delay = 0.25f } );
+			hunger.Burn( 600f );
+			EngineHost.Frames( 15 );
+			hunger.Burn( 200f );
+			Assert.Equal( ColorTransition.State.Red, hunger.State );
+
+			var hp = P.DamageHandler.CurrentHealth;
+			EngineHost.Frames( 30 );
+			Assert.InRange( hp - P.DamageHandler.CurrentHealth, 3f, 5f );
 		}
 
 		[Fact]

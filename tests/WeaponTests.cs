@@ -123,6 +123,51 @@ namespace Tests
 			Assert.Equal( 1, PlayerSaveManager.LoadSave<int>( "selectedWeaponIndex" ) );
 		}
 
+		// A hand slot out of range puts the weapon away and keeps it for the next switch; asked again with
+		// nothing in hand it does nothing.
+		[Fact]
+		public void WearingAnEmptyHandSlotPutsTheWeaponAwayAndKeepsIt()
+		{
+			NewGame();
+			var pistol = WearPistol();
+			var holder = Player.Instance.GetComponentInChildren<PlayerWeapon>();
+
+			Assert.True( Player.Instance.FPPlayer.WearWeapon.TryStart( -1 ) );
+			EngineHost.Frames( 1 );
+			Exit<PutAwayStateHandler>( pistol );
+			EngineHost.Frames( 2 );
+			Assert.Null( holder.UsedWeapon );
+			Assert.False( pistol.gameObject.activeSelf );
+			Player.Instance.FPPlayer.WearWeapon.TryStart( -1 );
+			EngineHost.Frames( 2 );
+			Assert.False( holder.ChangeWeaponNow );
+
+			Player.Instance.NextWeapon();
+			EngineHost.Frames( 2 );
+			Assert.Same( pistol, holder.UsedWeapon );
+			Assert.True( pistol.gameObject.activeSelf );
+		}
+
+		// The weapon holder still tells of a new choice after a restart has rebuilt its slots.
+		[Fact]
+		public void AfterARestartWearingTheOtherHandSlotIsStillAnnounced()
+		{
+			NewGame();
+			var holder = Player.Instance.GetComponentInChildren<PlayerWeapon>();
+			var changes = 0;
+			holder.SelectedWeaponChanged += () => changes++;
+			EventManager.Instance.RestartGame();
+			EngineHost.Frames( 60 );
+			var first = WearPistol();
+			WearPistol( false );
+
+			Assert.True( Player.Instance.FPPlayer.WearWeapon.TryStart( 1 ) );
+			EngineHost.Frames( 1 );
+			Exit<PutAwayStateHandler>( first );
+			EngineHost.Frames( 2 );
+			Assert.Equal( 1, changes );
+		}
+
 		[Fact]
 		public void HidingTheWeaponPutsItAwayAndShowingItTakesItOut()
 		{
@@ -183,6 +228,10 @@ namespace Tests
 
 			Equpment.Instance.RemoveItem( icon, () => done = true );
 			EngineHost.Frames( 2 );
+			Assert.False( done ); // put away first
+			Assert.True( pistol != null );
+			Exit<PutAwayStateHandler>( pistol );
+			EngineHost.Frames( 2 );
 
 			Assert.True( done );
 			Assert.Null( holder.UsedWeapon );
@@ -190,6 +239,27 @@ namespace Tests
 			Assert.Equal( 0, holder.WeaponCount );
 			Assert.DoesNotContain( Equpment.Instance.GetComponentsInChildren<EqupmentFrame>(), f => f.Full );
 			Assert.Equal( -1, ( (WeaponItem)icon.Item ).currentSlot );
+		}
+
+		// Dropped from the hand, the pistol leaves nothing to reload.
+		[Fact]
+		public void DroppingTheWeaponInHandLeavesNothingToReload()
+		{
+			NewGame();
+			var pistol = WearPistol();
+			var holder = Player.Instance.GetComponentInChildren<PlayerWeapon>();
+			Player.Instance.FPPlayer.Attack.TryStart( true );
+			Enter<FireStateHandler>( pistol, "Fire" );
+			Player.Instance.FPPlayer.Attack.TryStop( true );
+			Exit<FireStateHandler>( pistol );
+
+			Equpment.Instance.DropItem( Equpment.Instance.GetComponentsInChildren<EqupmentFrame>().First( f => f.Full ).IconItem );
+			EngineHost.Frames( 2 );
+
+			Assert.True( pistol == null );
+			Assert.True( ReferenceEquals( holder.UsedWeapon, null ) );
+			Assert.Equal( 0, holder.WeaponCount );
+			Assert.False( Player.Instance.FPPlayer.Reload.TryStart( true ) );
 		}
 
 		[Fact]

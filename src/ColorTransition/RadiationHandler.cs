@@ -166,6 +166,7 @@ public class RadiationHandler : MonoBehaviour
 	{
 		accumulatedRadiation = previousSaveRadiation;
 		radiationTriggerCount = 0;
+		OnExitRadiationField();
 		inRadiationField = false;
 		
 		UpdateState();
