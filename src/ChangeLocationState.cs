@@ -23,8 +23,7 @@ public class ChangeLocationState : Action, IOnEnterHandler
         public void Save()
         {
             PlayerSaveManager.AddSave(GlobalMapLocation.Key + id, state);
-            EventManager.Instance.OnSaveGame -= Save;
-            EventManager.Instance.OnLevelReloadStart -= Unsubscribe;
+            Unsubscribe();
         }
     }
 

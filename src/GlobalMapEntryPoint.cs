@@ -110,8 +110,7 @@ public class GlobalMapEntryPoint : MonoBehaviour {
         public void Save() 
         {
             PlayerSaveManager.AddSave(id, state);
-            EventManager.Instance.OnSaveGame -= Save;
-            EventManager.Instance.OnLevelReloadStart -= Unsubscribe;
+            Unsubscribe();
         }
     }
 

@@ -64,8 +64,7 @@ public class SetMarkup : GalteVel.Action, IOnEnterHandler
         {
             Debug.Log("Markup change saved for " + charactedId + ". New markup is " + markup);
             PlayerSaveManager.AddSave(charactedId + " markup", markup);
-            EventManager.Instance.OnSaveGame -= Save;
-            EventManager.Instance.OnLevelReloadStart -= Unsubscribe;
+            Unsubscribe();
         }
     }
 }

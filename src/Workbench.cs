@@ -98,10 +98,8 @@ public class Workbench : Box
         }
 
         if (craftPanel)
-            holder.DestroyItems();
-
-        if (craftPanel)
         {
+            holder.DestroyItems();
             var items = SQLite.Instance.GetAllItems();
             craftPanel.Show(recipe, isTrash ? itemsCount : -1, (index, create) => 
             {

@@ -66,8 +66,7 @@ namespace TheSunGalteVel
                 data.CurrentDialogue = dialogue;
 
                 PlayerSaveManager.AddSave(charactedId, data.Serialize());
-                EventManager.Instance.OnSaveGame -= Save;
-                EventManager.Instance.OnLevelReloadStart -= Unsubscribe;
+                Unsubscribe();
             }
 
         }
