@@ -57,6 +57,11 @@ public class ArmorSlotsManager : MonoBehaviour
 
     void OnDestroy()
     {
+        if (Singleton<Equpment>.Instance == null)
+        {
+            return;
+        }
+
         Singleton<Equpment>.Instance.OnCreateItem -= OnItemWearedHandler;
         Singleton<Equpment>.Instance.OnWearItem -= OnItemWearedHandler;
         Singleton<Equpment>.Instance.OnTakeOffItem -= OnItemUnwearedHandler;

@@ -110,8 +110,7 @@ namespace Tests
 
 			Host.Click( "openOptions" );
 			Assert.Equal( 0f, Time.timeScale );
-			Host.Click( "exitGame" );
-			EngineHost.Frames( 5 );
+			Assert.DoesNotContain( "Exception", DialogueTests.Logged( () => { Host.Click( "exitGame" ); EngineHost.Frames( 5 ); } ) );
 
 			Assert.Equal( 1f, Time.timeScale );
 			Assert.Equal( Scenes.MainMenu, SceneManager.GetActiveScene().name );
