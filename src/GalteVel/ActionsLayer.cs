@@ -64,10 +64,10 @@ namespace GalteVel
                 onExit.OnExit(transition);
 
             currentNode = nextNode;
-            IOnEnterHandler onEnter2 = currentNode as IOnEnterHandler;
-            if (onEnter2 != null)
+            IOnEnterHandler nextOnEnter = currentNode as IOnEnterHandler;
+            if (nextOnEnter != null)
             {
-                onEnter2.OnEnter(transition);
+                nextOnEnter.OnEnter(transition);
             }
 		}
 		

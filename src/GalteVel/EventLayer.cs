@@ -38,15 +38,15 @@ namespace GalteVel
 					break;
 
                 // Move to next node
-                ActionNode temp = ready.Target.Parent.Parent as ActionNode;
-				if (visitedNodes.Contains (temp))
+                ActionNode nextNode = ready.Target.Parent.Parent as ActionNode;
+				if (visitedNodes.Contains (nextNode))
                 {
                     node.OnExit(null);
                     return;
                 }
 
 				node.OnExit(ready);
-				node = temp;
+				node = nextNode;
 				node.OnEnter(ready);
 			}
 		}

@@ -36,10 +36,10 @@ namespace GalteVel
 		{
 			get
 			{
-				var s = Owner;
-				if (!s)
+				var owner = Owner;
+				if (!owner)
 					return true;
-				return s.LayersGroup == this || s.VariablesGroup == this;
+				return owner.LayersGroup == this || owner.VariablesGroup == this;
 			}
 		}
 

@@ -127,8 +127,8 @@ namespace GalteVel
 			Rect scaledView = ScaledView;
 			Rect v = View;
 			v.position = Vector2.zero;
-			Vector2 v2 = new Vector2(viewVector.x / v.size.x, viewVector.y / v.size.y);
-			Vector2 inScaledView = Vector2.Scale (scaledView.size, v2);
+			Vector2 normInView = new Vector2(viewVector.x / v.size.x, viewVector.y / v.size.y);
+			Vector2 inScaledView = Vector2.Scale (scaledView.size, normInView);
 			return inScaledView + scaledView.position;
 		}
 		

@@ -25,10 +25,10 @@ namespace GalteVelReflectionUtility
 
             for (int j = 0; j < typeDescriptor.BaseTypesInfo.BaseTypesCount; j++)
             {
-                TypeDescriptor base1 = typeDescriptor.BaseTypesInfo.GetBaseDescriptor(j);
-                for (int k = 0; k < base1.FieldsInfo.FieldDescriptorsCount; k++)
+                TypeDescriptor baseDescriptor = typeDescriptor.BaseTypesInfo.GetBaseDescriptor(j);
+                for (int k = 0; k < baseDescriptor.FieldsInfo.FieldDescriptorsCount; k++)
                 {
-                    FieldDescriptor fieldDescriptor = base1.FieldsInfo.GetFieldDescriptor(k);
+                    FieldDescriptor fieldDescriptor = baseDescriptor.FieldsInfo.GetFieldDescriptor(k);
                     if (fieldInfos.Contains(fieldDescriptor))
                     {
                         continue;

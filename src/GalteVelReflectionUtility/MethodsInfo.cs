@@ -32,8 +32,8 @@ namespace GalteVelReflectionUtility
 
             for (int i = 0; i < typeDescriptor.BaseTypesInfo.BaseTypesCount; i++)
             {
-                TypeDescriptor base1 = typeDescriptor.BaseTypesInfo.GetBaseDescriptor(i);
-                MethodsInfo methods = base1.MethodsInfo;
+                TypeDescriptor baseDescriptor = typeDescriptor.BaseTypesInfo.GetBaseDescriptor(i);
+                MethodsInfo methods = baseDescriptor.MethodsInfo;
                 for (int u = 0; u < methods.MethodsCount; u++)
                 {
                     MethodDescriptor methodDesc = methods.GetMethodDescriptor(u);
