@@ -157,7 +157,7 @@ namespace GalteVel
                         if (token.TokenString == "size")
                         {
                             System.Collections.IList list = obj as System.Collections.IList;
-                            obj = list != null ? (int)list.Count : 0;
+                            obj = list != null ? list.Count : 0;
                         }
                     }
                     else
@@ -200,7 +200,7 @@ namespace GalteVel
                         if (token.TokenString == "size")
                         {
                             System.Collections.IList list = obj as System.Collections.IList;
-                            obj = list != null ? (int)list.Count : 0;
+                            obj = list != null ? list.Count : 0;
                         }
                     }
                     else
@@ -244,7 +244,7 @@ namespace GalteVel
                         if (token.TokenString == "size")
                         {
                             System.Collections.IList list = obj as System.Collections.IList;
-                            obj = list != null ? (int)list.Count : 0;
+                            obj = list != null ? list.Count : 0;
                         }
                     }
                     else
@@ -289,7 +289,6 @@ namespace GalteVel
 
         public static void SetField<T>(string name, T owner, object value)
         {
-            Type t = typeof(T);
             FieldInfo field = GetDescriptorFor(typeof(T)).GetFieldInfo(name);
             field.SetValue(owner, value);
         }
