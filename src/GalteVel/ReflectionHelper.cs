@@ -538,8 +538,8 @@ namespace GalteVel
 
         static void Init()
         {
-            var a = AppDomain.CurrentDomain.GetAssemblies();
-            foreach (Assembly assembly in a)
+            var assemblies = AppDomain.CurrentDomain.GetAssemblies();
+            foreach (Assembly assembly in assemblies)
             {
                 try
                 {
