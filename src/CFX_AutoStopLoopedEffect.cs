@@ -9,20 +9,20 @@ using UnityEngine;
 public class CFX_AutoStopLoopedEffect : MonoBehaviour
 {
 	public float effectDuration = 2.5f;
-	private float d;
+	private float timeLeft;
 
 	void OnEnable()
 	{
-		d = effectDuration;
+		timeLeft = effectDuration;
 	}
 
 	void Update()
 	{
-		if (d > 0f)
+		if (timeLeft > 0f)
 		{
-			d -= Time.deltaTime;
-			// Fires only once per enable, because d stays at or below zero afterward.
-			if (d <= 0f)
+			timeLeft -= Time.deltaTime;
+			// Fires only once per enable, because timeLeft stays at or below zero afterward.
+			if (timeLeft <= 0f)
 			{
 				GetComponent<ParticleSystem>().Stop(true);
 

@@ -4,8 +4,8 @@ using UnityEngine;
 
 public class Coroutine<T> {
 
-	public Coroutine(MonoBehaviour obj, IEnumerator routine) {
-		Routine = obj.StartCoroutine(InternalRoutine(routine));
+	public Coroutine(MonoBehaviour owner, IEnumerator routine) {
+		Routine = owner.StartCoroutine(InternalRoutine(routine));
 	}
 
 	public T Value { get; private set; }
@@ -31,7 +31,7 @@ public class Coroutine<T> {
 
 public class CoroutineController {
 
-	private MonoBehaviour m_obj;
+	private MonoBehaviour m_owner;
 	private IEnumerator m_coroutine;
 	private Timer m_timer;
 
@@ -91,8 +91,8 @@ public class CoroutineController {
 		public FixedUpdateTimer(int frameCount) : base(frameCount) { }
 	}
 
-	public CoroutineController(MonoBehaviour obj, IEnumerator coroutine) {
-		m_obj = obj;
+	public CoroutineController(MonoBehaviour owner, IEnumerator coroutine) {
+		m_owner = owner;
 		m_coroutine = coroutine;
 	}
 
@@ -111,7 +111,7 @@ public class CoroutineController {
 	public bool Start() {
 		if (Status == STATUS.None || Status == STATUS.Stopped) {
 			Status = STATUS.Running;
-			Coroutine = m_obj.StartCoroutine(InternalRoutine());
+			Coroutine = m_owner.StartCoroutine(InternalRoutine());
 			return true;
 		}
 		return false;
@@ -186,12 +186,12 @@ public class CoroutineController {
 }
 
 public static class MonoBehaviourExtension {
-	public static Coroutine<T> StartCoroutine<T>(this MonoBehaviour obj, IEnumerator coroutine) {
-		return new Coroutine<T>(obj, coroutine);
+	public static Coroutine<T> StartCoroutine<T>(this MonoBehaviour owner, IEnumerator coroutine) {
+		return new Coroutine<T>(owner, coroutine);
 	}
 
-	public static CoroutineController CreateCoroutineController(this MonoBehaviour obj, IEnumerator coroutine) {
-		return new CoroutineController(obj, coroutine);
+	public static CoroutineController CreateCoroutineController(this MonoBehaviour owner, IEnumerator coroutine) {
+		return new CoroutineController(owner, coroutine);
 	}
 
 }

@@ -45,10 +45,10 @@ public class PooledSoundPlayer: MonoBehaviour, ISoundPlayer
 
         for (int i = 0; i < len; ++i)
         {
-            GameObject obj = new GameObject("Source");
-            obj.transform.SetParent(transform);
+            GameObject sourceObject = new GameObject("Source");
+            sourceObject.transform.SetParent(transform);
 
-            AudioSource source = obj.AddComponent<AudioSource>();
+            AudioSource source = sourceObject.AddComponent<AudioSource>();
             source.outputAudioMixerGroup = mixer;
             // New sources stay silent until asked and never repeat, so a finished one-shot can be
             // detected through isPlaying.

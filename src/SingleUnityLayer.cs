@@ -20,13 +20,13 @@ public class SingleUnityLayer
         }
     }
 
-    public void Set(int _layerIndex)
+    public void Set(int layerIndex)
     {
         // Only layers 1 to 31 are accepted; 0 and out-of-range values are ignored without any
         // message.
-        if (_layerIndex > 0 && _layerIndex < 32)
+        if (layerIndex > 0 && layerIndex < 32)
         {
-            m_LayerIndex = _layerIndex;
+            m_LayerIndex = layerIndex;
         }
     }
 

@@ -128,16 +128,16 @@ public class TerrainManager : MonoBehaviour {
 
 	void InitMatrix()
 	{
-		int a = 0;
+		int terrainIndex = 0;
 		for(int y = 0;y < worldData.height;y++)
 		{
 			for(int x = 0;x < worldData.width;x++)
 			{
-				if(a < terrains.Length)
+				if(terrainIndex < terrains.Length)
 				{
-					terrainMatrix[x,y] = terrains[a];
+					terrainMatrix[x,y] = terrains[terrainIndex];
 					
-					a ++;
+					terrainIndex ++;
 				}
 			}
 		}

@@ -947,11 +947,11 @@ public class UIManager : Singleton<UIManager>
         [SerializeField]
         Image energy_slider;
 
-        public void Update( float n_energy )
+        public void Update( float energyPercent )
         {
-            int percent = Mathf.RoundToInt( n_energy );
+            int percent = Mathf.RoundToInt( energyPercent );
             energy.text = percent + "%";
-            energy_slider.fillAmount = n_energy * 0.01f;
+            energy_slider.fillAmount = energyPercent * 0.01f;
         }
     }
 
@@ -1318,18 +1318,18 @@ public class UIManager : Singleton<UIManager>
             if ( !isActive )
                 return;
 
-            int tmp = currentZoom + step;
-            tmp = Mathf.Clamp( tmp, 1, 3 );
+            int newZoom = currentZoom + step;
+            newZoom = Mathf.Clamp( newZoom, 1, 3 );
 
-            if ( tmp != currentZoom )
+            if ( newZoom != currentZoom )
             {
                 if ( m_sight != null )
                 {
-                    if ( tmp <= m_sight.ZoomStepCount )
-                        SetZoom( tmp );
+                    if ( newZoom <= m_sight.ZoomStepCount )
+                        SetZoom( newZoom );
                 }
                 else
-                    SetZoom( tmp );
+                    SetZoom( newZoom );
             }
         }
     }

@@ -70,21 +70,21 @@ public class Watch : MonoBehaviour
 
     private void Set12HourTime(float time)
     {
-        float sflag = time * 24;
-        int flag = Mathf.FloorToInt(sflag);
+        float hourOfDay = time * 24;
+        int hour = Mathf.FloorToInt(hourOfDay);
 
-        float mflag = sflag - flag;
-        int mins = Mathf.FloorToInt(mflag * 60);
+        float hourFraction = hourOfDay - hour;
+        int mins = Mathf.FloorToInt(hourFraction * 60);
 
-        bool hasPM = flag >= 12;
+        bool hasPM = hour >= 12;
 
-        if (flag > 12)
-            flag -= 12;
-        else if (flag == 0)
-            flag = 12;
+        if (hour > 12)
+            hour -= 12;
+        else if (hour == 0)
+            hour = 12;
 
-        string hrs = flag.ToString();
-        if (flag < 10)
+        string hrs = hour.ToString();
+        if (hour < 10)
             hrs = "0" + hrs;
 
         string min = mins.ToString();
@@ -96,14 +96,14 @@ public class Watch : MonoBehaviour
 
     private void Set24HourTime(float time)
     {
-        float sflag = time * 24;
-        int flag = Mathf.FloorToInt(sflag);
+        float hourOfDay = time * 24;
+        int hour = Mathf.FloorToInt(hourOfDay);
 
-        float mflag = sflag - flag;
-        int mins = Mathf.FloorToInt(mflag * 60);
+        float hourFraction = hourOfDay - hour;
+        int mins = Mathf.FloorToInt(hourFraction * 60);
 
-        string hrs = flag.ToString();
-        if (flag < 10)
+        string hrs = hour.ToString();
+        if (hour < 10)
             hrs = "0" + hrs;
 
         string min = mins.ToString();
