@@ -109,15 +109,15 @@ public class SleepPanel : MonoBehaviour
     {
         EventManager.Instance.SendStartSleep();
 
-        TimeCounter timeController = FindObjectOfType<TimeCounter>();
+        TimeCounter timeCounter = FindObjectOfType<TimeCounter>();
 
         float startTimeScale = TimeCounter.Instance.TimeScale;
         TimeCounter.Instance.TimeScale = 600.0f;
 
-        double startTime = timeController.HoursSinceStart;
+        double startTime = timeCounter.HoursSinceStart;
         double endTime = startTime + time / TimeCounter.SecondsInHour;
 
-        while (!stopSleep && endTime > timeController.HoursSinceStart)
+        while (!stopSleep && endTime > timeCounter.HoursSinceStart)
         {
             yield return null;
         }
