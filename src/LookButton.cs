@@ -8,8 +8,7 @@ public class LookButton : MonoBehaviour {
 	{
 		get 
 		{
-			bool enabled = true;
-			return m_text.enabled == enabled;
+			return m_text.enabled;
 		}
 	}
 

@@ -8,7 +8,7 @@ public class PalmtopStateCameraHandler : MonoBehaviour
 
     void OnEnable()
     {
-        normalLayerMask = (LayerMask)GetComponent<Camera>().cullingMask;
+        normalLayerMask = GetComponent<Camera>().cullingMask;
         EventManager.Instance.OnPalmtopStateChanged += ChangeLayers;
     }
 
@@ -19,6 +19,6 @@ public class PalmtopStateCameraHandler : MonoBehaviour
 
     private void ChangeLayers(bool toPalmtop)
     {
-        GetComponent<Camera>().cullingMask = (int)(toPalmtop ? onPalmtopLayers : normalLayerMask);
+        GetComponent<Camera>().cullingMask = toPalmtop ? onPalmtopLayers : normalLayerMask;
     }
 }

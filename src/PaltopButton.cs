@@ -27,6 +27,6 @@ public class PaltopButton : MonoBehaviour
             return;
         }
 
-        var palmtop = Instantiate(palmtopPrefab, Vector3.zero, Quaternion.identity);
+        Instantiate(palmtopPrefab, Vector3.zero, Quaternion.identity);
     }
 }

@@ -42,10 +42,10 @@ public class SkyObjects
         {
             var angle = 360f * Mathf.Repeat((float)normalizedTimeOfDay + 0.25f, 1f);
             var exposure = exposureOverTime.GetForTime((float)normalizedTimeOfDay);
-            angle = Mathf.PingPong((float)angle, 180f);
+            angle = Mathf.PingPong(angle, 180f);
             
             var isNight = normalizedTimeOfDay > 0.75 || normalizedTimeOfDay < 0.25;
-            sun.transform.parent.localRotation = Quaternion.AngleAxis((float)angle - 90, Vector3.right);
+            sun.transform.parent.localRotation = Quaternion.AngleAxis(angle - 90, Vector3.right);
             
             if (moonRoot)
             {
@@ -64,7 +64,7 @@ public class SkyObjects
             Flare.enabled = !isNight;
 
             RenderSettings.skybox.SetFloat("_SunSize", !isNight ? normalSunSize : 0);
-            RenderSettings.skybox.SetFloat("_Exposure", (float)exposure);
+            RenderSettings.skybox.SetFloat("_Exposure", exposure);
 
             if (stars)
             {

@@ -70,7 +70,7 @@ public class TerrainManager : MonoBehaviour {
 	{
 		if(terrains[startIndex] != null)
 		{
-			currentTerrain = Instantiate(terrains[startIndex]) as GameObject;
+			currentTerrain = Instantiate(terrains[startIndex]);
 		}
 		else
 		{
@@ -80,7 +80,7 @@ public class TerrainManager : MonoBehaviour {
 
 		if(DirectionController != null)
 		{
-			GameObject controller = Instantiate(DirectionController) as GameObject;
+			GameObject controller = Instantiate(DirectionController);
 			DirectionController c = controller.GetComponent<DirectionController>();
 			if (c != null)
             {
@@ -96,7 +96,7 @@ public class TerrainManager : MonoBehaviour {
 
         if(FPS != null)
         {
-            GameObject f = Instantiate(FPS) as GameObject;
+            GameObject f = Instantiate(FPS);
             f.transform.localPosition = new Vector3(currentTerrain.transform.localPosition.x, f.transform.localPosition.y, currentTerrain.transform.localPosition.z);
 			StartCoroutine("CheckFPSPosition", f);
         }
@@ -160,7 +160,7 @@ public class TerrainManager : MonoBehaviour {
 							{
 								if(x != 0 && terrainMatrix[x-1, y]!=null)
 								{
-									result = Instantiate(terrainMatrix[x-1, y]) as GameObject;
+									result = Instantiate(terrainMatrix[x-1, y]);
 								}
 							}
 							break;
@@ -168,7 +168,7 @@ public class TerrainManager : MonoBehaviour {
 						    {
 								if(x < worldData.width-1 && terrainMatrix[x+1, y]!=null)
 								{
-									result = Instantiate(terrainMatrix[x+1, y]) as GameObject;
+									result = Instantiate(terrainMatrix[x+1, y]);
 								}
 							}
 						    break;
@@ -176,7 +176,7 @@ public class TerrainManager : MonoBehaviour {
 							{
 								if(y != 0 && terrainMatrix[x, y-1]!=null)
 								{
-									result = Instantiate(terrainMatrix[x, y-1]) as GameObject;
+									result = Instantiate(terrainMatrix[x, y-1]);
 								}
 							}
 						    break;
@@ -184,7 +184,7 @@ public class TerrainManager : MonoBehaviour {
 						    {
 								if(y < worldData.height-1 && terrainMatrix[x, y+1]!=null)
 								{
-									result = Instantiate(terrainMatrix[x, y+1]) as GameObject;
+									result = Instantiate(terrainMatrix[x, y+1]);
 								}
 						    }
 					        break;
@@ -201,7 +201,7 @@ public class TerrainManager : MonoBehaviour {
 		{
 			if(DirectionController != null)
 			{
-				GameObject controller = Instantiate(DirectionController) as GameObject;
+				GameObject controller = Instantiate(DirectionController);
 				DirectionController c = controller.GetComponent<DirectionController>();
 				if (c != null)
 				{

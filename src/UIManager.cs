@@ -1357,8 +1357,7 @@ public class UIManager : Singleton<UIManager>
         {
             get
             {
-                bool value = true;
-                return scope.enabled == value;
+                return scope.enabled;
             }
         }
 
