@@ -4,7 +4,7 @@ using UnityEngine;
 [RequireComponent(typeof(Collider))]
 public class ViewField : MonoBehaviour
 {
-    private const int playerLayer = 30;
+    private const int playerLayer = LayerHelper.PLAYERLAYER;
 
     private Collider trigger;
     public Collider Trigger {
