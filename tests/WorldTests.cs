@@ -28,7 +28,7 @@ namespace Tests
 			return go.AddComponent<T>();
 		}
 
-		// Job 9: the developer controller; Space frees the mouse, then a click on an interactable object starts its interaction.
+		// The developer controller: Space frees the mouse, then a click on an interactable object starts its interaction.
 		[Fact]
 		public void TheDeveloperControllerClicksAnInteractableOnlyOnceSpaceFreesTheMouse()
 		{
