@@ -81,10 +81,10 @@ public class TerrainManager : MonoBehaviour {
 		if(DirectionController != null)
 		{
 			GameObject controller = Instantiate(DirectionController);
-			DirectionController c = controller.GetComponent<DirectionController>();
-			if (c != null)
+			DirectionController directionController = controller.GetComponent<DirectionController>();
+			if (directionController != null)
             {
-				c.Reposition();
+				directionController.Reposition();
             }			
 			controller.transform.parent = currentTerrain.transform;
 			controller.transform.localPosition = Vector3.zero;
@@ -96,9 +96,9 @@ public class TerrainManager : MonoBehaviour {
 
         if(FPS != null)
         {
-            GameObject f = Instantiate(FPS);
-            f.transform.localPosition = new Vector3(currentTerrain.transform.localPosition.x, f.transform.localPosition.y, currentTerrain.transform.localPosition.z);
-			StartCoroutine("CheckFPSPosition", f);
+            GameObject fps = Instantiate(FPS);
+            fps.transform.localPosition = new Vector3(currentTerrain.transform.localPosition.x, fps.transform.localPosition.y, currentTerrain.transform.localPosition.z);
+			StartCoroutine("CheckFPSPosition", fps);
         }
     }
 
@@ -202,10 +202,10 @@ public class TerrainManager : MonoBehaviour {
 			if(DirectionController != null)
 			{
 				GameObject controller = Instantiate(DirectionController);
-				DirectionController c = controller.GetComponent<DirectionController>();
-				if (c != null)
+				DirectionController directionController = controller.GetComponent<DirectionController>();
+				if (directionController != null)
 				{
-					c.Reposition();
+					directionController.Reposition();
 				}			
 				controller.transform.parent = result.transform;
 				controller.transform.localPosition = Vector3.zero;
