@@ -70,7 +70,7 @@ public class TerrainManager : MonoBehaviour {
 	{
 		if(terrains[startIndex] != null)
 		{
-			currentTerrain = Instantiate(terrains[startIndex]) as GameObject;
+			currentTerrain = Instantiate(terrains[startIndex]);
 		}
 		else
 		{
@@ -80,11 +80,11 @@ public class TerrainManager : MonoBehaviour {
 
 		if(DirectionController != null)
 		{
-			GameObject controller = Instantiate(DirectionController) as GameObject;
-			DirectionController c = controller.GetComponent<DirectionController>();
-			if (c != null)
+			GameObject controller = Instantiate(DirectionController);
+			DirectionController directionController = controller.GetComponent<DirectionController>();
+			if (directionController != null)
             {
-				c.Reposition();
+				directionController.Reposition();
             }			
 			controller.transform.parent = currentTerrain.transform;
 			controller.transform.localPosition = Vector3.zero;
@@ -96,9 +96,9 @@ public class TerrainManager : MonoBehaviour {
 
         if(FPS != null)
         {
-            GameObject f = Instantiate(FPS) as GameObject;
-            f.transform.localPosition = new Vector3(currentTerrain.transform.localPosition.x, f.transform.localPosition.y, currentTerrain.transform.localPosition.z);
-			StartCoroutine("CheckFPSPosition", f);
+            GameObject fps = Instantiate(FPS);
+            fps.transform.localPosition = new Vector3(currentTerrain.transform.localPosition.x, fps.transform.localPosition.y, currentTerrain.transform.localPosition.z);
+			StartCoroutine("CheckFPSPosition", fps);
         }
     }
 
@@ -128,16 +128,16 @@ public class TerrainManager : MonoBehaviour {
 
 	void InitMatrix()
 	{
-		int a = 0;
+		int terrainIndex = 0;
 		for(int y = 0;y < worldData.height;y++)
 		{
 			for(int x = 0;x < worldData.width;x++)
 			{
-				if(a < terrains.Length)
+				if(terrainIndex < terrains.Length)
 				{
-					terrainMatrix[x,y] = terrains[a];
+					terrainMatrix[x,y] = terrains[terrainIndex];
 					
-					a ++;
+					terrainIndex ++;
 				}
 			}
 		}
@@ -160,7 +160,7 @@ public class TerrainManager : MonoBehaviour {
 							{
 								if(x != 0 && terrainMatrix[x-1, y]!=null)
 								{
-									result = Instantiate(terrainMatrix[x-1, y]) as GameObject;
+									result = Instantiate(terrainMatrix[x-1, y]);
 								}
 							}
 							break;
@@ -168,7 +168,7 @@ public class TerrainManager : MonoBehaviour {
 						    {
 								if(x < worldData.width-1 && terrainMatrix[x+1, y]!=null)
 								{
-									result = Instantiate(terrainMatrix[x+1, y]) as GameObject;
+									result = Instantiate(terrainMatrix[x+1, y]);
 								}
 							}
 						    break;
@@ -176,7 +176,7 @@ public class TerrainManager : MonoBehaviour {
 							{
 								if(y != 0 && terrainMatrix[x, y-1]!=null)
 								{
-									result = Instantiate(terrainMatrix[x, y-1]) as GameObject;
+									result = Instantiate(terrainMatrix[x, y-1]);
 								}
 							}
 						    break;
@@ -184,7 +184,7 @@ public class TerrainManager : MonoBehaviour {
 						    {
 								if(y < worldData.height-1 && terrainMatrix[x, y+1]!=null)
 								{
-									result = Instantiate(terrainMatrix[x, y+1]) as GameObject;
+									result = Instantiate(terrainMatrix[x, y+1]);
 								}
 						    }
 					        break;
@@ -201,11 +201,11 @@ public class TerrainManager : MonoBehaviour {
 		{
 			if(DirectionController != null)
 			{
-				GameObject controller = Instantiate(DirectionController) as GameObject;
-				DirectionController c = controller.GetComponent<DirectionController>();
-				if (c != null)
+				GameObject controller = Instantiate(DirectionController);
+				DirectionController directionController = controller.GetComponent<DirectionController>();
+				if (directionController != null)
 				{
-					c.Reposition();
+					directionController.Reposition();
 				}			
 				controller.transform.parent = result.transform;
 				controller.transform.localPosition = Vector3.zero;
