@@ -77,14 +77,14 @@ public class ArmorSlotsManager : MonoBehaviour
             return;
         }
 
-        ArmorFeature sprintFeature = armorItem.Features.Find(x => x.Type == ArmorFeature.TYPE.SlotsCount);
+        ArmorFeature slotsFeature = armorItem.Features.Find(x => x.Type == ArmorFeature.TYPE.SlotsCount);
 
-        if(sprintFeature == null)
+        if(slotsFeature == null)
         {
             return;
         }
 
-        openCount += sprintFeature.Power;
+        openCount += slotsFeature.Power;
         SetUnlockedCount(openCount);
     }
 
@@ -97,14 +97,14 @@ public class ArmorSlotsManager : MonoBehaviour
             return;
         }
 
-        ArmorFeature sprintFeature = armorItem.Features.Find(x => x.Type == ArmorFeature.TYPE.SlotsCount);
+        ArmorFeature slotsFeature = armorItem.Features.Find(x => x.Type == ArmorFeature.TYPE.SlotsCount);
 
-        if (sprintFeature == null)
+        if (slotsFeature == null)
         {
             return;
         }
 
-        openCount -= sprintFeature.Power;
+        openCount -= slotsFeature.Power;
         SetUnlockedCount(openCount);
     }
 }

@@ -182,9 +182,9 @@ public class BleedingHandler : MonoBehaviour
 
         // With the default curves, 40 damage gives a 0.4 chance, and on success it adds 32 to the
         // level.
-        float threshhold = d.bleedingChanceOverDamage.Evaluate(info.Damage);
+        float chance = d.bleedingChanceOverDamage.Evaluate(info.Damage);
 
-        if (threshhold >= Random.Range(0f, 1f))
+        if (chance >= Random.Range(0f, 1f))
         {
             BleedingLevel += d.bleedingAmountOverDamage.Evaluate(info.Damage);
         }

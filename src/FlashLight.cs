@@ -130,11 +130,11 @@ public class FlashLight : MonoBehaviour
 		}
 	}
 	
-	public void SetState(STATE n_state)
+	public void SetState(STATE newState)
 	{
 		if(!Config.endlessFlashlight)
 		{
-			switch (n_state)
+			switch (newState)
 			{
 			case STATE.On:
 				if (State == STATE.Off || State == STATE.None)
@@ -144,7 +144,7 @@ public class FlashLight : MonoBehaviour
 					if (BatteryCharge > minAmount)
 					{
 						m_light.enabled = true;
-						State = n_state;
+						State = newState;
 						// The coroutine is started by name so that StopCoroutine with the same
 						// name in the Off case can stop it.
 						StartCoroutine("BatteryDiscarge");
@@ -165,7 +165,7 @@ public class FlashLight : MonoBehaviour
 						m_light.enabled = false; 
 					}
 				
-					State = n_state;
+					State = newState;
 				}
 				break;
 			case STATE.Blink:
@@ -173,7 +173,7 @@ public class FlashLight : MonoBehaviour
 				if (State == STATE.None)
 				{
 					m_light.enabled = true;
-					State = n_state;
+					State = newState;
 					StartCoroutine("BatteryDiscarge");
 				}
 				break;
@@ -182,15 +182,15 @@ public class FlashLight : MonoBehaviour
 		
 		else
 		{
-			if (n_state == STATE.On && State != STATE.On)
+			if (newState == STATE.On && State != STATE.On)
 			{
 				m_light.enabled = true;
 			}
-			else if (n_state == STATE.Off && State != STATE.Off)
+			else if (newState == STATE.Off && State != STATE.Off)
 			{
 				m_light.enabled = false;
 			}
-			State = n_state;
+			State = newState;
 		}
 	}
 	

@@ -35,7 +35,7 @@ public class HungryHandler : MonoBehaviour
         [SerializeField] private ColorTransition.DamageData redStateDamage;
         [HideInInspector] public float hungry;
 
-        private HungryHandler m_damageHandler;
+        private HungryHandler m_handler;
         private string damageRoutine;
         private float previousLevel;
 
@@ -57,7 +57,7 @@ public class HungryHandler : MonoBehaviour
 
         public void Init(HungryHandler handler, string coroutine )
         {
-            m_damageHandler = handler;
+            m_handler = handler;
             damageRoutine = coroutine;
             noneLevel = maxHungry * 0.25f;
             greenLevel = maxHungry * 0.5f;
@@ -96,7 +96,7 @@ public class HungryHandler : MonoBehaviour
             skin.gameObject.SetActive(true);
             hightlight.color = secondColor;
             DamageData = yellowStateDamage;
-            m_damageHandler.StartCoroutine(damageRoutine);
+            m_handler.StartCoroutine(damageRoutine);
         }
 
         private void NoneToRed()
@@ -104,7 +104,7 @@ public class HungryHandler : MonoBehaviour
             skin.gameObject.SetActive(true);
             hightlight.color = thirdColor;
             DamageData = redStateDamage;
-            m_damageHandler.StartCoroutine(damageRoutine);
+            m_handler.StartCoroutine(damageRoutine);
         }
 
         private void GreenToNone()
@@ -116,25 +116,25 @@ public class HungryHandler : MonoBehaviour
         {
             hightlight.color = secondColor;
             DamageData = yellowStateDamage;
-            m_damageHandler.StartCoroutine(damageRoutine);
+            m_handler.StartCoroutine(damageRoutine);
         }
 
         private void GreenToRed()
         {
             hightlight.color = thirdColor;
             DamageData = redStateDamage;
-            m_damageHandler.StartCoroutine(damageRoutine);
+            m_handler.StartCoroutine(damageRoutine);
         }
 
         private void YellowToNone()
         {
-            m_damageHandler.StopCoroutine(damageRoutine);
+            m_handler.StopCoroutine(damageRoutine);
             skin.gameObject.SetActive(false);
         }
 
         private void YellowToGreen()
         {
-            m_damageHandler.StopCoroutine(damageRoutine);
+            m_handler.StopCoroutine(damageRoutine);
             hightlight.color = firstColor;
         }
 
@@ -142,21 +142,21 @@ public class HungryHandler : MonoBehaviour
         {
             DamageData = redStateDamage;
             hightlight.color = thirdColor;
-            m_damageHandler.StopCoroutine(damageRoutine);
-            m_damageHandler.StartCoroutine(damageRoutine);
+            m_handler.StopCoroutine(damageRoutine);
+            m_handler.StartCoroutine(damageRoutine);
         }
 
  
 
         private void RedToNone()
         {
-            m_damageHandler.StopCoroutine(damageRoutine);
+            m_handler.StopCoroutine(damageRoutine);
             skin.gameObject.SetActive(false);
         }
 
         private void RedToGreen()
         {
-            m_damageHandler.StopCoroutine(damageRoutine);
+            m_handler.StopCoroutine(damageRoutine);
             hightlight.color = firstColor;
         }
 
@@ -164,8 +164,8 @@ public class HungryHandler : MonoBehaviour
         {
             DamageData = yellowStateDamage;
             hightlight.color = secondColor;
-            m_damageHandler.StopCoroutine(damageRoutine);
-            m_damageHandler.StartCoroutine(damageRoutine);
+            m_handler.StopCoroutine(damageRoutine);
+            m_handler.StartCoroutine(damageRoutine);
         }
 
 

@@ -21,9 +21,9 @@ public class MeleeAttack : StateMachineBehaviour {
 			return;
 
 		lastPlayed = currentTime;
-		var soundPlayer = animator.GetComponent<IMeleeAttackListener>();
-		if (soundPlayer != null)
-			soundPlayer.Attack(attackName);
+		var listener = animator.GetComponent<IMeleeAttackListener>();
+		if (listener != null)
+			listener.Attack(attackName);
 	}
 
 }

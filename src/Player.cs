@@ -884,7 +884,7 @@ public class Player : Singleton<Player> {
 
     void OnBinocularsOff() {
 
-        bool tmp = unhideWeapon;
+        bool showWeaponButtons = unhideWeapon;
 
         if (unhideWeapon) {
 
@@ -894,7 +894,7 @@ public class Player : Singleton<Player> {
         FPCamera.SetState("Binocular", false, false, false);
         FPController.SetState("Zoom", false, false, false);
         
-        UIManager.Instance.OnBinocularsOff(tmp, tmp);
+        UIManager.Instance.OnBinocularsOff(showWeaponButtons, showWeaponButtons);
     }
 
     IEnumerator EnableBinoculars() {

@@ -66,9 +66,9 @@ public class PlayerEyes
 		}
 	}
 
-	public void UpdateLookItem(InteractionObject obj)
+	public void UpdateLookItem(InteractionObject interactionObject)
 	{
-		if (lookItem != null && lookItem.Equals(obj))
+		if (lookItem != null && lookItem.Equals(interactionObject))
 		{
 			lookItem = null;
 			selectedItem = null;
@@ -121,8 +121,8 @@ public class PlayerEyes
 			    {
 			        if (!selectedItem.Equals(hit.collider))
 			        {
-			            GameObject parentComponent = hit.transform.gameObject;
-			            lookItem = parentComponent.GetComponent<InteractionObject>();
+			            GameObject hitObject = hit.transform.gameObject;
+			            lookItem = hitObject.GetComponent<InteractionObject>();
 
 			            if (lookItem != null)
 			            {
@@ -159,8 +159,8 @@ public class PlayerEyes
 				} 
 			    else
 			    {
-					GameObject parentComponent = hit.transform.gameObject;
-					lookItem = parentComponent.GetComponent<InteractionObject>();
+					GameObject hitObject = hit.transform.gameObject;
+					lookItem = hitObject.GetComponent<InteractionObject>();
 
 					if (lookItem != null)
 					{

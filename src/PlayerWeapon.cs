@@ -122,23 +122,23 @@ public class PlayerWeapon : MonoBehaviour
     public void EquipWeapon(IconItem icon)
     {
         WeaponItem item = (WeaponItem)icon.Item;
-        GameObject gameObject = ObjectManager.Instance.GetObject(item.ModelPath);
-        gameObject.transform.SetParent(transform, false);
+        GameObject weapon = ObjectManager.Instance.GetObject(item.ModelPath);
+        weapon.transform.SetParent(transform, false);
 
-        Weapon component = gameObject.GetComponent<Weapon>();
+        Weapon weaponToEquip = weapon.GetComponent<Weapon>();
 
-        component.Initialize(item, m_player.FPPlayer, m_player.FPCamera);
-        weaponIndex.AddWeapon(component);
+        weaponToEquip.Initialize(item, m_player.FPPlayer, m_player.FPCamera);
+        weaponIndex.AddWeapon(weaponToEquip);
 
-        if (UsedWeapon != null && object.Equals(weaponIndex.Used, component))
+        if (UsedWeapon != null && object.Equals(weaponIndex.Used, weaponToEquip))
         {
-            component.Retrieve();
-            Singleton<UIManager>.Instance.UpdateWeaponSkin(icon.Image.sprite, component);
+            weaponToEquip.Retrieve();
+            Singleton<UIManager>.Instance.UpdateWeaponSkin(icon.Image.sprite, weaponToEquip);
         }
         else
         {
-            component.OnEquip();
-            gameObject.SetActive(false);
+            weaponToEquip.OnEquip();
+            weapon.SetActive(false);
         }
     }
 

@@ -80,7 +80,7 @@ public class Revolver: Pistol, IOnActivateBulletHandler, IOnDropBulletsHandler
 		}
     }
 
-    private IEnumerator UpdateBullet(GameObject obj)
+    private IEnumerator UpdateBullet(GameObject bullet)
     {
         Vector3 rotationSpeed = new Vector3(
             Random.Range(-shellsRotationRange, shellsRotationRange),
@@ -92,12 +92,12 @@ public class Revolver: Pistol, IOnActivateBulletHandler, IOnDropBulletsHandler
 
 		// The loop ends when Destroy removes the object one second later, because a destroyed
 		// Unity object compares equal to null.
-		while (obj != null)
+		while (bullet != null)
         {
             // Moves against the copy's own forward axis at speed units per second; for example, a
             // speed of 1.2 moves it 1.2 units back over the one-second life.
-            obj.transform.position -= obj.transform.forward * Time.deltaTime * speed;
-            obj.transform.Rotate(rotationSpeed * Time.deltaTime);
+            bullet.transform.position -= bullet.transform.forward * Time.deltaTime * speed;
+            bullet.transform.Rotate(rotationSpeed * Time.deltaTime);
 
             yield return null;
         }

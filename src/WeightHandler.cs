@@ -63,7 +63,7 @@ public class WeightHandler
         Stuck
     }
 
-    public delegate void ChangeState(STATE n_state);
+    public delegate void ChangeState(STATE newState);
 
     /// <summary>
     /// Compares the new state with the old one: leaving None lowers GrowthSpeed by 1, entering None
@@ -71,9 +71,9 @@ public class WeightHandler
     /// gives −1 and stuck on, Stuck → Overload turns stuck off, and Overload → None gives +1, for a
     /// net change of zero.
     /// </summary>
-    private void SetState(STATE n_state)
+    private void SetState(STATE newState)
     {
-        switch (n_state)
+        switch (newState)
         {
             case STATE.None:
                 if (state == STATE.Stuck)
@@ -94,7 +94,7 @@ public class WeightHandler
         }
 
         // Stored before notifying, so listeners see the new state.
-        state = n_state;
+        state = newState;
 
         if (m_player.OnChangeState != null)
             m_player.OnChangeState(state);

@@ -47,9 +47,9 @@ public class RadiationHandler : MonoBehaviour
 
 	void Awake()
 	{
-		GameObject objPant = new GameObject("Pant");
-		objPant.transform.SetParent(transform);
-		pantSource = objPant.AddComponent<AudioSource>();
+		GameObject pantObject = new GameObject("Pant");
+		pantObject.transform.SetParent(transform);
+		pantSource = pantObject.AddComponent<AudioSource>();
 		pantSource.playOnAwake = false;
 		pantSource.clip = Singleton<AudioManager>.Instance.GetClip("pant");
 
@@ -490,7 +490,7 @@ public class RadiationHandler : MonoBehaviour
 	
 	System.Collections.IEnumerator Blink()
 	{
-		Color m_color = highlight.color;
+		Color color = highlight.color;
 		float speed = 0.5f;
 		
 		var wait = new WaitForEndOfFrame();
@@ -503,25 +503,25 @@ public class RadiationHandler : MonoBehaviour
 			{
 				while (highlight.color.a > alpha)
 				{
-					m_color.a -= Time.deltaTime * speed;
-					highlight.color = m_color;
+					color.a -= Time.deltaTime * speed;
+					highlight.color = color;
 					yield return wait;
 				}
 
-				m_color.a = 0;
-				highlight.color = m_color;
+				color.a = 0;
+				highlight.color = color;
 			}
 			else
 			{
 				while (highlight.color.a < alpha)
 				{
-					m_color.a += Time.deltaTime * speed;
-					highlight.color = m_color;
+					color.a += Time.deltaTime * speed;
+					highlight.color = color;
 					yield return wait;
 				}
 
-				m_color.a = 1;
-				highlight.color = m_color;
+				color.a = 1;
+				highlight.color = color;
 			}
 		}
 	}
