@@ -62,7 +62,7 @@ public abstract class AutomaticWeapon : Firearm, IReloadableWeapon
                 flash.Show();
             }
             Eject();
-            ((ISoundPlayer)SoundPlayer).PlaySound(audioHolder.fire, 0, 1f);
+            SoundPlayer.PlaySound(audioHolder.fire, 0, 1f);
             holder.Ammo--;
             yield return delay;
         }

@@ -166,7 +166,7 @@ public class DamageZone : MonoBehaviour
     {
         // A copy plays, so overlapping hits each get their own sound, and each copy is destroyed
         // when it finishes.
-        AudioSource source = Instantiate(original, transform.position, transform.rotation) as AudioSource;
+        AudioSource source = Instantiate(original, transform.position, transform.rotation);
         source.Play();
         // Waits for playback to start before waiting for it to end.
         while (!source.isPlaying)

@@ -227,7 +227,7 @@ public abstract class Firearm : Weapon, IConditionalUsageWeapon, IFireEmptyHandl
         // The empty click plays only when the magazine is actually empty.
         if (holder.Ammo <= 0)
         {
-            ((ISoundPlayer)SoundPlayer).PlaySound(audioHolder.empty, 0f, 1f);
+            SoundPlayer.PlaySound(audioHolder.empty, 0f, 1f);
         }
     }
 

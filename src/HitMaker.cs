@@ -30,7 +30,7 @@ public class HitMaker : MonoBehaviour
 
     private void MakeShoot(Bullet bullet, Transform position)
     {
-        HitHelper.MakeShoot(bullet, position, (LayerMask)this.hitLayers.value, hitTrigger, OnMakeShoot, dataProvider);
+        HitHelper.MakeShoot(bullet, position, this.hitLayers, hitTrigger, OnMakeShoot, dataProvider);
     }
 
     private void OnEnable()

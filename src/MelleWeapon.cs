@@ -137,7 +137,7 @@ public class MelleWeapon : Weapon
 
         if(clip != null)
         {
-            ((ISoundPlayer)SoundPlayer).PlaySound(clip, 0, 1f);
+            SoundPlayer.PlaySound(clip, 0, 1f);
         }
         currentAttackType = AttackType.None;
     }

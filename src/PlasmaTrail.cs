@@ -34,7 +34,7 @@ public class PlasmaTrail: HitMakerListener
 
     private void OnShootEventHandler(Vector3 origin, Vector3 direction, float distance, bool isSecondary)
     {
-        GameObject current = Instantiate(effect, effect.transform.position, effect.transform.rotation) as GameObject;
+        GameObject current = Instantiate(effect, effect.transform.position, effect.transform.rotation);
 
         // Instantiate copies the template's active state, so this call makes the clone visible
         // even when the template is kept inactive.

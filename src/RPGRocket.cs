@@ -23,7 +23,7 @@ public class RPGRocket : MonoBehaviour
     
     public void Shoot(bool explodeFromStart, Vector3 startExplosionPosition)
     {
-        GameObject clone = Instantiate(gameObject, transform.position, transform.rotation) as GameObject;
+        GameObject clone = Instantiate(gameObject, transform.position, transform.rotation);
         var rpg = clone.GetComponent<RPGRocket>();
         rpg.StartMoving();
         rpg.provider = GetComponentInParent<Sensors.DamageSensorDataProvider>();

@@ -65,7 +65,7 @@ public class Revolver: Pistol, IOnActivateBulletHandler, IOnDropBulletsHandler
 
         for (int i = 0; i < count; ++i)
         {
-            GameObject go = Instantiate(bullets[i].gameObject, bullets[i].position, bullets[i].rotation) as GameObject;
+            GameObject go = Instantiate(bullets[i].gameObject, bullets[i].position, bullets[i].rotation);
             go.transform.SetParent(bullets[i].parent);
             StartCoroutine(UpdateBullet(go));
             Destroy(go, 1);

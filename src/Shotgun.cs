@@ -126,7 +126,7 @@ public class Shotgun: Firearm, IReloadableWeapon, IZoomableWeapon, IReloadBullet
 
         Eject();
         
-        ((ISoundPlayer)SoundPlayer).PlaySound(audioSound.fire, 0f, 1f);
+        SoundPlayer.PlaySound(audioSound.fire, 0f, 1f);
 
         // Checked after the shot and again when the fire state ends, so an empty magazine always
         // leads to a reload attempt.

@@ -15,7 +15,7 @@ namespace SFX
             if (impactEffect == null)
                 return;
 
-            GameObject effect = Instantiate(impactEffect, hit.point, Quaternion.LookRotation(hit.normal)) as GameObject;
+            GameObject effect = Instantiate(impactEffect, hit.point, Quaternion.LookRotation(hit.normal));
             Destroy(effect, effectLifeTime);
         }
     }

@@ -93,7 +93,7 @@ namespace SFX
 
             if (tracersPool.Count == 0)
             {
-                var tracerObject = (GameObject)Instantiate(tracerPrefab, isSecondary ? origin : transform.position, transform.rotation);
+                var tracerObject = Instantiate(tracerPrefab, isSecondary ? origin : transform.position, transform.rotation);
                 tracer = tracerObject.GetComponent<Tracer>();
             }
             else
