@@ -67,7 +67,7 @@ public class Crossbow : Bow, IReloadableWeapon, IZoomableWeapon
             return;
         }
         arrow.gameObject.SetActive(holder.Ammo > 0);
-        m_animator.SetBool("Has arrow", holder.Ammo != 0);
+        m_animator.SetBool(WeaponAnimationParameters.HasArrow, holder.Ammo != 0);
     }
 
     public bool CanReload()

@@ -62,7 +62,7 @@ public class DamageZone : MonoBehaviour
     {
         // Only a non-trigger collider on layer 30 counts, so trigger colliders on the player
         // object do not register.
-        if (other.gameObject.layer == 30 && !other.isTrigger)
+        if (other.gameObject.layer == LayerHelper.PLAYERLAYER && !other.isTrigger)
         {
             Player player = other.GetComponent<Player>();
             if (player != null)
@@ -83,7 +83,7 @@ public class DamageZone : MonoBehaviour
     }
     private void OnTriggerExit(Collider other)
     {
-        if (other.gameObject.layer == 30 && !other.isTrigger)
+        if (other.gameObject.layer == LayerHelper.PLAYERLAYER && !other.isTrigger)
         {
             Player player = other.GetComponent<Player>();
             if (player != null)

@@ -193,7 +193,7 @@ public class LightFlamer : Weapon, IReloadableWeapon
 
     public void Reload()
     {
-        m_animator.SetTrigger("Reload");
+        m_animator.SetTrigger(WeaponAnimationParameters.Reload);
     }
 
     public bool CanReload()

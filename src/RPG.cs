@@ -49,7 +49,7 @@ public class RPG : Weapon, IReloadableWeapon, IZoomableWeapon, IOnActivateBullet
     public void Reload()
     {
         Player.Instance.FPPlayer.Reload.Active = true;
-        m_animator.SetTrigger("Reload");
+        m_animator.SetTrigger(WeaponAnimationParameters.Reload);
         holder.ReloadAmmo(1);
         Player.Instance.FPPlayer.Reload.Active = false;
     }

@@ -35,7 +35,7 @@ public class RadiationField : MonoBehaviour {
 
 	void OnTriggerEnter (Collider other) 
     {
-	    if (other.gameObject.layer == 30 && !other.isTrigger)
+	    if (other.gameObject.layer == LayerHelper.PLAYERLAYER && !other.isTrigger)
         {
             Player player = other.GetComponent<Player>();
             if(player != null)
@@ -53,7 +53,7 @@ public class RadiationField : MonoBehaviour {
 
     void OnTriggerExit (Collider other) 
     {
-        if (other.gameObject.layer == 30 && !other.isTrigger)
+        if (other.gameObject.layer == LayerHelper.PLAYERLAYER && !other.isTrigger)
         {
             Player player = other.GetComponent<Player>(); 
             if(player!= null)

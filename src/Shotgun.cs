@@ -217,7 +217,7 @@ public class Shotgun: Firearm, IReloadableWeapon, IZoomableWeapon, IReloadBullet
 
         bool isReloadEnd = holder.ReloadPossibility == 0;
 
-        m_animator.SetBool("Reload", !isReloadEnd);
+        m_animator.SetBool(WeaponAnimationParameters.Reload, !isReloadEnd);
     }
 
     #endregion

@@ -126,15 +126,15 @@ public class ZoneDetector : MonoBehaviour, IInitializableSpecialItem
 
         if (searchingType == DamageInfo.DamageType.Radiation)
         {
-            threshold = item.Infos.features.Find(x => x.featureName == GetFeatureName(9)).featureValue;
+            threshold = item.Infos.features.Find(x => x.featureName == GetFeatureName(ItemProperties.Description.Id.protectionRadiation)).featureValue;
         }
         else if (searchingType == DamageInfo.DamageType.Chemical)
         {
-            threshold = item.Infos.features.Find(x => x.featureName == GetFeatureName(6)).featureValue;
+            threshold = item.Infos.features.Find(x => x.featureName == GetFeatureName(ItemProperties.Description.Id.protectionChemical)).featureValue;
         }
         else if (searchingType == DamageInfo.DamageType.Heat)
         {
-            threshold = item.Infos.features.Find(x => x.featureName == GetFeatureName(7)).featureValue;
+            threshold = item.Infos.features.Find(x => x.featureName == GetFeatureName(ItemProperties.Description.Id.protectionHeat)).featureValue;
         }
     }
 }
