@@ -82,7 +82,7 @@ namespace Tests
 			return Get<Text>( holder, "ammo" ).text;
 		}
 
-		// Jobs -----------------------------------------------------------------------------------------
+		// Tests ----------------------------------------------------------------------------------------
 
 		[Fact]
 		public void WearingAPistolPutsItInHandAndShowsItsAmmo()
