@@ -202,16 +202,16 @@ public class HungryHandler : MonoBehaviour
 
             if (m_state != nextState)
             {
-                ColorTransition.Transition result = new ColorTransition.Transition(m_state, nextState);
+                ColorTransition.Transition transition = new ColorTransition.Transition(m_state, nextState);
                 System.Action action = null;
-                transitionTable.TryGetValue(result, out action);
+                transitionTable.TryGetValue(transition, out action);
                 if (action != null)
                 {
                     action();
                     m_state = nextState;
                 }else
                 {
-                    Debug.LogError(result);
+                    Debug.LogError(transition);
                 }
             }
         }

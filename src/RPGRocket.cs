@@ -24,18 +24,18 @@ public class RPGRocket : MonoBehaviour
     public void Shoot(bool explodeFromStart, Vector3 startExplosionPosition)
     {
         GameObject clone = Instantiate(gameObject, transform.position, transform.rotation);
-        var rpg = clone.GetComponent<RPGRocket>();
-        rpg.StartMoving();
-        rpg.provider = GetComponentInParent<Sensors.DamageSensorDataProvider>();
-        rpg.previousPosition = transform.position;
-        rpg.transform.SetParent(null);
+        var rocket = clone.GetComponent<RPGRocket>();
+        rocket.StartMoving();
+        rocket.provider = GetComponentInParent<Sensors.DamageSensorDataProvider>();
+        rocket.previousPosition = transform.position;
+        rocket.transform.SetParent(null);
         gameObject.SetActive(false);
-        rpg.gameObject.layer = layerForWeapon.Mask;
-        rpg.trigger.enabled = true;
-        Destroy(rpg.gameObject, maxLifeTime);
+        rocket.gameObject.layer = layerForWeapon.Mask;
+        rocket.trigger.enabled = true;
+        Destroy(rocket.gameObject, maxLifeTime);
         if (explodeFromStart)
         {
-            rpg.Explode(startExplosionPosition);
+            rocket.Explode(startExplosionPosition);
         }
     }
 
