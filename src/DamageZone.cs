@@ -62,7 +62,7 @@ public class DamageZone : MonoBehaviour
     {
         // Only a non-trigger collider on layer 30 counts, so trigger colliders on the player
         // object do not register.
-        if (other.gameObject.layer == 30 && !other.isTrigger)
+        if (other.gameObject.layer == LayerHelper.PLAYERLAYER && !other.isTrigger)
         {
             Player player = other.GetComponent<Player>();
             if (player != null)
@@ -83,7 +83,7 @@ public class DamageZone : MonoBehaviour
     }
     private void OnTriggerExit(Collider other)
     {
-        if (other.gameObject.layer == 30 && !other.isTrigger)
+        if (other.gameObject.layer == LayerHelper.PLAYERLAYER && !other.isTrigger)
         {
             Player player = other.GetComponent<Player>();
             if (player != null)
@@ -166,7 +166,7 @@ public class DamageZone : MonoBehaviour
     {
         // A copy plays, so overlapping hits each get their own sound, and each copy is destroyed
         // when it finishes.
-        AudioSource source = Instantiate(original, transform.position, transform.rotation) as AudioSource;
+        AudioSource source = Instantiate(original, transform.position, transform.rotation);
         source.Play();
         // Waits for playback to start before waiting for it to end.
         while (!source.isPlaying)
