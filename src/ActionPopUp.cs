@@ -428,8 +428,8 @@ public class ActionPopUp : MonoBehaviour
             return;
         if (curIcon.Item.WearType == WearTypes.None)
             return;
-        WeaponItem it = curIcon.Item as WeaponItem;
-        if (it != null && Singleton<Player>.Instance.WeaponCount < 2)
+        WeaponItem weapon = curIcon.Item as WeaponItem;
+        if (weapon != null && Singleton<Player>.Instance.WeaponCount < 2)
         {
             button[1].SetupButton(buttonDescription[0], InventoryWear);
         }

@@ -183,9 +183,9 @@ public class CellHolder : MonoBehaviour
         }
         else
         {
-            foreach (Transform item1 in backlight)
+            foreach (Transform background in backlight)
             {
-                GameObject.Destroy(item1.gameObject);
+                GameObject.Destroy(background.gameObject);
             }
             backlight.Clear();
         }
@@ -218,9 +218,9 @@ public class CellHolder : MonoBehaviour
                 }
                 else
                 {
-                    foreach (Transform item1 in backlight)
+                    foreach (Transform background in backlight)
                     {
-                        GameObject.Destroy(item1.gameObject);
+                        GameObject.Destroy(background.gameObject);
                     }
                     backlight.Clear();
                 }

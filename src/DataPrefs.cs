@@ -42,17 +42,17 @@ public static class DataPrefs
 	{
 		BinaryFormatter bf = new BinaryFormatter();
 
-		SurrogateSelector s = new SurrogateSelector();
-		s.AddSurrogate(typeof(Vector3),
+		SurrogateSelector selector = new SurrogateSelector();
+		selector.AddSurrogate(typeof(Vector3),
 					new StreamingContext (StreamingContextStates.All),
 					new SurrogateVector3 ());
-		s.AddSurrogate(typeof(Vector2),
+		selector.AddSurrogate(typeof(Vector2),
 					new StreamingContext (StreamingContextStates.All),
 					new SurrogateVector2 ());
-		s.AddSurrogate(typeof(Quaternion),
+		selector.AddSurrogate(typeof(Quaternion),
 					new StreamingContext (StreamingContextStates.All),
 					new SurrogateQuaternion ());
-		bf.SurrogateSelector = s;
+		bf.SurrogateSelector = selector;
 
 		try
 		{
@@ -72,17 +72,17 @@ public static class DataPrefs
 
 		BinaryFormatter bf = new BinaryFormatter();
 
-		SurrogateSelector s = new SurrogateSelector();
-		s.AddSurrogate(typeof(Vector3),
+		SurrogateSelector selector = new SurrogateSelector();
+		selector.AddSurrogate(typeof(Vector3),
 					new StreamingContext (StreamingContextStates.All),
 					new SurrogateVector3 ());
-		s.AddSurrogate(typeof(Vector2),
+		selector.AddSurrogate(typeof(Vector2),
 					new StreamingContext (StreamingContextStates.All),
 					new SurrogateVector2 ());
-		s.AddSurrogate(typeof(Quaternion),
+		selector.AddSurrogate(typeof(Quaternion),
 					new StreamingContext (StreamingContextStates.All),
 					new SurrogateQuaternion ());
-		bf.SurrogateSelector = s;
+		bf.SurrogateSelector = selector;
 
 		if (File.Exists(path))
 		{
@@ -113,11 +113,11 @@ public static class DataPrefs
 		
 		BinaryFormatter bf = new BinaryFormatter();
 
-		SurrogateSelector s = new SurrogateSelector();
-		s.AddSurrogate(typeof(T),
+		SurrogateSelector selector = new SurrogateSelector();
+		selector.AddSurrogate(typeof(T),
 					new StreamingContext (StreamingContextStates.All),
 					surrogate);
-		bf.SurrogateSelector = s;
+		bf.SurrogateSelector = selector;
 
 		using(FileStream file = new FileStream(path, FileMode.Create))
 		{
@@ -130,11 +130,11 @@ public static class DataPrefs
 	{
 		BinaryFormatter bf = new BinaryFormatter();
 
-		SurrogateSelector s = new SurrogateSelector();
-		s.AddSurrogate(typeof(T),
+		SurrogateSelector selector = new SurrogateSelector();
+		selector.AddSurrogate(typeof(T),
 					new StreamingContext (StreamingContextStates.All),
 					surrogate);
-		bf.SurrogateSelector = s;
+		bf.SurrogateSelector = selector;
 
 		if (File.Exists(path))
 		{

@@ -84,14 +84,14 @@ public sealed class DropBag : Singleton<DropBag>
 	
     private void OnCreate()
     {
-        Workbench w = Box as Workbench;
-        if(w == null)
+        Workbench workbench = Box as Workbench;
+        if(workbench == null)
         {
             Debug.LogError("You only can create items on the workbanches");
             return;
         }
 
-        w.TryCreate(cellHolder, Recipe.RecipeType.Assembly);
+        workbench.TryCreate(cellHolder, Recipe.RecipeType.Assembly);
     }
 
     private void OnWorkbenchOpened()
@@ -161,14 +161,14 @@ public sealed class DropBag : Singleton<DropBag>
 
     public void OnDissasemble()
     {
-        Workbench w = Box as Workbench;
-        if (w == null)
+        Workbench workbench = Box as Workbench;
+        if (workbench == null)
         {
             Debug.LogError("You only can create items on the workbanches");
             return;
         }
 
-        w.TryCreate(cellHolder, Recipe.RecipeType.Disassembly);
+        workbench.TryCreate(cellHolder, Recipe.RecipeType.Disassembly);
     }
 
 	public void ChangeItemBacklight(IconItem item, bool enable)

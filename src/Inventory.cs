@@ -261,8 +261,8 @@ public class Inventory : ItemHolder {
 
 	public void CreateIcon(BaseItem item, bool countWeight = true) {
 		if (item as StackableItem != null) {
-			var temp = m_holder.Find(i => i != null && i.Equals(item));
-			if (temp == null)
+			var existing = m_holder.Find(i => i != null && i.Equals(item));
+			if (existing == null)
 				m_holder.Add(item);
 		} else {
 			m_holder.Add(item);
@@ -280,8 +280,8 @@ public class Inventory : ItemHolder {
 
 	public void AddIcon(IconItem icon, int count, bool countWeight) {
 		if (icon.Item as StackableItem != null) {
-			var temp = m_holder.Find(i => i != null && i.Equals(icon.Item));
-			if (temp == null) {
+			var existing = m_holder.Find(i => i != null && i.Equals(icon.Item));
+			if (existing == null) {
 				m_holder.Add(icon.Item);
 			}
 		} else {
@@ -340,7 +340,7 @@ public class Inventory : ItemHolder {
 	}
 
 	public int GetAmmoCount(WeaponItem weapon) {
-		IconItem icon = cellHolder.icons.Find(icon1 => icon1.Item.Equals(weapon.Ammo));
+		IconItem icon = cellHolder.icons.Find(x => x.Item.Equals(weapon.Ammo));
 		if (icon != null) {
 			return icon.Item.Count;
 		}
@@ -353,7 +353,7 @@ public class Inventory : ItemHolder {
 	}
 
 	public IconItem GetAmmoIcon(WeaponItem weapon) {
-		return cellHolder.icons.Find(icon1 => icon1.Item.Equals(weapon.Ammo));
+		return cellHolder.icons.Find(x => x.Item.Equals(weapon.Ammo));
 	}
 
 	public void DestroyEmptyAmmo(IconItem ammoIcon) {

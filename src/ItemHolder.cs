@@ -79,10 +79,10 @@ public abstract class ItemHolder : MonoBehaviour {
         if (item is StackableItem) {
             // For example, holding 5 of an equal stackable item and adding 3 leaves one entry of
             // 8.
-            var i = m_holder.Find((x) => x != null && x.Equals(item));
-            if (i != null) {
-                var si = (StackableItem)i;
-                si.Count += item.Count;
+            var existing = m_holder.Find((x) => x != null && x.Equals(item));
+            if (existing != null) {
+                var stack = (StackableItem)existing;
+                stack.Count += item.Count;
             } else
                 m_holder.Add(item);
         }
@@ -91,15 +91,15 @@ public abstract class ItemHolder : MonoBehaviour {
     }
 
     public void RemoveItem(BaseItem item) {
-        var si = item as StackableItem;
-        if (si != null) {
-            var i = m_holder.Find((x) => x.Equals(item));
-            if (i != null) {
+        var stack = item as StackableItem;
+        if (stack != null) {
+            var existing = m_holder.Find((x) => x.Equals(item));
+            if (existing != null) {
                 // A matching count removes the entry, so 8 held minus 3 leaves 5.
-                if (i.Count == item.Count)
-                    m_holder.Remove(i);
+                if (existing.Count == item.Count)
+                    m_holder.Remove(existing);
                 else
-                    ((StackableItem)i).Count -= item.Count;
+                    ((StackableItem)existing).Count -= item.Count;
             }
             else
                 Debug.LogError("Item dosn't exsist");

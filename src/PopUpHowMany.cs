@@ -26,8 +26,8 @@ public class PopUpHowMany : BaseUIWindow {
 		background.gameObject.SetActive(false);
 	}
 
-	void UpdateTextCount(float n_value) {
-		dropCount = Mathf.RoundToInt(n_value);
+	void UpdateTextCount(float value) {
+		dropCount = Mathf.RoundToInt(value);
 		countLabel.text = dropCount.ToString();
 	}
 

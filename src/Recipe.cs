@@ -217,9 +217,9 @@ public class Recipe : ScriptableObject
                 return false;
             }
             int count = 0;
-            foreach (IconItem _item in added)
+            foreach (IconItem icon in added)
             {
-                count += _item.Item.Count;
+                count += icon.Item.Count;
             }
             if (count != info.Count) return false;
         }

@@ -6,7 +6,7 @@ public class ResumeGameButton : MonoBehaviour
 {
 	private void Awake()
 	{
-		var b = GetComponent<Button>();
-		b.onClick.AddListener(EventManager.Instance.RestartGame);
+		var button = GetComponent<Button>();
+		button.onClick.AddListener(EventManager.Instance.RestartGame);
 	}
 }

@@ -50,12 +50,12 @@ public class Workbench : Box
         Recipe recipe = null;
         for (int i = 0; i < recipeGroups.Count; ++i)
         {
-            var r = recipeGroups[i];
-            if (r == null)
+            var group = recipeGroups[i];
+            if (group == null)
             {
                 continue;
             }
-            recipe = r.GetRecipeFor(holder.icons, type);
+            recipe = group.GetRecipeFor(holder.icons, type);
             if (recipe != null)
             {
                 break;
