@@ -43,7 +43,7 @@ public class Box : ItemHolder, IInteractionInfoProvider, IInteractionStartInfoPr
 	
 	public string GetName
 	{
-		get { return (string)m_name; } 
+		get { return m_name; } 
 	}
 	
 	public UnityEvent OnStartInteraction

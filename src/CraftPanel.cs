@@ -80,8 +80,8 @@ public class CraftPanel : MonoBehaviour
     {
         // A trashCount of -1 means a normal recipe, titled by its type. Any other value uses the
         // trash title and is later shown as the count of every crafted item.
-        if (trashCount == -1) title.text = (string)(recipe.Type == Recipe.RecipeType.Assembly ? assembleTitle : disassembleTitle);
-        else title.text = (string)trashTitle;
+        if (trashCount == -1) title.text = recipe.Type == Recipe.RecipeType.Assembly ? assembleTitle : disassembleTitle;
+        else title.text = trashTitle;
         Group.alpha = 1f;
         Group.interactable = true;
         Group.blocksRaycasts = true;
@@ -181,7 +181,7 @@ public class CraftPanel : MonoBehaviour
             BaseItem item = info.Item;
             // Spawned at the panel's position and then reparented; the scale is saved first and
             // reapplied after SetParent.
-            GameObject icon = Instantiate(prefab, transform.position, transform.rotation) as GameObject;
+            GameObject icon = Instantiate(prefab, transform.position, transform.rotation);
 
             CraftItemIcon craftItemIcon = icon.GetComponent<CraftItemIcon>();
 

@@ -27,9 +27,7 @@ public static class DataPrefs
 
 			using (FileStream file = new FileStream(path, FileMode.Open))
 			{
-				T t = (T)bf.Deserialize(file);
-
-				return t;
+				return (T)bf.Deserialize(file);
 			}
 		}
 		else
@@ -90,8 +88,7 @@ public static class DataPrefs
 			{
 				using(FileStream file = new FileStream(path, FileMode.Open))
 				{
-					T t = (T)bf.Deserialize(file);
-					return t;
+					return (T)bf.Deserialize(file);
 				}
 			}
 			catch(Exception e)
@@ -141,9 +138,7 @@ public static class DataPrefs
 
 			using(FileStream file = new FileStream(path, FileMode.Open))
 			{
-				T t = (T)bf.Deserialize(file);
-
-				return t;
+				return (T)bf.Deserialize(file);
 			}
 
 		}
@@ -158,8 +153,7 @@ public static class DataPrefs
         BinaryFormatter bf = new BinaryFormatter();
         using (MemoryStream file = new MemoryStream(asset.bytes))
         {
-            T t = (T)bf.Deserialize(file);
-            return t;
+            return (T)bf.Deserialize(file);
         }
     }
 }

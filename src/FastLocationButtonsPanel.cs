@@ -75,7 +75,7 @@ public class FastLocationButtonsPanel : MonoBehaviour
 
 						openLocations ++;
 
-						GameObject button = Instantiate(buttonPrefab, transform.position, transform.rotation) as GameObject;
+						GameObject button = Instantiate(buttonPrefab, transform.position, transform.rotation);
 
 						Vector3 scale = button.transform.localScale;
 						button.transform.SetParent(contentPanel);

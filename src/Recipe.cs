@@ -169,8 +169,7 @@ public class Recipe : ScriptableObject
     {
         // Returns null when no loaded recipe has the ID; if several share it, the first one loaded
         // wins.
-        Recipe recipe = AllRecipes.Find(x => { return x.RecipeID == id; });
-        return recipe;
+        return AllRecipes.Find(x => { return x.RecipeID == id; });
     }
     public RecipeType Type
     {

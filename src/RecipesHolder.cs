@@ -38,8 +38,7 @@ public class RecipesHolder : MonoBehaviour
     {
         string recipeName = data.FoundRecipes[index];
         // Returns null if the stored ID matches no loaded recipe.
-        Recipe recipe = Recipe.GetRecipeByID(recipeName);
-        return recipe;
+        return Recipe.GetRecipeByID(recipeName);
     }
     private void OnEnable()
     {

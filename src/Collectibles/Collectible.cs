@@ -91,7 +91,7 @@ namespace Collectibles
                     Debug.LogError("Null ui text " + name);
                     continue;
                 }
-                ui.text = localizedTexts.Strings[i] as string;
+                ui.text = localizedTexts.Strings[i];
             }
         }
 
