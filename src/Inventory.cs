@@ -204,7 +204,7 @@ public class Inventory : ItemHolder {
 
 	void UpdateWeight() {
 		EventManager.Instance.UpdatePlayerItemsWeight(cellHolder.TotalWeight);
-		weight.text = string.Format(bottomString, cellHolder.TotalWeight, 70);
+		weight.text = string.Format(bottomString, cellHolder.TotalWeight, Config.maxWeight);
 	}
 
 	void RemoveEmptyIcon(IconItem icon) {
