@@ -67,7 +67,7 @@ public class CellHolder : MonoBehaviour
 
     void CreateGrid()
     {
-        column = 8;
+        column = Config.maxIconSizeX;
         cellSize = rect.rect.width / column;
 
         rowExpand = row = Mathf.RoundToInt(rect.rect.height / cellSize) * 2;
