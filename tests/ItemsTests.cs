@@ -541,7 +541,7 @@ namespace Tests
 			Assert.Empty( new GameObject( "Empty Box" ).AddComponent<Box>().Items ?? LootBoxItemsAfterStart() );
 		}
 
-		// Job 26: the inventory and its worn items are saved with the game and come back, once, when it restarts from the save.
+		// The inventory and its worn items are saved with the game and come back, once, when it restarts from the save.
 		[Fact]
 		public void TheInventoryAndItsWornItemsComeBackFromTheSave()
 		{
@@ -565,7 +565,7 @@ namespace Tests
 			Assert.Equal( 1.5f, Inventory.Instance.Weight, 3 );
 		}
 
-		// Job 30: a loot box the player emptied stays empty after a save and a restart.
+		// A loot box the player emptied stays empty after a save and a restart.
 		[Fact]
 		public void ALootBoxEmptiedAndSavedStaysEmptyAfterARestart()
 		{

@@ -80,7 +80,7 @@ namespace Tests
 			return GameObject.Find( name ).GetComponent<Button>();
 		}
 
-		// Job 10/84: the save point saves boxes, pick-ups, the player's place and every listener's data.
+		// The save point saves boxes, pick-ups, the player's place and every listener's data.
 		[Fact]
 		public void SavePointSavesTheWorldAndShowsGameSaved()
 		{
@@ -116,7 +116,7 @@ namespace Tests
 			Assert.Equal( 2, saved );
 		}
 
-		// Job 10: a scene whose pick-ups were all taken is saved empty, so its default items don't come back.
+		// A scene whose pick-ups were all taken is saved empty, so its default items don't come back.
 		[Fact]
 		public void ASceneSavedEmptyKeepsItsDefaultPickUpsAway()
 		{
@@ -169,7 +169,7 @@ namespace Tests
 			Assert.Equal( new[] { "autosave", "save_1", "save_2" }, window.GetComponentsInChildren<Text>().Select( t => t.text ) );
 		}
 
-		// Job 5 through the slot dialogue: loading slot 1 brings back its level, place and inventory (not the autosave's), and listeners reload.
+		// Through the slot dialogue: loading slot 1 brings back its level, place and inventory (not the autosave's), and listeners reload.
 		[Fact]
 		public void LoadingASlotRestoresItsPlaceAndReloadsListeners()
 		{
@@ -209,7 +209,7 @@ namespace Tests
 			EngineHost.Frames( 60 );
 		}
 
-		// Job 11 from the main menu: loading slot 2 resumes the game at slot 2's place, not the autosave's, and leaves the autosave as it was.
+		// From the main menu: loading slot 2 resumes the game at slot 2's place, not the autosave's, and leaves the autosave as it was.
 		[Fact]
 		public void LoadingASlotFromTheMainMenuResumesAtItsPlace()
 		{
@@ -243,7 +243,7 @@ namespace Tests
 			EngineHost.Frames( 30 );
 		}
 
-		// Job 5 from the death screen: restart brings the player back to the last save, reborn.
+		// From the death screen: restart brings the player back to the last save, reborn.
 		[Fact]
 		public void DeathScreenRestartRebornsThePlayerAtTheLastSave()
 		{
@@ -259,7 +259,7 @@ namespace Tests
 			Assert.Equal( 100f, Player.Instance.GetComponent<FPPlayerDamageHandler>().CurrentHealth );
 		}
 
-		// Job 4 from slot 2 at 10 fps: the teleport takes the player to the other level's tagged entry point, with its pick-ups,
+		// From slot 2 at 10 fps: the teleport takes the player to the other level's tagged entry point, with its pick-ups,
 		// and autosaves the place and the inventory; dying there restarts from that autosave.
 		[Fact]
 		public void TeleportTravelsToTheTaggedEntryPointAndAutosaves()
@@ -291,7 +291,7 @@ namespace Tests
 			Assert.Equal( "water_bottle", Assert.Single( Inventory.Instance.Items ).Name );
 		}
 
-		// Job 77 into job 4: the global-map walker reaches an open entry point, Go in the transfer dialogue uses its teleport.
+		// The global-map walker reaches an open entry point, Go in the transfer dialogue uses its teleport.
 		[Fact]
 		public void GlobalMapEntryPointGoTravelsThroughItsTeleport()
 		{
@@ -311,7 +311,7 @@ namespace Tests
 			Assert.Equal( Scenes.LocationEntryPosition, Player.Instance.transform.position );
 		}
 
-		// Job 6 while playing slot 2: the level is reloaded from its default transfer, its pick-ups recreated from slot 2, listeners reloaded.
+		// While playing slot 2: the level is reloaded from its default transfer, its pick-ups recreated from slot 2, listeners reloaded.
 		[Fact]
 		public void ReloadLevelRecreatesTheSceneAndItsPickUps()
 		{
