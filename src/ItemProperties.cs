@@ -160,19 +160,19 @@ public class ItemProperties : BaseUIWindow {
 		var gameExecutor = GameObject.FindObjectOfType<ScriptExecutor>();
 		var script = gameExecutor.GetScript(kit.ScriptName);
 
-		var list = script.variables;			
-		if(list == null)
+		var variables = script.variables;			
+		if(variables == null)
 		{
 			Debug.LogError("Error while creating lines for " + kit.HealPower);
 			return;
 		}
 
-		foreach (var item in list) {
-			var data = lineDescription.GetByName(item.type);
+		foreach (var variable in variables) {
+			var data = lineDescription.GetByName(variable.type);
 			if(data == null)
-				data = customDescriptions.Find(x => x.typeName == item.type);
+				data = customDescriptions.Find(x => x.typeName == variable.type);
 			if(data != null)
-				MakeLine().Setup(data, item.value);
+				MakeLine().Setup(data, variable.value);
 		}
 	}
 

@@ -390,7 +390,7 @@ public class SQLite
 		return resultItem;
 	}
 
-	public void UpdateBoxItems(IList<ItemHolder> box)
+	public void UpdateBoxItems(IList<ItemHolder> holders)
 	{
 		using (SqliteConnection connection = new SqliteConnection(ItemDatabase.Instance.ConnectionString))
 		{
@@ -401,10 +401,10 @@ public class SQLite
 				{
 					try
 					{
-						for (int i = 0; i < box.Count; i++)
+						for (int i = 0; i < holders.Count; i++)
 						{
-							if (box[i].Id == null) continue;
-							int id = box[i].Id.Id;
+							if (holders[i].Id == null) continue;
+							int id = holders[i].Id.Id;
 							command.Parameters.Clear();
 
 							command.CommandText = string.Format("SELECT Item FROM SceneData WHERE SceneData.BoxId = {0}", id);
@@ -428,12 +428,12 @@ public class SQLite
 									}
 								}
 							}
-							if (box[i].Items.Count > 0)
+							if (holders[i].Items.Count > 0)
 							{
 								List<Item> itemList = new List<Item>();
 								string itemType = string.Empty;
 								WeaponItem weapon = null;
-								foreach (var item in box[i].Items)
+								foreach (var item in holders[i].Items)
 								{
 									itemType = item.GetType().Name;
 									weapon = item as WeaponItem;
