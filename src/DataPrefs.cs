@@ -27,9 +27,7 @@ public static class DataPrefs
 
 			using (FileStream file = new FileStream(path, FileMode.Open))
 			{
-				T t = (T)bf.Deserialize(file);
-
-				return t;
+				return (T)bf.Deserialize(file);
 			}
 		}
 		else
@@ -42,17 +40,17 @@ public static class DataPrefs
 	{
 		BinaryFormatter bf = new BinaryFormatter();
 
-		SurrogateSelector s = new SurrogateSelector();
-		s.AddSurrogate(typeof(Vector3),
+		SurrogateSelector selector = new SurrogateSelector();
+		selector.AddSurrogate(typeof(Vector3),
 					new StreamingContext (StreamingContextStates.All),
 					new SurrogateVector3 ());
-		s.AddSurrogate(typeof(Vector2),
+		selector.AddSurrogate(typeof(Vector2),
 					new StreamingContext (StreamingContextStates.All),
 					new SurrogateVector2 ());
-		s.AddSurrogate(typeof(Quaternion),
+		selector.AddSurrogate(typeof(Quaternion),
 					new StreamingContext (StreamingContextStates.All),
 					new SurrogateQuaternion ());
-		bf.SurrogateSelector = s;
+		bf.SurrogateSelector = selector;
 
 		try
 		{
@@ -72,17 +70,17 @@ public static class DataPrefs
 
 		BinaryFormatter bf = new BinaryFormatter();
 
-		SurrogateSelector s = new SurrogateSelector();
-		s.AddSurrogate(typeof(Vector3),
+		SurrogateSelector selector = new SurrogateSelector();
+		selector.AddSurrogate(typeof(Vector3),
 					new StreamingContext (StreamingContextStates.All),
 					new SurrogateVector3 ());
-		s.AddSurrogate(typeof(Vector2),
+		selector.AddSurrogate(typeof(Vector2),
 					new StreamingContext (StreamingContextStates.All),
 					new SurrogateVector2 ());
-		s.AddSurrogate(typeof(Quaternion),
+		selector.AddSurrogate(typeof(Quaternion),
 					new StreamingContext (StreamingContextStates.All),
 					new SurrogateQuaternion ());
-		bf.SurrogateSelector = s;
+		bf.SurrogateSelector = selector;
 
 		if (File.Exists(path))
 		{
@@ -90,8 +88,7 @@ public static class DataPrefs
 			{
 				using(FileStream file = new FileStream(path, FileMode.Open))
 				{
-					T t = (T)bf.Deserialize(file);
-					return t;
+					return (T)bf.Deserialize(file);
 				}
 			}
 			catch(Exception e)
@@ -113,11 +110,11 @@ public static class DataPrefs
 		
 		BinaryFormatter bf = new BinaryFormatter();
 
-		SurrogateSelector s = new SurrogateSelector();
-		s.AddSurrogate(typeof(T),
+		SurrogateSelector selector = new SurrogateSelector();
+		selector.AddSurrogate(typeof(T),
 					new StreamingContext (StreamingContextStates.All),
 					surrogate);
-		bf.SurrogateSelector = s;
+		bf.SurrogateSelector = selector;
 
 		using(FileStream file = new FileStream(path, FileMode.Create))
 		{
@@ -130,20 +127,18 @@ public static class DataPrefs
 	{
 		BinaryFormatter bf = new BinaryFormatter();
 
-		SurrogateSelector s = new SurrogateSelector();
-		s.AddSurrogate(typeof(T),
+		SurrogateSelector selector = new SurrogateSelector();
+		selector.AddSurrogate(typeof(T),
 					new StreamingContext (StreamingContextStates.All),
 					surrogate);
-		bf.SurrogateSelector = s;
+		bf.SurrogateSelector = selector;
 
 		if (File.Exists(path))
 		{
 
 			using(FileStream file = new FileStream(path, FileMode.Open))
 			{
-				T t = (T)bf.Deserialize(file);
-
-				return t;
+				return (T)bf.Deserialize(file);
 			}
 
 		}
@@ -158,8 +153,7 @@ public static class DataPrefs
         BinaryFormatter bf = new BinaryFormatter();
         using (MemoryStream file = new MemoryStream(asset.bytes))
         {
-            T t = (T)bf.Deserialize(file);
-            return t;
+            return (T)bf.Deserialize(file);
         }
     }
 }

@@ -169,8 +169,7 @@ public class Recipe : ScriptableObject
     {
         // Returns null when no loaded recipe has the ID; if several share it, the first one loaded
         // wins.
-        Recipe recipe = AllRecipes.Find(x => { return x.RecipeID == id; });
-        return recipe;
+        return AllRecipes.Find(x => { return x.RecipeID == id; });
     }
     public RecipeType Type
     {
@@ -217,9 +216,9 @@ public class Recipe : ScriptableObject
                 return false;
             }
             int count = 0;
-            foreach (IconItem _item in added)
+            foreach (IconItem icon in added)
             {
-                count += _item.Item.Count;
+                count += icon.Item.Count;
             }
             if (count != info.Count) return false;
         }
