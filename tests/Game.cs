@@ -25,6 +25,19 @@ namespace Tests
 			EngineHost.Frames( 60 );
 			return root;
 		}
+
+		// A view field on the object, as the level's usable objects hold one, sees the player walk up to it.
+		public static ViewField InViewOf( GameObject target )
+		{
+			var field = new GameObject( "View Field" );
+			field.transform.SetParent( target.transform, false );
+			field.AddComponent<SphereCollider>().radius = 3f;
+			var view = field.AddComponent<ViewField>();
+			EngineHost.Frames( 2 );
+			view.SendMessage( "OnTriggerEnter", Player.Instance.GetComponent<Collider>() );
+			EngineHost.Frames( 3 );
+			return view;
+		}
 	}
 
 	// Host's part: inspector values of scene objects, serialized fields found up the type's bases

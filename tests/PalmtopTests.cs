@@ -141,13 +141,7 @@ namespace Tests
 				bed.transform.position = player.FPCamera.transform.position + player.FPCamera.transform.forward * 1.5f;
 				JsonUtility.FromJsonOverwrite( "{\"m_name\":{\"strings\":[{\"value\":\"Bed\"}]}}", bed.AddComponent<Bed>() );
 				UiScene.Set( bed.GetComponent<Bed>(), "sleepPanelPrefab", Resources.Load<GameObject>( "UI/SleepPanel" ) );
-				var field = new GameObject( "View Field" );
-				field.transform.SetParent( bed.transform, false );
-				field.AddComponent<SphereCollider>().radius = 3f;
-				var view = field.AddComponent<ViewField>();
-				EngineHost.Frames( 2 );
-				view.SendMessage( "OnTriggerEnter", player.GetComponent<Collider>() );
-				EngineHost.Frames( 3 );
+				Game.InViewOf( bed );
 			}
 			var look = (LookButton)UiScene.Get( UIManager.Instance, "lookButton" );
 			Assert.Equal( "Bed", look.GetComponentInChildren<Text>().text );

@@ -215,14 +215,7 @@ namespace Tests
 			point.AddComponent<BoxCollider>().size = new Vector3( 1f, 2f, 1f );
 			point.transform.position = P.FPCamera.transform.position + P.FPCamera.transform.forward * 1.5f;
 			JsonUtility.FromJsonOverwrite( "{\"m_name\":{\"strings\":[{\"value\":\"Save point\"}]}}", point.AddComponent<SaveButton>() );
-			var field = new GameObject( "View Field" );
-			field.transform.SetParent( point.transform, false );
-			field.AddComponent<SphereCollider>().radius = 3f;
-			var view = field.AddComponent<ViewField>();
-			EngineHost.Frames( 2 );
-
-			view.SendMessage( "OnTriggerEnter", P.GetComponent<Collider>() );
-			EngineHost.Frames( 3 );
+			var view = Game.InViewOf( point );
 			var label = look.GetComponentInChildren<Text>();
 			Assert.True( label.enabled );
 			Assert.Equal( "Save point", label.text );
